@@ -1,0 +1,113 @@
+using System;
+using System.Text;
+using System.Resources;
+using System.Collections;
+using Tecnomatix.Engineering;
+using Tecnomatix.Engineering.Plc;
+using Tecnomatix.Engineering.Utilities;
+
+namespace SolroTor
+{
+    public sealed class CCoCreateStartSignalsForFlowOperationsCmd : TxButtonCommand
+    {
+        private const string resFileName = "SolroTor.SolroTorResources";
+        private CCoCreateStartSignalsForFlowOperationsCmdEnabler m_enabler;
+
+        public CCoCreateStartSignalsForFlowOperationsCmd()
+        {
+            m_enabler = new CCoCreateStartSignalsForFlowOperationsCmdEnabler();
+        }
+
+        public override void Execute(Object cmdParams)
+        {
+            TxOperationRoot root = TxApplication.ActiveDocument.OperationRoot;
+            TxTypeFilter filter = new TxTypeFilter(typeof(TxObjectFlowOperation));
+            // Get all flowOperations by use filter.
+            TxObjectList txflowOperations = root.GetAllDescendants(filter);
+
+            ArrayList invalidIdsMessage = new ArrayList();
+
+            foreach (ITxObject itemFlowOpration in txflowOperations)
+            {
+                TxObjectFlowOperation flowOperationItem = (TxObjectFlowOperation)itemFlowOpration;
+                CApCreateStartSignalsForFlowOperationsHandler.CreateStartSignalsForFlowOperation(flowOperationItem, invalidIdsMessage);
+            }
+
+            if (invalidIdsMessage.Count > 0)
+            {
+                string operationName = GetResourceManager().GetString("SIGNAL_MAPPING_LOG_MSG_WARNNING");
+                string strTitle = GetResourceManager().GetString("CREATE_FLOW_OPERATIONS_START_SIGNALS_COMMAND_MESSAGE_TITLE");
+                string[] warnings = (string[])invalidIdsMessage.ToArray(typeof(string));
+                TxErrorWindow.Show(operationName, strTitle, warnings, true);
+            }
+        }
+
+
+
+        #region static resources
+
+        public override string Bitmap
+        {
+            get
+            {
+                ResourceManager rm = new ResourceManager(resFileName, this.GetType().Assembly);
+                return rm.GetString("CREATE_FLOW_OPERATIONS_START_SIGNALS_COMMAND_BITMAP");
+            }
+        }
+
+        public override string Category
+        {
+            get
+            {
+                ResourceManager rm = new ResourceManager(resFileName, this.GetType().Assembly);
+                return rm.GetString("CREATE_FLOW_OPERATIONS_START_SIGNALS_COMMAND_CATEGORY");
+            }
+        }
+
+        public override ITxCommandEnabler CommandEnabler
+        {
+            get { return m_enabler; }
+        }
+
+        public override string Description
+        {
+            get
+            {
+                ResourceManager rm = new ResourceManager(resFileName, this.GetType().Assembly);
+                return rm.GetString("CREATE_FLOW_OPERATIONS_START_SIGNALS_COMMAND_DESCRIPTION");
+            }
+        }
+
+        public override string Tooltip
+        {
+            get
+            {
+                ResourceManager rm = new ResourceManager(resFileName, this.GetType().Assembly);
+                return rm.GetString("CREATE_FLOW_OPERATIONS_START_SIGNALS_COMMAND_TOOLTIP");
+            }
+        }
+
+        public override string Name
+        {
+            get
+            {
+                ResourceManager rm = new ResourceManager(resFileName, this.GetType().Assembly);
+                return rm.GetString("CREATE_FLOW_OPERATIONS_START_SIGNALS_COMMAND_NAME");
+            }
+        }
+
+        public override bool Licensed
+        {
+            get { return TxCommandLicenser.CreateFlowStartSignalsLicense; }
+        }
+
+
+
+        #endregion
+
+        private ResourceManager GetResourceManager()
+        {
+            return new ResourceManager(resFileName, this.GetType().Assembly);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using IcException = System.Runtime.InteropServices.COMException;
+
+using Ic = Tecnomatix.Engineering;
+using InCm = Tecnomatix.Engineering.Plc;
+namespace SolroTor.ImportAML
+{
+    using EngineeringInternalExtension.DataTypes;
+    using InCmEx = EngineeringInternalExtension.Plc;
+    using Tecnomatix.Engineering;
+    using Tecnomatix.Engineering.Plc;
+
+    class CApLBDataEntry : CApLBDataVariable
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace SolroTor.LBEditor
+{
+    class CApLBEditorGenericExpanderData : CApLBEditorExpanderData
+    {
+        public string BindingPropertyName { get; set; }
+    }
+}
