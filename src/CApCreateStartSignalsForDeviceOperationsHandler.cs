@@ -24,7 +24,7 @@ namespace SolroTor
             }
             else
             {
-                messageList.Add(deviceOp);
+                messageList.Add(deviceOp.Name);
             }
         }
         
@@ -43,7 +43,7 @@ namespace SolroTor
             }
             else
             {
-                messageList.Add(gripperOp);
+                messageList.Add(gripperOp.Name);
             }
         }
 

@@ -24,7 +24,7 @@ namespace SolroTor
             }
             else
             {
-                messageList.Add(flowOp);
+                messageList.Add(flowOp.Name);
             }
         }
 

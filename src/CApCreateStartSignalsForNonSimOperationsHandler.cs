@@ -24,7 +24,7 @@ namespace SolroTor
             }
             else
             {
-                messageList.Add(nonsimOp);
+                messageList.Add(nonsimOp.Name);
             }
         }
 

@@ -1,0 +1,49 @@
+// Stand-in for the host application's command API (Tecnomatix.Engineering); not the product's code.
+using System;
+
+namespace Tecnomatix.Engineering
+{
+    /// <summary>A command that the host can run.</summary>
+    public interface ITxCommand
+    {
+        void Execute(object cmdParams);
+    }
+
+    /// <summary>Tells the host whether a command's button is enabled.</summary>
+    public interface ITxCommandEnabler
+    {
+        bool Enable { get; }
+    }
+
+    /// <summary>A command the host shows as a button. Texts default to empty; a command
+    /// without an enabler is always enabled, one without a licence check is licensed.</summary>
+    public abstract class TxButtonCommand : ITxCommand
+    {
+        public abstract void Execute(object cmdParams);
+        public virtual string Name { get { return ""; } }
+        public virtual string Category { get { return ""; } }
+        public virtual string Bitmap { get { return ""; } }
+        public virtual string LargeBitmap { get { return ""; } }
+        public virtual string Description { get { return ""; } }
+        public virtual string Tooltip { get { return ""; } }
+        public virtual ITxCommandEnabler CommandEnabler { get { return null; } }
+        public virtual bool Licensed { get { return true; } }
+    }
+
+    /// <summary>The host's licences. The stand-in holds none: every licence is false.</summary>
+    public static class TxCommandLicenser
+    {
+        public static bool CreateDeviceStartSignalLicense { get { return false; } }
+        public static bool CreateFlowStartSignalsLicense { get { return false; } }
+        public static bool CreateNonsimStartSignalLicense { get { return false; } }
+        public static bool CreateRobotStartSignalsLicense { get { return false; } }
+    }
+
+    /// <summary>An error raised by the host.</summary>
+    public class TxException : Exception
+    {
+        public TxException(string message) : base(message)
+        {
+        }
+    }
+}
