@@ -64,7 +64,6 @@ namespace SolroTor
 
             //open the xml file to validate
             validatingXtrReader = new XmlValidatingReader(strXMLDoc, XmlNodeType.Document, null);
-            validatingXtrReader.XmlResolver = null;
             validatingXtrReader.Schemas.Add(schemaCollection);
 
             // Set the validation event handler.

@@ -23,7 +23,7 @@ namespace SolroTor
 
         private string GetGmPlcPath(string componentPath)
         {
-            string gmplcPath = componentPath + "gmplc.xml";
+            string gmplcPath = componentPath + "gmPlc.xml";
             return gmplcPath;
         }
 

@@ -236,7 +236,7 @@ namespace SolroTor
             }
             else
             {
-                MessageBox.Show(resources.GetString("INVALID_OBJECT"), resources.GetString("ERROR"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(resources.GetString("INVALID_OBJECT"), resources.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             this.Close();
             if (errorArray.Count == 0)

@@ -32,6 +32,48 @@ namespace Tecnomatix.Engineering
         public static TxUndoManager ActiveUndoManager { get { return m_undoManager; } }
 
         public static TxViewersManager ViewersManager { get { return m_viewersManager; } }
+
+        public static TxOptions Options { get; } = new TxOptions();
+
+        /// <summary>The root folder of the study's files: a folder of this machine.</summary>
+        public static string SystemRootDirectory { get; set; } =
+            System.IO.Path.Combine(System.IO.Path.GetTempPath(), "SolroTorSystemRoot");
+
+        /// <summary>How often the display was refreshed.</summary>
+        public static int DisplayRefreshes { get; private set; }
+
+        public static void RefreshDisplay()
+        {
+            DisplayRefreshes++;
+        }
+    }
+
+    public class TxOptions
+    {
+        public TxUnitsOptions Units { get; } = new TxUnitsOptions();
+    }
+
+    /// <summary>The units the user works in.</summary>
+    public class TxUnitsOptions
+    {
+        public enum TxLinearUnit
+        {
+            Millimeter,
+            Centimeter,
+            Meter,
+            Inch,
+            Foot
+        }
+
+        public enum TxAngularUnit
+        {
+            Degree,
+            Radians
+        }
+
+        public TxLinearUnit LinearUnit { get; set; }
+
+        public TxAngularUnit AngularUnit { get; set; }
     }
 
     /// <summary>A study: its physical, operation and PLC program roots.</summary>
@@ -56,6 +98,27 @@ namespace Tecnomatix.Engineering
 
         public TxPlcProgramRoot PlcProgramRootOrNull { get { return m_plcProgramRoot; } }
 
+        public TxSelection Selection { get { return TxApplication.ActiveSelection; } }
+
+        public int eMSSessionId { get { return 1; } }
+
+        public TxPlatformGlobalServicesProvider PlatformGlobalServicesProvider { get; } = new TxPlatformGlobalServicesProvider();
+
+        public TxSimulationPlayer SimulationPlayer { get; } = new TxSimulationPlayer();
+
+        /// <summary>The study's objects of that name.</summary>
+        public TxObjectList GetObjectsByName(string name)
+        {
+            TxTypeFilter all = new TxTypeFilter(typeof(ITxObject));
+            TxObjectList objects = PhysicalRoot.GetAllDescendants(all);
+            objects.AddRange(OperationRoot.GetAllDescendants(all));
+            if (m_plcProgramRoot != null)
+            {
+                objects.AddRange(m_plcProgramRoot.GetAllDescendants(all));
+            }
+            return new TxObjectList(objects.Where(o => o.Name == name));
+        }
+
         public TxPlcProgramRoot PlcProgramRoot
         {
             get
@@ -69,6 +132,26 @@ namespace Tecnomatix.Engineering
         }
     }
 
+    public class TxPlatformGlobalServicesProvider
+    {
+        /// <summary>The stand-in's study is always loaded.</summary>
+        public bool IsDataLoaded()
+        {
+            return true;
+        }
+    }
+
+    public class TxSimulationPlayer
+    {
+        /// <summary>Whether a simulation runs (the host's part sets it).</summary>
+        public bool Running { get; set; }
+
+        public bool IsSimulationRunning()
+        {
+            return Running;
+        }
+    }
+
     /// <summary>The objects the user has selected.</summary>
     public class TxSelection
     {
@@ -79,6 +162,17 @@ namespace Tecnomatix.Engineering
         public TxObjectList GetItems()
         {
             return new TxObjectList(m_items);
+        }
+
+        public TxObjectList GetAllItems()
+        {
+            return GetItems();
+        }
+
+        /// <summary>The planning objects of the selected objects.</summary>
+        public TxObjectList GetPlanningItems()
+        {
+            return m_items.PlanningRepresentations;
         }
 
         public TxObjectList GetFilteredItems(ITxTypeFilter filter)

@@ -37,6 +37,12 @@ namespace Tecnomatix.Engineering
         public static bool CreateFlowStartSignalsLicense { get { return false; } }
         public static bool CreateNonsimStartSignalLicense { get { return false; } }
         public static bool CreateRobotStartSignalsLicense { get { return false; } }
+        public static bool AddLBToResourceLicense { get { return false; } }
+        public static bool AutomaticConnectSignalsToLBLicense { get { return false; } }
+        public static bool CopyLBLogicLicense { get { return false; } }
+        public static bool CreateDeviceOperationSignalsLicense { get { return false; } }
+        public static bool CreateLBPoseActionSensorsLicense { get { return false; } }
+        public static bool ImportToLBLicense { get { return false; } }
     }
 
     /// <summary>An error raised by the host.</summary>

@@ -1,12 +1,96 @@
 // Stand-in for the host application's internal extension API (EngineeringInternalExtension) and its
 // COM model library (EMPMODELLib); not the product's code.
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Tecnomatix.Engineering;
+using Tecnomatix.Engineering.Plc;
 
 namespace EngineeringInternalExtension
 {
+    public enum TxTbmModeEnum
+    {
+        MODE_APPLICATION,
+        eTxTbmLine
+    }
+
+    public enum TxLinearUnitEnumEx
+    {
+        eTxLinearUnitEnumMillimeter,
+        eTxLinearUnitEnumCentimeter,
+        eTxLinearUnitEnumMeter,
+        eTxLinearUnitEnumInch,
+        eTxLinearUnitEnumFeet
+    }
+
+    public enum TxAngularUnitEnumEx
+    {
+        eTxAngularUnitEnumDegree,
+        eTxAngularUnitEnumRadian
+    }
+
+    public static class TxLogicBehaviorEx
+    {
+        public static void SetLogicBehaviorUnits(TxPlcLogicBehavior logicBehavior, TxLinearUnitEnumEx linearUnit, TxAngularUnitEnumEx angularUnit)
+        {
+            logicBehavior.LinearUnit = linearUnit;
+            logicBehavior.AngularUnit = angularUnit;
+        }
+    }
+
+    public class TxOperationEx
+    {
+        private readonly ITxOperation m_operation;
+
+        public TxOperationEx(ITxOperation operation)
+        {
+            m_operation = operation;
+        }
+
+        /// <summary>The stand-in's studies have no line operations.</summary>
+        public bool IsLineOperation()
+        {
+            return false;
+        }
+    }
+
     public static class TxEngineeringDataInternal
     {
+        /// <summary>The stand-in host runs in its application mode.</summary>
+        public static TxTbmModeEnum GlobalGetPartsMode()
+        {
+            return TxTbmModeEnum.MODE_APPLICATION;
+        }
+
+        public static void WriteErrorMessageToLog(string message)
+        {
+            Console.Error.WriteLine(message);
+        }
+
+        /// <summary>The study's resources are its components.</summary>
+        public static bool ObjectIsResourceInstance(this ITxObject obj)
+        {
+            return obj is TxComponent;
+        }
+
+        /// <summary>The stand-in's studies hold no conceptual conveyors.</summary>
+        public static bool ObjectIsConceptualConveyor(this ITxObject obj)
+        {
+            return false;
+        }
+
+        /// <summary>The stand-in's studies hold no conceptual skids.</summary>
+        public static bool ObjectIsConceptualSkid(this ITxObject obj)
+        {
+            return false;
+        }
+
+        /// <summary>The stand-in's studies hold no sensor resources.</summary>
+        public static bool ObjectIsSensor(this ITxObject obj)
+        {
+            return false;
+        }
+
         /// <summary>The sensors of a device; null for an object that is not a device.</summary>
         public static TxObjectList GetDeviceSensors(this ITxObject obj)
         {
@@ -39,8 +123,99 @@ namespace EngineeringInternalExtension
 
 namespace EMPMODELLib
 {
-    /// <summary>A tool prototype of the study's database.</summary>
+    using EMPTYPELIBRARYLib;
+
+    /// <summary>The database records of the study's planning objects, by internal id.</summary>
+    internal static class EmpRegistry
+    {
+        private static readonly Dictionary<int, TxPlanningObject> s_objects = new Dictionary<int, TxPlanningObject>();
+
+        public static void Add(TxPlanningObject planningObject)
+        {
+            s_objects[((ITxEmsServicesProvider)planningObject.PlatformServicesProvider).InternalId] = planningObject;
+        }
+
+        public static TxPlanningObject Get(int internalId)
+        {
+            TxPlanningObject planningObject;
+            if (!s_objects.TryGetValue(internalId, out planningObject))
+            {
+                throw new ArgumentException("No object with the id " + internalId + ".");
+            }
+            return planningObject;
+        }
+    }
+
     public interface EmpToolPrototype
+    {
+        EmpObjectKey GetThreeDRep(ref EmpContext context, ref EmpObjectKey prototype);
+    }
+
+    /// <summary>A tool prototype; its 3D representation has the same id in the stand-in.</summary>
+    public class EmpToolPrototypeClass : EmpToolPrototype
+    {
+        public EmpObjectKey GetThreeDRep(ref EmpContext context, ref EmpObjectKey prototype)
+        {
+            EmpRegistry.Get(prototype.objectId);
+            return new EmpObjectKey { objectId = prototype.objectId };
+        }
+    }
+
+    public interface EmpThreeDRep
+    {
+        string get_Filename(ref EmpContext context, ref EmpObjectKey threeDRep);
+    }
+
+    public class EmpThreeDRepClass : EmpThreeDRep
+    {
+        /// <summary>The file name of the 3D data, relative to the system root, '#' separated.</summary>
+        public string get_Filename(ref EmpContext context, ref EmpObjectKey threeDRep)
+        {
+            return EmpRegistry.Get(threeDRep.objectId).Component.ThreeDFileName;
+        }
+    }
+}
+
+namespace EMPTYPELIBRARYLib
+{
+    public struct EmpObjectKey
+    {
+        public int objectId;
+    }
+
+    public struct EmpContext
+    {
+        public int sessionId;
+    }
+}
+
+namespace Tecnomatix.Engineering.PrivateImplementationDetails
+{
+    public static class TxTcUtilities
+    {
+        /// <summary>The stand-in host is not on the team-center platform.</summary>
+        public static bool IsTcAnyPlatform { get { return false; } }
+    }
+}
+
+// Namespaces that the plug-in imports but takes nothing from.
+namespace Tecnomatix.Engineering.ButtonCommandsPlugin
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace COMMANDPARAMSLib
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace APIOBJLib
+{
+    internal static class NamespaceHolder
     {
     }
 }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Tecnomatix.Engineering.Plc;
 
 namespace Tecnomatix.Engineering
 {
@@ -38,6 +39,11 @@ namespace Tecnomatix.Engineering
             m_includedTypes.Add(includedType);
         }
 
+        public TxTypeFilter(Type[] includedTypes)
+        {
+            m_includedTypes.AddRange(includedTypes);
+        }
+
         public void AddIncludedType(Type includedType)
         {
             m_includedTypes.Add(includedType);
@@ -57,6 +63,16 @@ namespace Tecnomatix.Engineering
 
         public TxObjectList(IEnumerable<ITxObject> objects) : base(objects)
         {
+        }
+
+        /// <summary>The planning objects of the listed objects that have one.</summary>
+        public TxObjectList PlanningRepresentations
+        {
+            get
+            {
+                return new TxObjectList(this.OfType<ITxProcessModelObject>()
+                    .Where(o => o.PlanningRepresentation != null).Select(o => (ITxObject)o.PlanningRepresentation));
+            }
         }
     }
 
@@ -95,7 +111,7 @@ namespace Tecnomatix.Engineering
     }
 
     /// <summary>The stand-in's base for objects that hold other objects.</summary>
-    public class TxObjectCollection : TxObject, ITxObjectCollection
+    public class TxObjectCollection : TxObject, ITxObjectCollection, IEnumerable<ITxObject>
     {
         private readonly List<TxObject> m_children = new List<TxObject>();
 
@@ -120,6 +136,16 @@ namespace Tecnomatix.Engineering
         internal IEnumerable<T> Children<T>()
         {
             return m_children.OfType<T>();
+        }
+
+        public IEnumerator<ITxObject> GetEnumerator()
+        {
+            return m_children.Cast<ITxObject>().ToList().GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
 
         public TxObjectList GetAllDescendants(ITxTypeFilter filter)
@@ -150,11 +176,77 @@ namespace Tecnomatix.Engineering
 
     public interface ITxComponent : ITxObjectCollection
     {
+        bool IsOpenForModeling { get; }
+        bool IsEquipment { get; }
     }
 
-    public class TxComponent : TxObjectCollection, ITxComponent
+    public interface ITxStorable
+    {
+        object StorageObject { get; }
+        string Get3DDataFullPath();
+    }
+
+    public interface ITxProcessModelObject : ITxObject
+    {
+        TxPlanningObject PlanningRepresentation { get; }
+    }
+
+    public interface ITxCable : ITxObject
+    {
+    }
+
+    /// <summary>A resource of the study. It can hold a logic behaviour, and its 3D data lies in a
+    /// folder under <see cref="TxApplication.SystemRootDirectory"/>.</summary>
+    public class TxComponent : TxObjectCollection, ITxComponent, ITxStorable, ITxProcessModelObject,
+        ITxPlcLogicResource, ITxPlcLogicBehaviorCreation
     {
         public TxComponent(string name, string id = null) : base(name, id)
+        {
+        }
+
+        /// <summary>Whether the component is open for modeling (the host's part sets it).</summary>
+        public bool IsOpenForModeling { get; set; }
+
+        /// <summary>Whether the component is equipment (the host's part sets it).</summary>
+        public bool IsEquipment { get; set; }
+
+        /// <summary>The component's planning object, if the host's part gave it one.</summary>
+        public TxPlanningObject PlanningRepresentation { get; set; }
+
+        public object StorageObject { get { return null; } }
+
+        /// <summary>The file name of the 3D data as the study's database holds it.</summary>
+        internal string ThreeDFileName { get { return "#Library#" + Id + ".cojt"; } }
+
+        /// <summary>The folder of the component's 3D data; it is made when missing.</summary>
+        public string Get3DDataFullPath()
+        {
+            string path = System.IO.Path.Combine(TxApplication.SystemRootDirectory, ThreeDFileName.Replace('#', '/').TrimStart('/'));
+            System.IO.Directory.CreateDirectory(path);
+            return path;
+        }
+
+        public TxPlcLogicBehavior LogicBehavior { get { return Children<TxPlcLogicBehavior>().FirstOrDefault(); } }
+
+        public TxPlcLogicBehavior CreateLogicBehavior(TxPlcLogicBehaviorCreationData data)
+        {
+            if (LogicBehavior != null)
+            {
+                throw new TxException(Name + " already has a logic behavior.");
+            }
+            return AddObject(new TxPlcLogicBehavior(data.Name));
+        }
+
+        public void CopySelfLogicToOtherLogicResource(ITxPlcLogicResource target)
+        {
+            TxPlcLogicBehavior.Copy(this, (TxComponent)target);
+        }
+    }
+
+    /// <summary>A conveyor driven by PLC signals.</summary>
+    public class TxPlcConveyor : TxComponent
+    {
+        public TxPlcConveyor(string name, string id = null) : base(name, id)
         {
         }
     }
@@ -170,14 +262,24 @@ namespace Tecnomatix.Engineering
         }
     }
 
+    public interface ITxSimulatedObject : ITxObject
+    {
+        TxObjectList SimulatingOperations { get; }
+    }
+
     public interface ITxDevice : ITxComponent
     {
         TxObjectList PoseList { get; }
         TxObjectList Sensors { get; }
+        TxObjectList DrivingJoints { get; }
+        TxJoint[] AllJointsAfterCompilation { get; }
+        TxObjectList Links { get; }
+        TxPoseData CurrentPose { get; set; }
+        TxPlcDevicePoseSensor CreatePoseSensor(TxPlcDevicePoseSensorCreationData data);
     }
 
-    /// <summary>A kinematic device with its poses and sensors.</summary>
-    public class TxDevice : TxComponent, ITxDevice
+    /// <summary>A kinematic device with its joints, poses and sensors.</summary>
+    public class TxDevice : TxComponent, ITxDevice, ITxSimulatedObject
     {
         public TxDevice(string name, string id = null) : base(name, id)
         {
@@ -187,6 +289,25 @@ namespace Tecnomatix.Engineering
 
         public TxObjectList Sensors { get { return new TxObjectList(Children<TxPlcDevicePoseSensor>()); } }
 
+        public TxObjectList DrivingJoints { get { return new TxObjectList(Children<TxJoint>()); } }
+
+        public TxJoint[] AllJointsAfterCompilation { get { return Children<TxJoint>().ToArray(); } }
+
+        public TxObjectList Links { get { return new TxObjectList(Children<TxLink>()); } }
+
+        public TxPoseData CurrentPose { get; set; }
+
+        /// <summary>The operations of the active study that move this device.</summary>
+        public TxObjectList SimulatingOperations
+        {
+            get
+            {
+                TxObjectList operations = TxApplication.ActiveDocument.OperationRoot.GetAllDescendants(new TxTypeFilter(typeof(ITxOperation)));
+                return new TxObjectList(operations.Where(o =>
+                    (o as ITxRoboticOrderedCompoundOperation)?.Robot == this || (o as TxDeviceOperation)?.Device == this));
+            }
+        }
+
         /// <summary>Adds a pose (the host's part of building a study).</summary>
         public TxPose AddPose(string name)
         {
@@ -195,17 +316,55 @@ namespace Tecnomatix.Engineering
 
         public TxPlcDevicePoseSensor CreatePoseSensor(TxPlcDevicePoseSensorCreationData data)
         {
-            return AddObject(new TxPlcDevicePoseSensor(data.Name, data.Pose));
+            TxPlcDevicePoseSensor sensor = AddObject(new TxPlcDevicePoseSensor(data.Name, data.Pose));
+            sensor.LowRange = data.LowRange;
+            sensor.HighRange = data.HighRange;
+            return sensor;
         }
+    }
+
+    public class TxDevice_DeviceCompiledEventArgs : EventArgs
+    {
+    }
+
+    public class TxJoint : TxObject
+    {
+        public enum TxJointType
+        {
+            Revolute,
+            Prismatic
+        }
+
+        public TxJoint(string name, TxJointType type) : base(name)
+        {
+            Type = type;
+        }
+
+        public TxJointType Type { get; private set; }
+    }
+
+    public class TxLink : TxObject
+    {
+        public TxLink(string name) : base(name)
+        {
+        }
+    }
+
+    /// <summary>The joint values of a pose.</summary>
+    public class TxPoseData
+    {
     }
 
     public class TxPose : TxObject
     {
         public TxPose(string name) : base(name)
         {
+            PoseData = new TxPoseData();
         }
 
         public ITxDevice Device { get { return Collection as ITxDevice; } }
+
+        public TxPoseData PoseData { get; private set; }
 
         public TxPlcMoveToPoseSignal MoveToPoseSignal { get; internal set; }
     }
@@ -221,6 +380,10 @@ namespace Tecnomatix.Engineering
         public TxPose Pose { get; private set; }
 
         public string Name { get; private set; }
+
+        public double LowRange { get; set; }
+
+        public double HighRange { get; set; }
     }
 
     public class TxPlcDevicePoseSensor : TxObject
@@ -231,6 +394,10 @@ namespace Tecnomatix.Engineering
         }
 
         public TxPose Pose { get; private set; }
+
+        public double LowRange { get; set; }
+
+        public double HighRange { get; set; }
     }
 
     public interface ITxRobot : ITxDevice
@@ -242,35 +409,90 @@ namespace Tecnomatix.Engineering
         public TxRobot(string name, string id = null) : base(name, id)
         {
         }
-
-        /// <summary>The robotic operations of the active study that this robot runs.</summary>
-        public TxObjectList SimulatingOperations
-        {
-            get
-            {
-                TxObjectList operations = TxApplication.ActiveDocument.OperationRoot.GetAllDescendants(
-                    new TxTypeFilter(typeof(ITxRoboticOrderedCompoundOperation)));
-                return new TxObjectList(operations.Where(o => ((ITxRoboticOrderedCompoundOperation)o).Robot == this));
-            }
-        }
     }
 
     public interface ITxOperation : ITxObject
     {
     }
 
-    public class TxOperationRoot : TxObjectCollection
+    public interface ITxOperationCreation
+    {
+        TxCompoundOperation CreateCompoundOperation(TxCompoundOperationCreationData data);
+    }
+
+    public class TxCompoundOperationCreationData
+    {
+        public TxCompoundOperationCreationData(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; set; }
+    }
+
+    public class TxOperationRoot : TxObjectCollection, ITxOperationCreation
     {
         public TxOperationRoot() : base("Operations")
         {
         }
+
+        public TxCompoundOperation CreateCompoundOperation(TxCompoundOperationCreationData data)
+        {
+            return AddObject(new TxCompoundOperation(data.Name));
+        }
     }
 
-    public class TxCompoundOperation : TxObjectCollection, ITxOperation
+    public class TxCompoundOperation : TxObjectCollection, ITxOperation, ITxOperationCreation
     {
         public TxCompoundOperation(string name, string id = null) : base(name, id)
         {
         }
+
+        public TxCompoundOperation CreateCompoundOperation(TxCompoundOperationCreationData data)
+        {
+            return AddObject(new TxCompoundOperation(data.Name));
+        }
+
+        /// <summary>A device operation needs a device and two poses of it.</summary>
+        public bool CanCreateDeviceOperation(TxDeviceOperationCreationData data)
+        {
+            return data.Device != null && data.Device.PoseList.Contains(data.SourcePose) && data.Device.PoseList.Contains(data.TargetPose);
+        }
+
+        public TxDeviceOperation CreateDeviceOperation(TxDeviceOperationCreationData data)
+        {
+            if (!CanCreateDeviceOperation(data))
+            {
+                throw new TxException("Cannot create the device operation " + data.Name + ".");
+            }
+            TxDeviceOperation operation = AddObject(new TxDeviceOperation(data.Name));
+            operation.Device = data.Device;
+            operation.SourcePose = data.SourcePose;
+            operation.TargetPose = data.TargetPose;
+            operation.Duration = data.Duration;
+            return operation;
+        }
+    }
+
+    /// <summary>An operation of the team-center platform.</summary>
+    public class TxTcOperation : TxCompoundOperation
+    {
+        public TxTcOperation(string name) : base(name)
+        {
+        }
+    }
+
+    public class TxDeviceOperationCreationData
+    {
+        public string Name { get; set; }
+
+        public TxPose SourcePose { get; set; }
+
+        public TxPose TargetPose { get; set; }
+
+        public ITxDevice Device { get; set; }
+
+        public double Duration { get; set; }
     }
 
     /// <summary>The stand-in's base for operations that a PLC signal starts.</summary>
@@ -288,6 +510,14 @@ namespace Tecnomatix.Engineering
         public TxDeviceOperation(string name) : base(name)
         {
         }
+
+        public ITxDevice Device { get; set; }
+
+        public TxPose SourcePose { get; set; }
+
+        public TxPose TargetPose { get; set; }
+
+        public double Duration { get; set; }
     }
 
     public class TxGripperOperation : TxStartedOperation

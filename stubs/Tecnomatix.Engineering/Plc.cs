@@ -1,7 +1,9 @@
 // Stand-in for the host application's PLC API (Tecnomatix.Engineering, Tecnomatix.Engineering.Plc);
 // not the product's code. Signals are objects of the PLC program that holds them.
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using Tecnomatix.Engineering.Plc;
 
 namespace Tecnomatix.Engineering
 {
@@ -23,8 +25,39 @@ namespace Tecnomatix.Engineering
 
     public class TxPlcProgram : TxObjectCollection
     {
+        private readonly Dictionary<string, string[]> m_translations = new Dictionary<string, string[]>();
+
         public TxPlcProgram(string name) : base(name)
         {
+        }
+
+        public TxObjectList GetSignals(ITxTypeFilter filter)
+        {
+            return new TxObjectList(GetAllDescendants(filter).OfType<ITxPlcSignal>());
+        }
+
+        /// <summary>The PLC names that the program's translation table gives for a name; none
+        /// when the table holds no entry for it.</summary>
+        public string[] TranslateNameToPlc(string name)
+        {
+            string[] plcNames;
+            return m_translations.TryGetValue(name, out plcNames) ? plcNames : new string[0];
+        }
+
+        /// <summary>Adds an entry to the translation table (the host's part of building a study).</summary>
+        public void SetTranslation(string name, params string[] plcNames)
+        {
+            m_translations[name] = plcNames;
+        }
+
+        public TxPlcOutputSignal CreatePlcOutputSignal(TxPlcOutputSignalCreationData data)
+        {
+            return AddObject(new TxPlcOutputSignal(data.Name));
+        }
+
+        public TxPlcInputSignal CreatePlcInputSignal(TxPlcInputSignalCreationData data)
+        {
+            return AddObject(new TxPlcInputSignal(data.Name));
         }
 
         public TxPlcDisplaySignal CreatePlcDisplaySignal(TxPlcDisplaySignalCreationData data)
@@ -54,9 +87,82 @@ namespace Tecnomatix.Engineering
 
         /// <summary>The resource that the signal belongs to, if any (set by the host).</summary>
         public ITxObject Resource { get; set; }
+
+        /// <summary>The logic-behaviour entries and exits the signal is connected to.</summary>
+        internal List<TxPlcLogicBehaviorElement> ConnectedElements { get; } = new List<TxPlcLogicBehaviorElement>();
+
+        public bool IsConnectedToLBEntry { get { return ConnectedElements.OfType<TxPlcLogicBehaviorEntry>().Any(); } }
+
+        public bool IsConnectedToLBExit { get { return ConnectedElements.OfType<TxPlcLogicBehaviorExit>().Any(); } }
+
+        public override void Delete()
+        {
+            foreach (TxPlcLogicBehaviorElement element in ConnectedElements.ToList())
+            {
+                element.DisconnectSignal(this);
+            }
+            base.Delete();
+        }
     }
 
-    public class TxPlcDisplaySignal : TxPlcSignalBase
+    /// <summary>A signal the PLC writes: LB entries read it.</summary>
+    public class TxPlcOutputSignalBase : TxPlcSignalBase
+    {
+        public TxPlcOutputSignalBase(string name) : base(name)
+        {
+        }
+    }
+
+    /// <summary>A signal the PLC reads: LB exits write it.</summary>
+    public class TxPlcInputSignalBase : TxPlcSignalBase
+    {
+        public TxPlcInputSignalBase(string name) : base(name)
+        {
+        }
+    }
+
+    public class TxPlcOutputSignal : TxPlcOutputSignalBase
+    {
+        public TxPlcOutputSignal(string name) : base(name)
+        {
+        }
+    }
+
+    public class TxPlcInputSignal : TxPlcInputSignalBase
+    {
+        public TxPlcInputSignal(string name) : base(name)
+        {
+        }
+    }
+
+    public class TxPlcKeySignal : TxPlcInputSignalBase
+    {
+        public TxPlcKeySignal(string name) : base(name)
+        {
+        }
+    }
+
+    public class TxPlcOutputSignalCreationData
+    {
+        public TxPlcOutputSignalCreationData(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; set; }
+    }
+
+    public class TxPlcInputSignalCreationData
+    {
+        public TxPlcInputSignalCreationData(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; set; }
+    }
+
+    public class TxPlcDisplaySignal : TxPlcOutputSignalBase
     {
         public TxPlcDisplaySignal(string name) : base(name)
         {
@@ -129,13 +235,5 @@ namespace Tecnomatix.Engineering
         {
             m_signals[propertyName] = signal;
         }
-    }
-}
-
-namespace Tecnomatix.Engineering.Plc
-{
-    /// <summary>The logic behaviour of a logic resource.</summary>
-    public class TxPlcLogicBehavior
-    {
     }
 }

@@ -19,6 +19,11 @@ namespace Tecnomatix.Engineering
             return answer;
         }
 
+        public static DialogResult ShowModal(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            return Show(text, caption, buttons, icon);
+        }
+
         private static DialogResult FirstButton(MessageBoxButtons buttons)
         {
             switch (buttons)

@@ -10,6 +10,7 @@ namespace SolroTor.Tests
     {
         public static TxPlcProgram Open()
         {
+            Dialogs.CloseAll();
             TxDocument document = new TxDocument(true);
             TxApplication.ActiveDocument = document;
             return document.PlcProgramRoot.AddObject(new TxPlcProgram("PLC_Program"));
