@@ -5,6 +5,7 @@ using Tecnomatix.Engineering;
 using Tecnomatix.Engineering.Plc;
 using Tecnomatix.Engineering.PrivateImplementationDetails;
 using EngineeringInternalExtension;
+using TxTcUtilities = Tecnomatix.Engineering.PrivateImplementationDetails.TxTcUtilities;
 
 namespace SolroTor
 {
@@ -981,7 +982,7 @@ namespace SolroTor
             {
                 foreach (CApExcelReader.MappingError error in errors)
                 {
-                    if (error.Type == CApExcelReader.MappingError.eType.MissingOrIllegedFields)
+                    if (error.Type == CApExcelReader.MappingError.eType.InvalidRow)
                     {
                         ConnectionMapping externalElement = error.Data as ConnectionMapping;
 

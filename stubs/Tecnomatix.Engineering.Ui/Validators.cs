@@ -100,3 +100,19 @@ namespace Tecnomatix.Engineering.Ui.Controls
     {
     }
 }
+
+namespace Tecnomatix.Engineering.Ui.DataSource
+{
+    // A namespace that the plug-in imports but takes nothing from.
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace Tecnomatix.Engineering.Ui.Grids
+{
+    // A namespace that the plug-in imports but takes nothing from.
+    internal static class NamespaceHolder
+    {
+    }
+}

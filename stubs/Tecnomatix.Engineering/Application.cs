@@ -35,6 +35,12 @@ namespace Tecnomatix.Engineering
 
         public static TxOptions Options { get; } = new TxOptions();
 
+        /// <summary>The folder the host is installed in: a folder of this machine.</summary>
+        public static string InstallationDirectory { get; set; } =
+            System.IO.Path.Combine(System.IO.Path.GetTempPath(), "SolroTorInstallation");
+
+        public static TxLogWriter LogWriter { get; } = new TxLogWriter();
+
         /// <summary>The root folder of the study's files: a folder of this machine.</summary>
         public static string SystemRootDirectory { get; set; } =
             System.IO.Path.Combine(System.IO.Path.GetTempPath(), "SolroTorSystemRoot");
@@ -45,6 +51,69 @@ namespace Tecnomatix.Engineering
         public static void RefreshDisplay()
         {
             DisplayRefreshes++;
+        }
+    }
+
+    public class TxLogWriter
+    {
+        public void WriteExceptionLine(System.Exception exception)
+        {
+            System.Console.Error.WriteLine(exception);
+        }
+    }
+
+    /// <summary>Values a command keeps between its runs, by key.</summary>
+    public class TxCommandPrivateDataStorage
+    {
+        private static readonly Dictionary<string, string> s_values = new Dictionary<string, string>();
+        private readonly string m_prefix;
+
+        public TxCommandPrivateDataStorage(ITxCommand command)
+        {
+            m_prefix = command.GetType().FullName + "/";
+        }
+
+        public bool TryGetStringValue(string key, out string value)
+        {
+            return s_values.TryGetValue(m_prefix + key, out value);
+        }
+
+        public void SetStringValue(string key, string value)
+        {
+            s_values[m_prefix + key] = value;
+        }
+    }
+
+    /// <summary>Runs the host's commands by id or ProgID: it runs what is registered under the id,
+    /// and says what it was asked to run.</summary>
+    public class TxCommandManager
+    {
+        private static readonly Dictionary<string, System.Action<object>> s_registered = new Dictionary<string, System.Action<object>>();
+
+        /// <summary>The ids of the commands asked for, in order, with the count of objects handed in.</summary>
+        public static List<string> Executed { get; } = new List<string>();
+
+        /// <summary>Registers a command under an id (the host's part).</summary>
+        public static void Register(string commandId, System.Action<object> command)
+        {
+            s_registered[commandId] = command;
+        }
+
+        public void ExecuteCommandByCommandProgId(string progId, TxObjectList objects, bool modal)
+        {
+            Execute(progId, objects);
+        }
+
+        internal static void Execute(string commandId, object parameters)
+        {
+            Executed.Add(commandId);
+            System.Console.WriteLine("Host command {0} asked to run{1}.", commandId,
+                parameters is TxObjectList list ? " on " + string.Join(", ", list.Select(o => o.Name)) : "");
+            System.Action<object> command;
+            if (s_registered.TryGetValue(commandId, out command))
+            {
+                command(parameters);
+            }
         }
     }
 
@@ -99,6 +168,9 @@ namespace Tecnomatix.Engineering
         public TxPlcProgramRoot PlcProgramRootOrNull { get { return m_plcProgramRoot; } }
 
         public TxSelection Selection { get { return TxApplication.ActiveSelection; } }
+
+        /// <summary>The mode the study is open in (the host's part sets it).</summary>
+        public EngineeringInternalExtension.TxTbmModeEnum Mode { get; set; }
 
         public int eMSSessionId { get { return 1; } }
 

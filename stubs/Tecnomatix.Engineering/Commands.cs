@@ -43,6 +43,7 @@ namespace Tecnomatix.Engineering
         public static bool CreateDeviceOperationSignalsLicense { get { return false; } }
         public static bool CreateLBPoseActionSensorsLicense { get { return false; } }
         public static bool ImportToLBLicense { get { return false; } }
+        public static bool ConnectionMappingLicense { get { return false; } }
     }
 
     /// <summary>An error raised by the host.</summary>

@@ -11,7 +11,67 @@ namespace EngineeringInternalExtension
     public enum TxTbmModeEnum
     {
         MODE_APPLICATION,
+        eTxTbmModeParts,
+        PlcMes = eTxTbmModeParts,
         eTxTbmLine
+    }
+
+    public enum TxPerformanceModeType
+    {
+        BestPerformance
+    }
+
+    public class TxPerformanceModeEx
+    {
+        public TxPerformanceModeEx(TxPerformanceModeType type)
+        {
+            Type = type;
+        }
+
+        public TxPerformanceModeType Type { get; private set; }
+    }
+
+    /// <summary>Performance modes begin and end; it counts those open.</summary>
+    public class TxPerformanceModeManager
+    {
+        public int OpenModes { get; private set; }
+
+        public void BeginMode(TxPerformanceModeEx mode)
+        {
+            OpenModes++;
+        }
+
+        public void EndMode(TxPerformanceModeEx mode)
+        {
+            OpenModes--;
+        }
+    }
+
+    public static class TxApplicationEx
+    {
+        private static readonly TxPerformanceModeManager s_performanceModeManager = new TxPerformanceModeManager();
+
+        public static TxPerformanceModeManager PerformanceModeManager()
+        {
+            return s_performanceModeManager;
+        }
+    }
+
+    public static class TxAssemblyInfoEx
+    {
+        /// <summary>Whether the Excel automation library can be loaded.</summary>
+        public static bool IsExcelInstalled(bool showMessage, string message)
+        {
+            try
+            {
+                System.Reflection.Assembly.Load("Microsoft.Office.Interop.Excel");
+                return true;
+            }
+            catch (System.IO.IOException)
+            {
+                return false;
+            }
+        }
     }
 
     public enum TxLinearUnitEnumEx
@@ -56,10 +116,10 @@ namespace EngineeringInternalExtension
 
     public static class TxEngineeringDataInternal
     {
-        /// <summary>The stand-in host runs in its application mode.</summary>
+        /// <summary>The mode the active study is open in.</summary>
         public static TxTbmModeEnum GlobalGetPartsMode()
         {
-            return TxTbmModeEnum.MODE_APPLICATION;
+            return TxApplication.ActiveDocument.Mode;
         }
 
         public static void WriteErrorMessageToLog(string message)
@@ -73,10 +133,9 @@ namespace EngineeringInternalExtension
             return obj is TxComponent;
         }
 
-        /// <summary>The stand-in's studies hold no conceptual conveyors.</summary>
         public static bool ObjectIsConceptualConveyor(this ITxObject obj)
         {
-            return false;
+            return obj is TxPlcConveyor;
         }
 
         /// <summary>The stand-in's studies hold no conceptual skids.</summary>

@@ -45,6 +45,7 @@ namespace Tecnomatix.Engineering.Plc
 
     public interface ITxPlcLogicBehaviorElement : ITxObject
     {
+        TxPlcHardwareType HardwareType { get; }
     }
 
     public interface ITxPlcLogicBehaviorEntry : ITxPlcLogicBehaviorElement
@@ -81,6 +82,10 @@ namespace Tecnomatix.Engineering.Plc
         }
 
         public TxPlcSignalBase[] ConnectedSignals { get { return m_connectedSignals.ToArray(); } }
+
+        public bool IsConnected { get { return m_connectedSignals.Count > 0; } }
+
+        public TxPlcHardwareType HardwareType { get; set; }
 
         /// <summary>Whether a signal of that kind can be connected to this element.</summary>
         internal virtual bool CanConnect(TxPlcSignalBase signal)
@@ -221,11 +226,15 @@ namespace Tecnomatix.Engineering.Plc
         }
 
         public string Name { get; set; }
+
+        public TxPlcHardwareType HardwareType { get; set; }
     }
 
     public class TxPlcLogicBehaviorExitCreationData
     {
         public string Name { get; set; }
+
+        public TxPlcHardwareType HardwareType { get; set; }
     }
 
     public class TxPlcLogicBehaviorParameterCreationData
@@ -317,12 +326,12 @@ namespace Tecnomatix.Engineering.Plc
 
         public ITxPlcLogicBehaviorEntry CreateEntry(TxPlcLogicBehaviorEntryCreationData data)
         {
-            return AddObject(new TxPlcLogicBehaviorEntry(data.Name));
+            return AddObject(new TxPlcLogicBehaviorEntry(data.Name) { HardwareType = data.HardwareType });
         }
 
         public ITxPlcLogicBehaviorExit CreateExit(TxPlcLogicBehaviorExitCreationData data)
         {
-            return AddObject(new TxPlcLogicBehaviorExit(data.Name));
+            return AddObject(new TxPlcLogicBehaviorExit(data.Name) { HardwareType = data.HardwareType });
         }
 
         public ITxPlcLogicBehaviorParameter CreateParameter(TxPlcLogicBehaviorParameterCreationData data)
@@ -417,7 +426,8 @@ namespace Tecnomatix.Engineering.Plc
                 }
                 else
                 {
-                    to.AddObject((TxPlcLogicBehaviorElement)Activator.CreateInstance(element.GetType(), element.Name));
+                    TxPlcLogicBehaviorElement copy = to.AddObject((TxPlcLogicBehaviorElement)Activator.CreateInstance(element.GetType(), element.Name));
+                    copy.HardwareType = element.HardwareType;
                 }
             }
             foreach (TxPlcLogicBehaviorExit exit in from.Children<TxPlcLogicBehaviorExit>())

@@ -23,6 +23,7 @@ namespace Tecnomatix.Engineering
     public interface ITxTypeFilter
     {
         bool DoesPassFilter(ITxObject obj);
+        void AddIncludedType(Type includedType);
     }
 
     /// <summary>Passes the objects that are instances of any of its included types.</summary>
@@ -58,6 +59,10 @@ namespace Tecnomatix.Engineering
     public class TxObjectList : List<ITxObject>
     {
         public TxObjectList()
+        {
+        }
+
+        public TxObjectList(int capacity) : base(capacity)
         {
         }
 

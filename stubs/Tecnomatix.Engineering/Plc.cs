@@ -52,12 +52,12 @@ namespace Tecnomatix.Engineering
 
         public TxPlcOutputSignal CreatePlcOutputSignal(TxPlcOutputSignalCreationData data)
         {
-            return AddObject(new TxPlcOutputSignal(data.Name));
+            return data.Apply(AddObject(new TxPlcOutputSignal(data.Name)));
         }
 
         public TxPlcInputSignal CreatePlcInputSignal(TxPlcInputSignalCreationData data)
         {
-            return AddObject(new TxPlcInputSignal(data.Name));
+            return data.Apply(AddObject(new TxPlcInputSignal(data.Name)));
         }
 
         public TxPlcDisplaySignal CreatePlcDisplaySignal(TxPlcDisplaySignalCreationData data)
@@ -75,7 +75,82 @@ namespace Tecnomatix.Engineering
         }
     }
 
+    /// <summary>The PLC data type of a logic-behaviour element.</summary>
+    public enum TxPlcHardwareType
+    {
+        NoHardware,
+        Bool,
+        Byte,
+        Word,
+        DWord,
+        Int,
+        DInt,
+        Real
+    }
+
+    public enum TxPlcSignalDataType
+    {
+        Bool,
+        Byte,
+        Word,
+        Dword,
+        Int,
+        Dint,
+        Real
+    }
+
+    /// <summary>A PLC address: a byte (word) number and, for a bit signal, a bit; -1 where none.</summary>
+    public class TxPlcSignalAddress
+    {
+        private readonly int m_word;
+        private readonly int m_bit;
+
+        public TxPlcSignalAddress() : this(-1, -1)
+        {
+        }
+
+        public TxPlcSignalAddress(int word) : this(word, -1)
+        {
+        }
+
+        public TxPlcSignalAddress(int word, int bit)
+        {
+            m_word = word;
+            m_bit = bit;
+        }
+
+        public void GetAddress(out int word, out int bit)
+        {
+            word = m_word;
+            bit = m_bit;
+        }
+
+        public override string ToString()
+        {
+            return m_word < 0 ? "" : m_bit < 0 ? m_word.ToString() : m_word + "." + m_bit;
+        }
+    }
+
+    /// <summary>A PLC resource of the team-center platform.</summary>
+    public interface ITxTcPlcResource : ITxObject
+    {
+    }
+
     public interface ITxPlcSignal : ITxObject
+    {
+        TxPlcSignalDataType DataType { get; set; }
+        TxPlcSignalAddress Address { get; set; }
+        string Comment { get; set; }
+        string ExternalConnection { get; set; }
+        ITxTcPlcResource PlcResource { get; set; }
+        bool Active { get; set; }
+    }
+
+    public interface ITxPlcInputSignal : ITxPlcSignal
+    {
+    }
+
+    public interface ITxPlcOutputSignal : ITxPlcSignal
     {
     }
 
@@ -83,7 +158,22 @@ namespace Tecnomatix.Engineering
     {
         public TxPlcSignalBase(string name) : base(name)
         {
+            Address = new TxPlcSignalAddress();
+            Comment = "";
+            ExternalConnection = "";
         }
+
+        public TxPlcSignalDataType DataType { get; set; }
+
+        public TxPlcSignalAddress Address { get; set; }
+
+        public string Comment { get; set; }
+
+        public string ExternalConnection { get; set; }
+
+        public ITxTcPlcResource PlcResource { get; set; }
+
+        public bool Active { get; set; }
 
         /// <summary>The resource that the signal belongs to, if any (set by the host).</summary>
         public ITxObject Resource { get; set; }
@@ -106,7 +196,7 @@ namespace Tecnomatix.Engineering
     }
 
     /// <summary>A signal the PLC writes: LB entries read it.</summary>
-    public class TxPlcOutputSignalBase : TxPlcSignalBase
+    public class TxPlcOutputSignalBase : TxPlcSignalBase, ITxPlcOutputSignal
     {
         public TxPlcOutputSignalBase(string name) : base(name)
         {
@@ -114,7 +204,7 @@ namespace Tecnomatix.Engineering
     }
 
     /// <summary>A signal the PLC reads: LB exits write it.</summary>
-    public class TxPlcInputSignalBase : TxPlcSignalBase
+    public class TxPlcInputSignalBase : TxPlcSignalBase, ITxPlcInputSignal
     {
         public TxPlcInputSignalBase(string name) : base(name)
         {
@@ -142,24 +232,47 @@ namespace Tecnomatix.Engineering
         }
     }
 
-    public class TxPlcOutputSignalCreationData
+    /// <summary>The settings of a new input or output signal.</summary>
+    public abstract class TxPlcIOSignalCreationData
     {
-        public TxPlcOutputSignalCreationData(string name)
+        protected TxPlcIOSignalCreationData(string name)
         {
             Name = name;
+            Address = new TxPlcSignalAddress();
         }
 
         public string Name { get; set; }
+
+        public TxPlcSignalDataType DataType { get; set; }
+
+        public TxPlcSignalAddress Address { get; set; }
+
+        public string ExternalConnection { get; set; }
+
+        public string Comment { get; set; }
+
+        internal T Apply<T>(T signal) where T : TxPlcSignalBase
+        {
+            signal.DataType = DataType;
+            signal.Address = Address;
+            signal.ExternalConnection = ExternalConnection ?? "";
+            signal.Comment = Comment ?? "";
+            return signal;
+        }
     }
 
-    public class TxPlcInputSignalCreationData
+    public class TxPlcOutputSignalCreationData : TxPlcIOSignalCreationData
     {
-        public TxPlcInputSignalCreationData(string name)
+        public TxPlcOutputSignalCreationData(string name) : base(name)
         {
-            Name = name;
         }
+    }
 
-        public string Name { get; set; }
+    public class TxPlcInputSignalCreationData : TxPlcIOSignalCreationData
+    {
+        public TxPlcInputSignalCreationData(string name) : base(name)
+        {
+        }
     }
 
     public class TxPlcDisplaySignal : TxPlcOutputSignalBase
