@@ -18,8 +18,10 @@ namespace EngineeringInternalExtension
 
     public enum TxPerformanceModeType
     {
-        BestPerformance
+        BestPerformance,
+        Tree
     }
+
 
     public class TxPerformanceModeEx
     {
@@ -120,6 +122,21 @@ namespace EngineeringInternalExtension
         public static TxTbmModeEnum GlobalGetPartsMode()
         {
             return TxApplication.ActiveDocument.Mode;
+        }
+
+        /// <summary>Whether a resource, a logic behaviour or an operation uses the signal.</summary>
+        public static bool GetSignalIsInUse(ITxPlcSignal signal)
+        {
+            return GetSignalResources(signal).Count > 0 || TxApplication.ActiveDocument.OperationRoot
+                .GetAllDescendants(new TxTypeFilter(typeof(TxStartedOperation))).Any(o => ((TxStartedOperation)o).StartingSignal == signal);
+        }
+
+        /// <summary>The resources the signal belongs to or whose logic behaviour it is connected to.</summary>
+        public static TxObjectList GetSignalResources(ITxObject signal)
+        {
+            TxPlcSignalBase plcSignal = (TxPlcSignalBase)signal;
+            IEnumerable<ITxObject> owners = plcSignal.ConnectedElements.Select(e => e.Collection.Collection);
+            return new TxObjectList(new[] { plcSignal.Resource }.Concat(owners).Where(r => r != null).Distinct());
         }
 
         public static void WriteErrorMessageToLog(string message)
@@ -250,6 +267,21 @@ namespace EMPTYPELIBRARYLib
 
 namespace Tecnomatix.Engineering.PrivateImplementationDetails
 {
+    public enum TxDnFeatureToggleContent
+    {
+        TX_DN_USE_SIGNAL_PROTECTION,
+        EnablePlcSupport
+    }
+
+    public static class TxFeatureManager
+    {
+        /// <summary>The stand-in host has none of the features that can be toggled on.</summary>
+        public static bool CheckFeature(TxDnFeatureToggleContent feature)
+        {
+            return false;
+        }
+    }
+
     public static class TxTcUtilities
     {
         /// <summary>The stand-in host is not on the team-center platform.</summary>
@@ -257,7 +289,30 @@ namespace Tecnomatix.Engineering.PrivateImplementationDetails
     }
 }
 
+namespace EngineeringInternalExtension.Options
+{
+    public static class TxOptionsEx
+    {
+        /// <summary>Whether robot programs ignore wait-for-signal commands (the host's part sets it).</summary>
+        public static bool IgnoreWaitSignals { get; set; }
+    }
+}
+
 // Namespaces that the plug-in imports but takes nothing from.
+namespace EngineeringInternalExtension.ModelObjects
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace DnCommandLicenser
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
 namespace Tecnomatix.Engineering.ButtonCommandsPlugin
 {
     internal static class NamespaceHolder

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tecnomatix.Engineering.Plc;
+using EngineeringInternalExtension;
 
 namespace Tecnomatix.Engineering
 {
@@ -276,6 +277,8 @@ namespace Tecnomatix.Engineering
     {
         TxObjectList PoseList { get; }
         TxObjectList Sensors { get; }
+        TxObjectList PoseSensors { get; }
+        TxObjectList Signals { get; }
         TxObjectList DrivingJoints { get; }
         TxJoint[] AllJointsAfterCompilation { get; }
         TxObjectList Links { get; }
@@ -293,6 +296,11 @@ namespace Tecnomatix.Engineering
         public TxObjectList PoseList { get { return new TxObjectList(Children<TxPose>()); } }
 
         public TxObjectList Sensors { get { return new TxObjectList(Children<TxPlcDevicePoseSensor>()); } }
+
+        public TxObjectList PoseSensors { get { return new TxObjectList(Children<TxPlcRobotPoseSensor>()); } }
+
+        /// <summary>The signals that belong to the device.</summary>
+        public TxObjectList Signals { get { return this.GetResourceSignals(); } }
 
         public TxObjectList DrivingJoints { get { return new TxObjectList(Children<TxJoint>()); } }
 
@@ -337,7 +345,9 @@ namespace Tecnomatix.Engineering
         public enum TxJointType
         {
             Revolute,
-            Prismatic
+            Prismatic,
+            eRevolute = Revolute,
+            ePrismatic = Prismatic
         }
 
         public TxJoint(string name, TxJointType type) : base(name)
@@ -360,7 +370,11 @@ namespace Tecnomatix.Engineering
     {
     }
 
-    public class TxPose : TxObject
+    public interface ITxPose : ITxObject
+    {
+    }
+
+    public class TxPose : TxObject, ITxPose
     {
         public TxPose(string name) : base(name)
         {
@@ -405,14 +419,142 @@ namespace Tecnomatix.Engineering
         public double HighRange { get; set; }
     }
 
-    public interface ITxRobot : ITxDevice
+    public interface ITxPlcRobotPoseSensor : ITxObject
     {
     }
 
+    public class TxPlcRobotPoseSensorCreationData
+    {
+        public TxPlcRobotPoseSensorCreationData(TxPose pose, string name)
+        {
+            Pose = pose;
+            Name = name;
+        }
+
+        public TxPose Pose { get; private set; }
+
+        public string Name { get; private set; }
+
+        public double LowRange { get; set; }
+
+        public double HighRange { get; set; }
+    }
+
+    /// <summary>A sensor that is on while the robot is at the pose; it drives its own signal.</summary>
+    public class TxPlcRobotPoseSensor : TxObject, ITxPlcRobotPoseSensor
+    {
+        public TxPlcRobotPoseSensor(string name, TxPose pose, TxPlcRobotPoseSensorSignal signal) : base(name)
+        {
+            Pose = pose;
+            Signal = signal;
+        }
+
+        public TxPose Pose { get; private set; }
+
+        public TxPlcRobotPoseSensorSignal Signal { get; private set; }
+    }
+
+    public static class TxPlcSensorEx
+    {
+        public static ITxPose GetPose(ITxObject sensor)
+        {
+            return ((TxPlcRobotPoseSensor)sensor).Pose;
+        }
+
+        public static ITxPlcSignal GetSignal(ITxPlcRobotPoseSensor sensor)
+        {
+            return ((TxPlcRobotPoseSensor)sensor).Signal;
+        }
+    }
+
+    public interface ITxRobot : ITxDevice
+    {
+        TxPlcToRobotSignal StartProgramSignal { get; set; }
+        TxPlcToRobotSignal ProgramElementNumberSignal { get; set; }
+        TxPlcToRobotSignal EmergencyStopSignal { get; set; }
+        TxPlcToRobotSignal ProgramPauseSignal { get; set; }
+        TxPlcFromRobotSignal ProgramEndedSignal { get; set; }
+        TxPlcFromRobotSignal ProgramElementNumberMirrorSignal { get; set; }
+        TxPlcFromRobotSignal ErrorInProgramElementNumberSignal { get; set; }
+        TxPlcFromRobotSignal RobotReadySignal { get; set; }
+        TxPlcToRobotSignal GetConveyorTriggerSignal(int conveyor);
+        void SetConveyorTriggerSignal(TxPlcToRobotSignal signal, int conveyor);
+        TxPlcToRobotSignal GetConveyorPositionSignal(int conveyor);
+        void SetConveyorPositionSignal(TxPlcToRobotSignal signal, int conveyor);
+        void AddToRobotSignal(TxPlcToRobotSignal signal);
+        void AddFromRobotSignal(TxPlcFromRobotSignal signal);
+        ITxPlcRobotPoseSensor CreateRobotPoseSensor(TxPlcRobotPoseSensorCreationData data);
+    }
+
+    /// <summary>A robot with its signals by function; a signal given a function belongs to the robot.</summary>
     public class TxRobot : TxDevice, ITxRobot
     {
+        private readonly Dictionary<string, TxPlcSignalBase> m_signals = new Dictionary<string, TxPlcSignalBase>();
+
         public TxRobot(string name, string id = null) : base(name, id)
         {
+        }
+
+        private T Get<T>(string function) where T : TxPlcSignalBase
+        {
+            TxPlcSignalBase signal;
+            return m_signals.TryGetValue(function, out signal) && signal.Collection != null ? (T)signal : null;
+        }
+
+        private void Set(string function, TxPlcSignalBase signal)
+        {
+            m_signals[function] = signal;
+            if (signal != null)
+            {
+                signal.Resource = this;
+            }
+        }
+
+        public TxPlcToRobotSignal StartProgramSignal { get { return Get<TxPlcToRobotSignal>("StartProgram"); } set { Set("StartProgram", value); } }
+        public TxPlcToRobotSignal ProgramElementNumberSignal { get { return Get<TxPlcToRobotSignal>("ProgramNumber"); } set { Set("ProgramNumber", value); } }
+        public TxPlcToRobotSignal EmergencyStopSignal { get { return Get<TxPlcToRobotSignal>("EmergencyStop"); } set { Set("EmergencyStop", value); } }
+        public TxPlcToRobotSignal ProgramPauseSignal { get { return Get<TxPlcToRobotSignal>("ProgramPause"); } set { Set("ProgramPause", value); } }
+        public TxPlcFromRobotSignal ProgramEndedSignal { get { return Get<TxPlcFromRobotSignal>("ProgramEnded"); } set { Set("ProgramEnded", value); } }
+        public TxPlcFromRobotSignal ProgramElementNumberMirrorSignal { get { return Get<TxPlcFromRobotSignal>("MirrorProgramNumber"); } set { Set("MirrorProgramNumber", value); } }
+        public TxPlcFromRobotSignal ErrorInProgramElementNumberSignal { get { return Get<TxPlcFromRobotSignal>("ErrorProgramNumber"); } set { Set("ErrorProgramNumber", value); } }
+        public TxPlcFromRobotSignal RobotReadySignal { get { return Get<TxPlcFromRobotSignal>("RobotReady"); } set { Set("RobotReady", value); } }
+
+        public TxPlcToRobotSignal GetConveyorTriggerSignal(int conveyor)
+        {
+            return Get<TxPlcToRobotSignal>("ConveyorTrigger" + conveyor);
+        }
+
+        public void SetConveyorTriggerSignal(TxPlcToRobotSignal signal, int conveyor)
+        {
+            Set("ConveyorTrigger" + conveyor, signal);
+        }
+
+        public TxPlcToRobotSignal GetConveyorPositionSignal(int conveyor)
+        {
+            return Get<TxPlcToRobotSignal>("ConveyorPosition" + conveyor);
+        }
+
+        public void SetConveyorPositionSignal(TxPlcToRobotSignal signal, int conveyor)
+        {
+            Set("ConveyorPosition" + conveyor, signal);
+        }
+
+        public void AddToRobotSignal(TxPlcToRobotSignal signal)
+        {
+            signal.Resource = this;
+        }
+
+        public void AddFromRobotSignal(TxPlcFromRobotSignal signal)
+        {
+            signal.Resource = this;
+        }
+
+        /// <summary>Creates the sensor under the robot and its signal in the current PLC program.</summary>
+        public ITxPlcRobotPoseSensor CreateRobotPoseSensor(TxPlcRobotPoseSensorCreationData data)
+        {
+            TxPlcRobotPoseSensorSignal signal = TxApplication.ActiveDocument.PlcProgramRoot.CurrentPlcProgram
+                .AddObject(new TxPlcRobotPoseSensorSignal(data.Name) { Resource = this });
+            return AddObject(new TxPlcRobotPoseSensor(data.Name, data.Pose, signal));
         }
     }
 

@@ -60,6 +60,16 @@ namespace Tecnomatix.Engineering
             return data.Apply(AddObject(new TxPlcInputSignal(data.Name)));
         }
 
+        public TxPlcToRobotSignal CreateToRobotSignal(TxPlcToRobotSignalCreationData data)
+        {
+            return AddObject(new TxPlcToRobotSignal(data.Name) { PrivateName = data.PrivateName, DataType = data.DataType });
+        }
+
+        public TxPlcFromRobotSignal CreateFromRobotSignal(TxPlcFromRobotSignalCreationData data)
+        {
+            return AddObject(new TxPlcFromRobotSignal(data.Name) { PrivateName = data.PrivateName, DataType = data.DataType });
+        }
+
         public TxPlcDisplaySignal CreatePlcDisplaySignal(TxPlcDisplaySignalCreationData data)
         {
             return AddObject(new TxPlcDisplaySignal(data.Name));
@@ -88,6 +98,8 @@ namespace Tecnomatix.Engineering
         Real
     }
 
+    /// <summary>The data type of a PLC signal. The project's files spell it several ways; each
+    /// spelling is an alias of the same value.</summary>
     public enum TxPlcSignalDataType
     {
         Bool,
@@ -96,7 +108,57 @@ namespace Tecnomatix.Engineering
         Dword,
         Int,
         Dint,
-        Real
+        Real,
+        Char,
+        Lword,
+        Lint,
+        Lreal,
+        Usint,
+        Uint,
+        Udint,
+        Ulint,
+        Sint,
+        Boolean = Bool,
+        DWord = Dword,
+        eTypeBool = Bool,
+        eTypeByte = Byte,
+        eTypeWord = Word,
+        eTypeDword = Dword,
+        eTypeInt = Int,
+        eTypeDint = Dint,
+        eTypeReal = Real,
+        eTypeChar = Char,
+        eTypeLword = Lword,
+        eTypeLint = Lint,
+        eTypeLreal = Lreal,
+        eTypeUsint = Usint,
+        eTypeUint = Uint,
+        eTypeUdint = Udint,
+        eTypeUlint = Ulint,
+        eTypeSint = Sint
+    }
+
+    /// <summary>A signal data type with its PLC name.</summary>
+    public struct TxPlcSignalDataTypeEx
+    {
+        private static readonly string[] s_names =
+            { "Bool", "Byte", "Word", "Dword", "Int", "Dint", "Real", "Char", "Lword", "Lint", "Lreal", "Usint", "Uint", "Udint", "Ulint", "Sint" };
+        private readonly TxPlcSignalDataType m_type;
+
+        private TxPlcSignalDataTypeEx(TxPlcSignalDataType type)
+        {
+            m_type = type;
+        }
+
+        public static implicit operator TxPlcSignalDataTypeEx(TxPlcSignalDataType type)
+        {
+            return new TxPlcSignalDataTypeEx(type);
+        }
+
+        public override string ToString()
+        {
+            return s_names[(int)m_type];
+        }
     }
 
     /// <summary>A PLC address: a byte (word) number and, for a bit signal, a bit; -1 where none.</summary>
@@ -144,6 +206,13 @@ namespace Tecnomatix.Engineering
         string ExternalConnection { get; set; }
         ITxTcPlcResource PlcResource { get; set; }
         bool Active { get; set; }
+        void ResetAddress();
+    }
+
+    public interface ITxPlcRobotSignal : ITxPlcSignal
+    {
+        string PrivateName { get; set; }
+        bool IgnoreInWaitForSignalOLPCommand { get; set; }
     }
 
     public interface ITxPlcInputSignal : ITxPlcSignal
@@ -174,6 +243,11 @@ namespace Tecnomatix.Engineering
         public ITxTcPlcResource PlcResource { get; set; }
 
         public bool Active { get; set; }
+
+        public void ResetAddress()
+        {
+            Address = new TxPlcSignalAddress();
+        }
 
         /// <summary>The resource that the signal belongs to, if any (set by the host).</summary>
         public ITxObject Resource { get; set; }
@@ -271,6 +345,67 @@ namespace Tecnomatix.Engineering
     public class TxPlcInputSignalCreationData : TxPlcIOSignalCreationData
     {
         public TxPlcInputSignalCreationData(string name) : base(name)
+        {
+        }
+    }
+
+    /// <summary>A signal the PLC sends to a robot.</summary>
+    public class TxPlcToRobotSignal : TxPlcOutputSignalBase, ITxPlcRobotSignal
+    {
+        public TxPlcToRobotSignal(string name) : base(name)
+        {
+        }
+
+        public string PrivateName { get; set; }
+
+        public bool IgnoreInWaitForSignalOLPCommand { get; set; }
+    }
+
+    /// <summary>A signal a robot sends to the PLC.</summary>
+    public class TxPlcFromRobotSignal : TxPlcInputSignalBase, ITxPlcRobotSignal
+    {
+        public TxPlcFromRobotSignal(string name) : base(name)
+        {
+        }
+
+        public string PrivateName { get; set; }
+
+        public bool IgnoreInWaitForSignalOLPCommand { get; set; }
+    }
+
+    /// <summary>The signal of a robot pose sensor.</summary>
+    public class TxPlcRobotPoseSensorSignal : TxPlcFromRobotSignal
+    {
+        public TxPlcRobotPoseSensorSignal(string name) : base(name)
+        {
+        }
+    }
+
+    /// <summary>The settings of a new robot signal.</summary>
+    public abstract class TxPlcRobotSignalCreationData
+    {
+        protected TxPlcRobotSignalCreationData(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; set; }
+
+        public string PrivateName { get; set; }
+
+        public TxPlcSignalDataType DataType { get; set; }
+    }
+
+    public class TxPlcToRobotSignalCreationData : TxPlcRobotSignalCreationData
+    {
+        public TxPlcToRobotSignalCreationData(string name) : base(name)
+        {
+        }
+    }
+
+    public class TxPlcFromRobotSignalCreationData : TxPlcRobotSignalCreationData
+    {
+        public TxPlcFromRobotSignalCreationData(string name) : base(name)
         {
         }
     }
