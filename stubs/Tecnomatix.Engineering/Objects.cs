@@ -388,9 +388,10 @@ namespace Tecnomatix.Engineering
         public TxPlcMoveToPoseSignal MoveToPoseSignal { get; internal set; }
     }
 
-    public class TxPlcDevicePoseSensorCreationData
+    /// <summary>The stand-in's base for the settings of a new pose sensor.</summary>
+    public abstract class TxPlcPoseSensorCreationData
     {
-        public TxPlcDevicePoseSensorCreationData(TxPose pose, string name)
+        protected TxPlcPoseSensorCreationData(TxPose pose, string name)
         {
             Pose = pose;
             Name = name;
@@ -403,6 +404,13 @@ namespace Tecnomatix.Engineering
         public double LowRange { get; set; }
 
         public double HighRange { get; set; }
+    }
+
+    public class TxPlcDevicePoseSensorCreationData : TxPlcPoseSensorCreationData
+    {
+        public TxPlcDevicePoseSensorCreationData(TxPose pose, string name) : base(pose, name)
+        {
+        }
     }
 
     public class TxPlcDevicePoseSensor : TxObject
@@ -423,21 +431,11 @@ namespace Tecnomatix.Engineering
     {
     }
 
-    public class TxPlcRobotPoseSensorCreationData
+    public class TxPlcRobotPoseSensorCreationData : TxPlcPoseSensorCreationData
     {
-        public TxPlcRobotPoseSensorCreationData(TxPose pose, string name)
+        public TxPlcRobotPoseSensorCreationData(TxPose pose, string name) : base(pose, name)
         {
-            Pose = pose;
-            Name = name;
         }
-
-        public TxPose Pose { get; private set; }
-
-        public string Name { get; private set; }
-
-        public double LowRange { get; set; }
-
-        public double HighRange { get; set; }
     }
 
     /// <summary>A sensor that is on while the robot is at the pose; it drives its own signal.</summary>
