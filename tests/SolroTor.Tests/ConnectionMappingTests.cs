@@ -34,16 +34,10 @@ namespace SolroTor.Tests
             return path;
         }
 
-        /// <summary>Maps the workbook as the command does, and gives the report it writes.</summary>
+        /// <summary>Runs the command on the workbook the user picks, and gives the report it writes.</summary>
         private static string Map(string workbook)
         {
-            CApConnectionMappingManager manager = new CApConnectionMappingManager(workbook);
-            manager.Initialize();
-            TxApplication.ActiveUndoManager.StartTransaction();
-            manager.CreateAndConnectExternalSignals();
-            TxApplication.ActiveUndoManager.EndTransaction();
-            manager.ShowReport();
-            manager.Uninitialize();
+            Dialogs.ChoosingFile(workbook, () => new CCoConnectionMappingCmd().Execute(null));
             return File.ReadAllText(Path.Combine(Path.GetTempPath(), "ReportInfo.txt"));
         }
 

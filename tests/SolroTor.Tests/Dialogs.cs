@@ -24,6 +24,20 @@ namespace SolroTor.Tests
             Find<Button>(form, button).PerformClick();
         }
 
+        /// <summary>Runs the action; a file dialog it shows gets the path typed in and Open clicked.</summary>
+        public static void ChoosingFile(string path, Action action)
+        {
+            using (ModalAnswers answers = new ModalAnswers())
+            {
+                answers.OnDialog = form =>
+                {
+                    form.Controls.OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).Last().Text = path;
+                    form.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick();
+                };
+                action();
+            }
+        }
+
         public static void CloseAll()
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())

@@ -30,14 +30,12 @@ namespace SolroTor.Tests
             return path;
         }
 
-        /// <summary>Applies the workbook as the command does (declining to open the log) and gives the log.</summary>
+        /// <summary>Runs the command on the workbook the user picks (declining to open the log) and gives the log.</summary>
         private static string Apply(string workbook)
         {
-            DnPlcSignalMappingApp app = new DnPlcSignalMappingApp();
-            app.Initialize();
             TxMessageBox.Answers.Enqueue(DialogResult.No);
-            app.ApplyMapping(workbook);
-            app.Uninitialize();
+            Dialogs.ChoosingFile(workbook, () => new DnPlcSignalMappingCmd().Execute(null));
+            Assert.Empty(TxMessageBox.Answers);
             return File.ReadAllText(workbook + "_mapping.txt");
         }
 
