@@ -189,13 +189,18 @@ namespace Tecnomatix.Engineering.Ui
             set
             {
                 m_object = value;
-                m_text.Text = value == null ? "" : m_validator != null ? m_validator.GetText(value) : value.Name;
+                m_text.Text = value == null ? "" : TextOf(value);
             }
         }
 
         public void SetValidator(ITxValidator validator)
         {
             m_validator = validator;
+        }
+
+        private string TextOf(ITxObject obj)
+        {
+            return m_validator != null ? m_validator.GetText(obj) : obj.Name;
         }
 
         public bool IsValid()
@@ -219,7 +224,7 @@ namespace Tecnomatix.Engineering.Ui
         private void TypeObject()
         {
             string errorMessage;
-            if (m_object != null && m_text.Text == (m_validator != null ? m_validator.GetText(m_object) : m_object.Name))
+            if (m_object != null && m_text.Text == TextOf(m_object))
             {
                 return;
             }

@@ -45,12 +45,9 @@ namespace Tecnomatix.Engineering
         public static string SystemRootDirectory { get; set; } =
             System.IO.Path.Combine(System.IO.Path.GetTempPath(), "SolroTorSystemRoot");
 
-        /// <summary>How often the display was refreshed.</summary>
-        public static int DisplayRefreshes { get; private set; }
-
+        /// <summary>The stand-in has no display to redraw.</summary>
         public static void RefreshDisplay()
         {
-            DisplayRefreshes++;
         }
     }
 
@@ -84,36 +81,17 @@ namespace Tecnomatix.Engineering
         }
     }
 
-    /// <summary>Runs the host's commands by id or ProgID: it runs what is registered under the id,
-    /// and says what it was asked to run.</summary>
+    /// <summary>Runs the host's own commands by ProgID: the stand-in says which command it was asked to
+    /// run, and with what, and keeps the ProgIDs in order.</summary>
     public class TxCommandManager
     {
-        private static readonly Dictionary<string, System.Action<object>> s_registered = new Dictionary<string, System.Action<object>>();
-
-        /// <summary>The ids of the commands asked for, in order, with the count of objects handed in.</summary>
         public static List<string> Executed { get; } = new List<string>();
-
-        /// <summary>Registers a command under an id (the host's part).</summary>
-        public static void Register(string commandId, System.Action<object> command)
-        {
-            s_registered[commandId] = command;
-        }
 
         public void ExecuteCommandByCommandProgId(string progId, TxObjectList objects, bool modal)
         {
-            Execute(progId, objects);
-        }
-
-        internal static void Execute(string commandId, object parameters)
-        {
-            Executed.Add(commandId);
-            System.Console.WriteLine("Host command {0} asked to run{1}.", commandId,
-                parameters is TxObjectList list ? " on " + string.Join(", ", list.Select(o => o.Name)) : "");
-            System.Action<object> command;
-            if (s_registered.TryGetValue(commandId, out command))
-            {
-                command(parameters);
-            }
+            Executed.Add(progId);
+            System.Console.WriteLine("Host command {0} asked to run{1}.", progId,
+                objects == null ? "" : " on " + string.Join(", ", objects.Select(o => o.Name)));
         }
     }
 
