@@ -20,7 +20,9 @@ namespace Tecnomatix.Engineering
             get { return m_document; }
             set
             {
+                m_document.RaiseUnloading();
                 m_document = value;
+                DocumentCollection.RaiseDocumentLoaded();
                 m_selection = new TxSelection();
                 m_undoManager = new TxUndoManager();
                 m_viewersManager = new TxViewersManager();
@@ -28,6 +30,10 @@ namespace Tecnomatix.Engineering
         }
 
         public static TxSelection ActiveSelection { get { return m_selection; } }
+
+        public static TxDocumentCollection DocumentCollection { get; } = new TxDocumentCollection();
+
+        public static TxCommandsManager CommandsManager { get; } = new TxCommandsManager();
 
         public static TxUndoManager ActiveUndoManager { get { return m_undoManager; } }
 
@@ -57,6 +63,18 @@ namespace Tecnomatix.Engineering
         {
             System.Console.Error.WriteLine(exception);
         }
+
+        public void WriteErrorLine(string line)
+        {
+            System.Console.Error.WriteLine(line);
+        }
+    }
+
+    public class TxCommandPrivateDataValueNotStoredException : TxException
+    {
+        public TxCommandPrivateDataValueNotStoredException(string key) : base("No value is stored under " + key + ".")
+        {
+        }
     }
 
     /// <summary>Values a command keeps between its runs, by key.</summary>
@@ -75,6 +93,16 @@ namespace Tecnomatix.Engineering
             return s_values.TryGetValue(m_prefix + key, out value);
         }
 
+        public string GetStringValue(string key)
+        {
+            string value;
+            if (!TryGetStringValue(key, out value))
+            {
+                throw new TxCommandPrivateDataValueNotStoredException(key);
+            }
+            return value;
+        }
+
         public void SetStringValue(string key, string value)
         {
             s_values[m_prefix + key] = value;
@@ -87,12 +115,77 @@ namespace Tecnomatix.Engineering
     {
         public static List<string> Executed { get; } = new List<string>();
 
+        /// <summary>The stand-in host keeps no record of finished commands.</summary>
+        public void NotifyCommandExecuted(ITxCommand command, object cmdParams)
+        {
+        }
+
         public void ExecuteCommandByCommandProgId(string progId, TxObjectList objects, bool modal)
         {
             Executed.Add(progId);
             System.Console.WriteLine("Host command {0} asked to run{1}.", progId,
                 objects == null ? "" : " on " + string.Join(", ", objects.Select(o => o.Name)));
         }
+    }
+
+    /// <summary>Runs host commands by id. The stand-in only says that it was asked to.</summary>
+    public class TxCommandsManager
+    {
+        public bool ExecuteCommand(string commandId, object cmdParams)
+        {
+            TxCommandManager.Executed.Add(commandId);
+            System.Console.WriteLine("Host command {0} asked to run.", commandId);
+            return false;
+        }
+    }
+
+    public class TxDocumentCollection_DocumentLoadedEventArgs : System.EventArgs
+    {
+    }
+
+    public delegate void TxDocumentCollection_DocumentLoadedEventHandler(object sender, TxDocumentCollection_DocumentLoadedEventArgs args);
+
+    /// <summary>The open documents: it tells when another study is opened.</summary>
+    public class TxDocumentCollection
+    {
+        public event TxDocumentCollection_DocumentLoadedEventHandler DocumentLoaded;
+
+        public event TxDocumentCollection_StudyModeChangingEventHandler StudyModeChanging;
+
+        internal void RaiseDocumentLoaded()
+        {
+            DocumentLoaded?.Invoke(this, new TxDocumentCollection_DocumentLoadedEventArgs());
+        }
+
+        internal void RaiseStudyModeChanging()
+        {
+            StudyModeChanging?.Invoke(this, new TxDocumentCollection_StudyModeChangingEventArgs());
+        }
+    }
+
+    public class TxDocumentCollection_StudyModeChangingEventArgs : System.EventArgs
+    {
+    }
+
+    public delegate void TxDocumentCollection_StudyModeChangingEventHandler(object sender, TxDocumentCollection_StudyModeChangingEventArgs args);
+
+    public class TxDocument_UnloadingEventArgs : System.EventArgs
+    {
+    }
+
+    public delegate void TxDocument_UnloadingEventHandler(object sender, TxDocument_UnloadingEventArgs args);
+
+    /// <summary>A study of the process model, known by its external id.</summary>
+    public class TxStudy
+    {
+        private static int s_lastId;
+
+        public TxProcessModelId ProcessModelId { get; } = new TxProcessModelId { ExternalId = "study" + (++s_lastId) };
+    }
+
+    public class TxProcessModelId
+    {
+        public string ExternalId { get; set; }
     }
 
     public class TxOptions
@@ -127,6 +220,7 @@ namespace Tecnomatix.Engineering
     public class TxDocument
     {
         private TxPlcProgramRoot m_plcProgramRoot;
+        private EngineeringInternalExtension.TxTbmModeEnum m_mode;
 
         /// <param name="plcAspect">Whether the study has the PLC aspect (a PLC program root).</param>
         public TxDocument(bool plcAspect)
@@ -148,7 +242,15 @@ namespace Tecnomatix.Engineering
         public TxSelection Selection { get { return TxApplication.ActiveSelection; } }
 
         /// <summary>The mode the study is open in (the host's part sets it).</summary>
-        public EngineeringInternalExtension.TxTbmModeEnum Mode { get; set; }
+        public EngineeringInternalExtension.TxTbmModeEnum Mode
+        {
+            get { return m_mode; }
+            set
+            {
+                TxApplication.DocumentCollection.RaiseStudyModeChanging();
+                m_mode = value;
+            }
+        }
 
         public int eMSSessionId { get { return 1; } }
 
@@ -156,17 +258,40 @@ namespace Tecnomatix.Engineering
 
         public TxSimulationPlayer SimulationPlayer { get; } = new TxSimulationPlayer();
 
+        public TxStudy CurrentStudy { get; } = new TxStudy();
+
+        public event TxDocument_UnloadingEventHandler Unloading;
+
+        internal void RaiseUnloading()
+        {
+            Unloading?.Invoke(this, new TxDocument_UnloadingEventArgs());
+        }
+
+        /// <summary>The study's object with that id; null when none has it.</summary>
+        public ITxObject GetObjectById(string id)
+        {
+            return AllObjects.FirstOrDefault(o => o.Id == id);
+        }
+
         /// <summary>The study's objects of that name.</summary>
         public TxObjectList GetObjectsByName(string name)
         {
-            TxTypeFilter all = new TxTypeFilter(typeof(ITxObject));
-            TxObjectList objects = PhysicalRoot.GetAllDescendants(all);
-            objects.AddRange(OperationRoot.GetAllDescendants(all));
-            if (m_plcProgramRoot != null)
+            return new TxObjectList(AllObjects.Where(o => o.Name == name));
+        }
+
+        private TxObjectList AllObjects
+        {
+            get
             {
-                objects.AddRange(m_plcProgramRoot.GetAllDescendants(all));
+                TxTypeFilter all = new TxTypeFilter(typeof(ITxObject));
+                TxObjectList objects = PhysicalRoot.GetAllDescendants(all);
+                objects.AddRange(OperationRoot.GetAllDescendants(all));
+                if (m_plcProgramRoot != null)
+                {
+                    objects.AddRange(m_plcProgramRoot.GetAllDescendants(all));
+                }
+                return objects;
             }
-            return new TxObjectList(objects.Where(o => o.Name == name));
         }
 
         public TxPlcProgramRoot PlcProgramRoot
@@ -263,6 +388,12 @@ namespace Tecnomatix.Engineering
             {
                 CompletedTransactions++;
             }
+        }
+
+        /// <summary>Forgets the undo steps so far.</summary>
+        public void ClearAllTransactions()
+        {
+            CompletedTransactions = 0;
         }
     }
 

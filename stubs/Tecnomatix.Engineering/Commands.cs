@@ -44,6 +44,8 @@ namespace Tecnomatix.Engineering
         public static bool CreateLBPoseActionSensorsLicense { get { return false; } }
         public static bool ImportToLBLicense { get { return false; } }
         public static bool ConnectionMappingLicense { get { return false; } }
+        public static bool ModuleEditorLicense { get { return false; } }
+        public static bool ImportExportModuleLicense { get { return false; } }
     }
 
     /// <summary>An error raised by the host.</summary>

@@ -13,13 +13,16 @@ namespace EngineeringInternalExtension
         MODE_APPLICATION,
         eTxTbmModeParts,
         PlcMes = eTxTbmModeParts,
-        eTxTbmLine
+        eTxTbmLine,
+        TX_SIM = eTxTbmLine
     }
 
     public enum TxPerformanceModeType
     {
         BestPerformance,
-        Tree
+        Tree,
+        TxPerformanceModeDefault,
+        TX_ALL_NO_RESPONSE
     }
 
 
@@ -314,20 +317,6 @@ namespace DnCommandLicenser
 }
 
 namespace Tecnomatix.Engineering.ButtonCommandsPlugin
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
-
-namespace COMMANDPARAMSLib
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
-
-namespace APIOBJLib
 {
     internal static class NamespaceHolder
     {

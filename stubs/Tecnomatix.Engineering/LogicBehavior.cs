@@ -268,40 +268,6 @@ namespace Tecnomatix.Engineering.Plc
         public TxPlcExpression VelocityExpression { get; set; }
     }
 
-    /// <summary>An expression over elements of a logic behaviour.</summary>
-    public class TxPlcExpression
-    {
-        internal TxPlcExpression(IEnumerable<ITxPlcLogicBehaviorElement> operands)
-        {
-            Operands = operands.ToList();
-        }
-
-        internal List<ITxPlcLogicBehaviorElement> Operands { get; private set; }
-
-        /// <summary>The same expression over the elements of that name in another logic behaviour.</summary>
-        internal TxPlcExpression CopyTo(TxPlcLogicBehavior target)
-        {
-            return new TxPlcExpression(Operands.Select(o => (ITxPlcLogicBehaviorElement)target.FindElement(o.Name)));
-        }
-
-        public override string ToString()
-        {
-            return string.Join(" AND ", Operands.Select(o => o.Name));
-        }
-    }
-
-    public class TxPlcExpressionBuilder
-    {
-        private readonly List<ITxPlcLogicBehaviorElement> m_operands = new List<ITxPlcLogicBehaviorElement>();
-
-        public void Add(ITxPlcLogicBehaviorElement element)
-        {
-            m_operands.Add(element);
-        }
-
-        public TxPlcExpression Expression { get { return new TxPlcExpression(m_operands); } }
-    }
-
     public class TxPlcLogicBehavior : TxObjectCollection
     {
         public TxPlcLogicBehavior(string name) : base(name)

@@ -14,7 +14,22 @@ namespace Tecnomatix.Engineering
         string Id { get; }
         ITxObjectCollection Collection { get; }
         void Delete();
+        bool IsValid();
+        event TxObject_NameChangedEventHandler NameChanged;
+        event TxObject_DeletedEventHandler Deleted;
     }
+
+    public class TxObject_NameChangedEventArgs : EventArgs
+    {
+    }
+
+    public class TxObject_DeletedEventArgs : EventArgs
+    {
+    }
+
+    public delegate void TxObject_NameChangedEventHandler(object sender, TxObject_NameChangedEventArgs args);
+
+    public delegate void TxObject_DeletedEventHandler(object sender, TxObject_DeletedEventArgs args);
 
     public interface ITxObjectCollection : ITxObject
     {
@@ -82,25 +97,55 @@ namespace Tecnomatix.Engineering
         }
     }
 
+    /// <summary>A typed list of objects.</summary>
+    public class TxObjectList<T> : List<T>
+    {
+    }
+
     /// <summary>The stand-in's base for the study's objects.</summary>
     public class TxObject : ITxObject
     {
         private static int s_lastId;
 
         /// <param name="id">The object's tID; a new unique one when null.</param>
+        private string m_name;
+        private bool m_deleted;
+
         public TxObject(string name, string id = null)
         {
-            Name = name;
+            m_name = name;
             Id = id ?? "obj" + (++s_lastId);
         }
 
-        public virtual string Name { get; set; }
+        /// <summary>The object's name; a change raises <see cref="NameChanged"/>.</summary>
+        public virtual string Name
+        {
+            get { return m_name; }
+            set
+            {
+                if (m_name != value)
+                {
+                    m_name = value;
+                    NameChanged?.Invoke(this, new TxObject_NameChangedEventArgs());
+                }
+            }
+        }
 
         public string Id { get; private set; }
 
         public ITxObjectCollection Collection { get; internal set; }
 
-        /// <summary>Removes the object from the collection that holds it.</summary>
+        public event TxObject_NameChangedEventHandler NameChanged;
+
+        public event TxObject_DeletedEventHandler Deleted;
+
+        /// <summary>False once the object is deleted.</summary>
+        public bool IsValid()
+        {
+            return !m_deleted;
+        }
+
+        /// <summary>Removes the object from the collection that holds it and raises <see cref="Deleted"/>.</summary>
         public virtual void Delete()
         {
             TxObjectCollection collection = Collection as TxObjectCollection;
@@ -108,11 +153,8 @@ namespace Tecnomatix.Engineering
             {
                 collection.RemoveObject(this);
             }
-        }
-
-        public override string ToString()
-        {
-            return Name;
+            m_deleted = true;
+            Deleted?.Invoke(this, new TxObject_DeletedEventArgs());
         }
     }
 
@@ -130,7 +172,13 @@ namespace Tecnomatix.Engineering
         {
             m_children.Add(obj);
             obj.Collection = this;
+            OnObjectAdded(obj);
             return obj;
+        }
+
+        /// <summary>Called when an object is put into the collection.</summary>
+        protected virtual void OnObjectAdded(TxObject obj)
+        {
         }
 
         internal void RemoveObject(TxObject obj)
@@ -725,12 +773,32 @@ namespace Tecnomatix.Engineering
         }
     }
 
+    /// <summary>Gives the string id of an object.</summary>
+    public static class TxObjectToStringConvertor
+    {
+        public static string GetStringId(this ITxObject obj)
+        {
+            return obj.Id;
+        }
+    }
+}
+
+namespace EngineeringInternalExtension
+{
+    using Tecnomatix.Engineering;
+
     /// <summary>Converts between objects and their tIDs.</summary>
     public static class TxConvertor
     {
         public static string Object2tID(ITxObject obj)
         {
             return obj.Id;
+        }
+
+        /// <summary>The object of the active study with that tID; null when none has it.</summary>
+        public static ITxObject tID2Object(string id)
+        {
+            return TxApplication.ActiveDocument.GetObjectById(id);
         }
     }
 }

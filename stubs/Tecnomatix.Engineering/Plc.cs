@@ -21,7 +21,16 @@ namespace Tecnomatix.Engineering
             get { return m_currentPlcProgram ?? Children<TxPlcProgram>().FirstOrDefault(); }
             set { m_currentPlcProgram = value; }
         }
+
+        public TxPlcProgram CurrentPlcProgramOrNull { get { return CurrentPlcProgram; } }
     }
+
+    public class TxPlcProgram_SignalAddedEventArgs : System.EventArgs
+    {
+        public ITxObject AddedSignal { get; internal set; }
+    }
+
+    public delegate void TxPlcProgram_SignalAddedEventHandler(object sender, TxPlcProgram_SignalAddedEventArgs args);
 
     public class TxPlcProgram : TxObjectCollection
     {
@@ -29,6 +38,22 @@ namespace Tecnomatix.Engineering
 
         public TxPlcProgram(string name) : base(name)
         {
+        }
+
+        public event TxPlcProgram_SignalAddedEventHandler SignalAdded;
+
+        /// <summary>Raises <see cref="SignalAdded"/> for a new signal.</summary>
+        protected override void OnObjectAdded(TxObject obj)
+        {
+            if (obj is ITxPlcSignal)
+            {
+                SignalAdded?.Invoke(this, new TxPlcProgram_SignalAddedEventArgs { AddedSignal = obj });
+            }
+        }
+
+        public ITxPlcModule CreateModule(TxPlcModuleCreationData data)
+        {
+            return AddObject(new TxPlcModule(data.Name));
         }
 
         public TxObjectList GetSignals(ITxTypeFilter filter)
@@ -119,7 +144,9 @@ namespace Tecnomatix.Engineering
         Ulint,
         Sint,
         Boolean = Bool,
+        Bit = Bool,
         DWord = Dword,
+        DInt = Dint,
         eTypeBool = Bool,
         eTypeByte = Byte,
         eTypeWord = Word,
@@ -164,8 +191,8 @@ namespace Tecnomatix.Engineering
     /// <summary>A PLC address: a byte (word) number and, for a bit signal, a bit; -1 where none.</summary>
     public class TxPlcSignalAddress
     {
-        private readonly int m_word;
-        private readonly int m_bit;
+        private int m_word;
+        private int m_bit;
 
         public TxPlcSignalAddress() : this(-1, -1)
         {
@@ -187,6 +214,12 @@ namespace Tecnomatix.Engineering
             bit = m_bit;
         }
 
+        public void SetAddress(int word, int bit)
+        {
+            m_word = word;
+            m_bit = bit;
+        }
+
         public override string ToString()
         {
             return m_word < 0 ? "" : m_bit < 0 ? m_word.ToString() : m_word + "." + m_bit;
@@ -202,6 +235,7 @@ namespace Tecnomatix.Engineering
     {
         TxPlcSignalDataType DataType { get; set; }
         TxPlcSignalAddress Address { get; set; }
+        bool Memory { get; set; }
         string Comment { get; set; }
         string ExternalConnection { get; set; }
         ITxTcPlcResource PlcResource { get; set; }
@@ -239,6 +273,9 @@ namespace Tecnomatix.Engineering
         public string Comment { get; set; }
 
         public string ExternalConnection { get; set; }
+
+        /// <summary>Whether the signal is a memory signal of the PLC.</summary>
+        public bool Memory { get; set; }
 
         public ITxTcPlcResource PlcResource { get; set; }
 
@@ -325,9 +362,12 @@ namespace Tecnomatix.Engineering
 
         public string Comment { get; set; }
 
+        public bool Memory { get; set; }
+
         internal T Apply<T>(T signal) where T : TxPlcSignalBase
         {
             signal.DataType = DataType;
+            signal.Memory = Memory;
             signal.Address = Address;
             signal.ExternalConnection = ExternalConnection ?? "";
             signal.Comment = Comment ?? "";

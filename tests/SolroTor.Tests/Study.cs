@@ -12,8 +12,9 @@ namespace SolroTor.Tests
         {
             Dialogs.CloseAll();
             TxDocument document = new TxDocument(true);
+            TxPlcProgram program = document.PlcProgramRoot.AddObject(new TxPlcProgram("PLC_Program"));
             TxApplication.ActiveDocument = document;
-            return document.PlcProgramRoot.AddObject(new TxPlcProgram("PLC_Program"));
+            return program;
         }
 
         public static void Select(params ITxObject[] objects)
