@@ -14,7 +14,7 @@ namespace SolroTor.LBEditor
             : base(lb, name, TxPlcHardwareType.Bool)
         {
             ActionType = actionType;
-            ApplyTo = ApplyToCandidates[0];
+            ApplyTo = ApplyToCandidates.FirstOrDefault();
             ValueExpression = new CApLBEditorExpression();
             VelocityExpression = new CApLBEditorExpression();
             JointValueExpression = new CApLBEditorExpression();

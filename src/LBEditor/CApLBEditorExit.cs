@@ -40,6 +40,9 @@ namespace SolroTor.LBEditor
             }
             catch (TxLogicBehaviorLockedWithPasswordException)
             {
+                IfCondition = IfCondition ?? new CApLBEditorExpression();
+                ValueExpression = ValueExpression ?? new CApLBEditorExpression();
+                StopCondition = StopCondition ?? new CApLBEditorExpression();
             }
             ConnectedSignals = new List<TxPlcSignalBase>(exit.ConnectedSignals);            
 

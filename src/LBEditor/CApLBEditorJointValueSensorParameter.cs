@@ -25,7 +25,9 @@ namespace SolroTor.LBEditor
             m_rangeLow = Double.Parse(rangeLowDftValStr); 
             m_rangeHigh = Double.Parse(rangeHighDftValStr);
 
-            if (Joint.Type == TxJoint.TxJointType.TxJointType_Angular)
+            if (Joint == null)
+                SensorApplyToType = SolroTor.LBEditor.SensorApplyToType.ToPose;
+            else if (Joint.Type == TxJoint.TxJointType.TxJointType_Angular)
             {
                 m_rangeLow = (m_rangeLow * System.Math.PI) / 180;
                 m_rangeHigh = (m_rangeHigh * System.Math.PI ) / 180;

@@ -1176,6 +1176,13 @@ namespace SolroTor.LBEditor
         /// </summary>
         public override void Uninitialize()
         {
+            if (IsSubEquipment == true)
+            {
+                TxPlcLogicBehavior parentLogicBehavior = (ModelElement.Resource.Collection as ITxPlcLogicResource).LogicBehavior;
+                parentLogicBehavior.InternalParameterAdded -= LogicBehavior_InternalParameterAdded;
+                parentLogicBehavior.InternalParameterRemoved -= LogicBehavior_InternalParameterRemoved;
+            }
+
             foreach (ElementTypes iterType in Enum.GetValues(typeof(ElementTypes)))
             {
                 IEnumerable<CApLBEditorLBElement> elements = GetElementsByType(iterType);

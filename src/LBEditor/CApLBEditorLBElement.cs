@@ -92,11 +92,11 @@ namespace SolroTor.LBEditor
                     {
                         if (LB.GetElementByName(newVal) != null)
                         {
-                            validName = value + LB.GetPostfixForName(value);
+                            validName = newVal + LB.GetPostfixForName(newVal);
                         }
                         else
                         {
-                            validName = value;
+                            validName = newVal;
                         }
                     }
                     else

@@ -14,7 +14,8 @@ namespace EngineeringInternalExtension
         eTxTbmModeParts,
         PlcMes = eTxTbmModeParts,
         eTxTbmLine,
-        TX_SIM = eTxTbmLine
+        TX_SIM = eTxTbmLine,
+        Line_Simulation = eTxTbmLine
     }
 
     public enum TxPerformanceModeType
@@ -85,17 +86,38 @@ namespace EngineeringInternalExtension
         eTxLinearUnitEnumCentimeter,
         eTxLinearUnitEnumMeter,
         eTxLinearUnitEnumInch,
-        eTxLinearUnitEnumFeet
+        eTxLinearUnitEnumFeet,
+        TxLinearUnitEx_Millimeter = eTxLinearUnitEnumMillimeter,
+        TxLinearUnitEx_Centimeter = eTxLinearUnitEnumCentimeter,
+        TxLinearUnitEx_Meter = eTxLinearUnitEnumMeter,
+        TxLinearUnitEx_Inch = eTxLinearUnitEnumInch,
+        TxLinearUnitEx_Foot = eTxLinearUnitEnumFeet
     }
 
     public enum TxAngularUnitEnumEx
     {
         eTxAngularUnitEnumDegree,
-        eTxAngularUnitEnumRadian
+        eTxAngularUnitEnumRadian,
+        TxAngularUnitEx_Degree = eTxAngularUnitEnumDegree,
+        TxAngularUnitEx_Radian = eTxAngularUnitEnumRadian
     }
 
     public static class TxLogicBehaviorEx
     {
+        /// <summary>The units of the logic behaviour; those of the host's options until it is given its own.</summary>
+        public static void GetLogicBehaviorUnits(TxPlcLogicBehavior logicBehavior, out TxLinearUnitEnumEx linearUnit, out TxAngularUnitEnumEx angularUnit)
+        {
+            linearUnit = (TxLinearUnitEnumEx?)logicBehavior.LinearUnit ?? (TxLinearUnitEnumEx)(int)TxApplication.Options.Units.LinearUnit;
+            angularUnit = (TxAngularUnitEnumEx?)logicBehavior.AngularUnit ?? (TxAngularUnitEnumEx)(int)TxApplication.Options.Units.AngularUnit;
+        }
+
+        /// <summary>The error parameters of the logic behaviour while they are enabled. Hidden while the
+        /// logic is locked with its password.</summary>
+        public static ITxPlcLogicBehaviorParameter[] GetErrorParameters(TxPlcLogicBehavior logicBehavior)
+        {
+            return logicBehavior.ErrorParameters;
+        }
+
         public static void SetLogicBehaviorUnits(TxPlcLogicBehavior logicBehavior, TxLinearUnitEnumEx linearUnit, TxAngularUnitEnumEx angularUnit)
         {
             logicBehavior.LinearUnit = linearUnit;

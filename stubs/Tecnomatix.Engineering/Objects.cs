@@ -232,6 +232,7 @@ namespace Tecnomatix.Engineering
     {
         bool IsOpenForModeling { get; }
         bool IsEquipment { get; }
+        void SetModelingScope();
     }
 
     public interface ITxStorable
@@ -260,6 +261,12 @@ namespace Tecnomatix.Engineering
 
         /// <summary>Whether the component is open for modeling (the host's part sets it).</summary>
         public bool IsOpenForModeling { get; set; }
+
+        /// <summary>Opens the component for modeling.</summary>
+        public void SetModelingScope()
+        {
+            IsOpenForModeling = true;
+        }
 
         /// <summary>Whether the component is equipment (the host's part sets it).</summary>
         public bool IsEquipment { get; set; }
@@ -395,7 +402,9 @@ namespace Tecnomatix.Engineering
             Revolute,
             Prismatic,
             eRevolute = Revolute,
-            ePrismatic = Prismatic
+            ePrismatic = Prismatic,
+            TxJointType_Angular = Revolute,
+            TxJointType_Prismatic = Prismatic
         }
 
         public TxJoint(string name, TxJointType type) : base(name)
@@ -434,6 +443,29 @@ namespace Tecnomatix.Engineering
         public TxPoseData PoseData { get; private set; }
 
         public TxPlcMoveToPoseSignal MoveToPoseSignal { get; internal set; }
+
+        /// <summary>Whether the pose belongs to this instance of the device only (the host's part sets it).</summary>
+        public bool IsAtInstance { get; set; }
+    }
+
+    /// <summary>A frame: a named location under a resource.</summary>
+    public class TxFrame : TxObject
+    {
+        public TxFrame(string name) : base(name)
+        {
+        }
+    }
+
+    public interface ITxGripper : ITxDevice
+    {
+    }
+
+    /// <summary>A gripper: a device that grips and releases parts at its frames.</summary>
+    public class TxGripper : TxDevice, ITxGripper
+    {
+        public TxGripper(string name, string id = null) : base(name, id)
+        {
+        }
     }
 
     /// <summary>The stand-in's base for the settings of a new pose sensor.</summary>

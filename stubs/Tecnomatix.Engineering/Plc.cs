@@ -110,17 +110,25 @@ namespace Tecnomatix.Engineering
         }
     }
 
-    /// <summary>The PLC data type of a logic-behaviour element.</summary>
+    /// <summary>The PLC data type of a logic-behaviour element. A data type shares its value with the
+    /// signal data type of the same name (the plug-in compares them by value); the other kinds have
+    /// values of their own.</summary>
     public enum TxPlcHardwareType
     {
-        NoHardware,
-        Bool,
-        Byte,
-        Word,
-        DWord,
-        Int,
-        DInt,
-        Real
+        NoHardware = -1,
+        Bool = TxPlcSignalDataType.Bool,
+        Byte = TxPlcSignalDataType.Byte,
+        Word = TxPlcSignalDataType.Word,
+        DWord = TxPlcSignalDataType.Dword,
+        Int = TxPlcSignalDataType.Int,
+        DInt = TxPlcSignalDataType.Dint,
+        Real = TxPlcSignalDataType.Real,
+        /// <summary>An entry of equipment inside compound equipment that reads internal exits as well as signals.</summary>
+        Software = 100,
+        /// <summary>The value of a joint-distance sensor, in the data type the PLC reads it.</summary>
+        TxPlcHardwareType_GenericIO = 101,
+        /// <summary>The on/off input of a joint-value sensor.</summary>
+        TxPlcHardwareType_DigitalInput = 102
     }
 
     /// <summary>The data type of a PLC signal. The project's files spell it several ways; each
@@ -295,6 +303,9 @@ namespace Tecnomatix.Engineering
         public bool IsConnectedToLBEntry { get { return ConnectedElements.OfType<TxPlcLogicBehaviorEntry>().Any(); } }
 
         public bool IsConnectedToLBExit { get { return ConnectedElements.OfType<TxPlcLogicBehaviorExit>().Any(); } }
+
+        /// <summary>The logic-behaviour exit that writes the signal, if any.</summary>
+        public ITxPlcLogicBehaviorExit ConnectedLBExit { get { return ConnectedElements.OfType<TxPlcLogicBehaviorExit>().FirstOrDefault(); } }
 
         public override void Delete()
         {
