@@ -37,7 +37,17 @@ namespace Host
             TxApplication.ActiveSelection.SetItems(selection);
 
             Assembly plugin = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolroTor.dll"));
-            Type commandType = plugin.GetTypes().FirstOrDefault(t => t.Name == args[0] || t.FullName == args[0]);
+            Type[] types;
+            try
+            {
+                types = plugin.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                // Under Mono, which has no WPF, the classes built on WPF windows do not load.
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            Type commandType = types.FirstOrDefault(t => t.Name == args[0] || t.FullName == args[0]);
             if (commandType == null || !typeof(TxButtonCommand).IsAssignableFrom(commandType))
             {
                 Console.WriteLine("SolroTor.dll has no command class '{0}'.", args[0]);
@@ -55,7 +65,10 @@ namespace Host
                 Console.WriteLine("The command is not licensed: the host refuses to run it.");
                 return 1;
             }
-            command.Execute(null);
+            // The host hands a command the selected objects as API objects.
+            APIOBJLib.TApiObjCollectionClass selected = new APIOBJLib.TApiObjCollectionClass();
+            selected.AddRange(selection.Select(o => (COMMANDPARAMSLib.ITApiObj)APIOBJLib.TApiObjClass.Of(o)));
+            command.Execute(new COMMANDPARAMSLib.CoMultipleObjectParamsClass(selected));
             while (Application.OpenForms.Count > 0)
             {
                 Application.Run(Application.OpenForms[0]);
@@ -66,7 +79,7 @@ namespace Host
 
         /// <summary>A device with poses HOME, OPEN and CLOSE, its sensors and signals, a gripper,
         /// a robot with a robotic operation, device, gripper, object-flow and non-sim operations,
-        /// and a PLC program.</summary>
+        /// and a PLC program with a module that drives a motor.</summary>
         private static TxDocument BuildStudy()
         {
             TxDocument document = new TxDocument(true);
@@ -79,6 +92,13 @@ namespace Host
                 clamp.CreatePoseSensor(new TxPlcDevicePoseSensorCreationData(pose, "Clamp_at_" + poseName));
                 program.CreateMoveToPoseSignal(new TxPlcMoveToPoseSignalCreationData("Clamp_to_" + poseName, pose));
             }
+            TxPlcExpressionBuilder motor = new TxPlcExpressionBuilder();
+            motor.Add(program.CreatePlcInputSignal(new TxPlcInputSignalCreationData("Start")));
+            motor.Add(TxPlcExpressionOperator.AND);
+            motor.Add(TxPlcExpressionOperator.NOT);
+            motor.Add(program.CreatePlcInputSignal(new TxPlcInputSignalCreationData("Stop")));
+            program.CreateModule(new TxPlcModuleCreationData("Conveyor"))
+                .AddEntry(program.CreatePlcOutputSignal(new TxPlcOutputSignalCreationData("Motor")), motor.Expression);
             TxDevice gripper = document.PhysicalRoot.AddObject(new TxDevice("Gripper", "PR.Tools.gripper_01"));
             gripper.AddPose("OPEN");
             gripper.AddPose("CLOSE");
@@ -118,6 +138,10 @@ namespace Host
                 string signal = obj.GetType().GetProperty("StartingSignal")?.GetValue(obj) is ITxObject start
                     ? " start signal: " + start.Name : "";
                 Console.WriteLine("{0}{1} [{2}] {3}{4}", new string(' ', 2 * depth), obj.Name, obj.GetType().Name, obj.Id, signal);
+                foreach (ITxPlcModuleExpression entry in (obj as ITxPlcModule)?.PlcEntries.OfType<ITxPlcModuleExpression>() ?? new ITxPlcModuleExpression[0])
+                {
+                    Console.WriteLine("{0}  {1} := {2}", new string(' ', 2 * depth), entry.ResultSignal?.Name, entry.Expression);
+                }
             }
             TxViewersManager viewers = TxApplication.ViewersManager;
             foreach (TxViewerControl viewer in viewers.OpenViewers)

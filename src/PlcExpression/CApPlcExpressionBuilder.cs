@@ -257,7 +257,7 @@ namespace SolroTor.PlcExpression
                     insideQuatationMarks = !insideQuatationMarks;
                 }
 
-                if (!insideQuatationMarks)
+                if (!insideQuatationMarks && (char.IsWhiteSpace(toParse[i]) || m_syntaxProvider.IsOperator(toParse[i].ToString()) || IsQuatationMark(toParse[i]) || IsComma(toParse[i])))
                 {
                     startPos = i + 1;
                 }

@@ -152,9 +152,21 @@ namespace Tecnomatix.Engineering
 
         public event TxDocumentCollection_StudyModeChangingEventHandler StudyModeChanging;
 
+        /// <summary>Tells each listener in turn; as the host does, a listener that fails is logged and the
+        /// study opens all the same.</summary>
         internal void RaiseDocumentLoaded()
         {
-            DocumentLoaded?.Invoke(this, new TxDocumentCollection_DocumentLoadedEventArgs());
+            foreach (TxDocumentCollection_DocumentLoadedEventHandler handler in DocumentLoaded?.GetInvocationList() ?? new System.Delegate[0])
+            {
+                try
+                {
+                    handler(this, new TxDocumentCollection_DocumentLoadedEventArgs());
+                }
+                catch (System.Exception e)
+                {
+                    TxApplication.LogWriter.WriteExceptionLine(e);
+                }
+            }
         }
 
         internal void RaiseStudyModeChanging()

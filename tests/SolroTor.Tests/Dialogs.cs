@@ -24,7 +24,7 @@ namespace SolroTor.Tests
             Find<Button>(form, button).PerformClick();
         }
 
-        /// <summary>Runs the action; a file dialog it shows gets the path typed in and Open clicked.</summary>
+        /// <summary>Runs the action; a file dialog it shows gets the path typed in and Open (or Save) clicked.</summary>
         public static void ChoosingFile(string path, Action action)
         {
             using (ModalAnswers answers = new ModalAnswers())
@@ -32,7 +32,7 @@ namespace SolroTor.Tests
                 answers.OnDialog = form =>
                 {
                     form.Controls.OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).Last().Text = path;
-                    form.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick();
+                    form.Controls.OfType<Button>().Single(b => b.Text == "Open" || b.Text == "Save").PerformClick();
                 };
                 action();
             }
