@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using APIOBJLib;
 using COMMANDPARAMSLib;
 using Tecnomatix.Engineering;
+using SolroTor.PlcExpression;
 using Tecnomatix.Engineering.PrivateImplementationDetails;
 using Xunit;
 
@@ -169,6 +170,21 @@ namespace SolroTor.Tests
             new CCoExportPlcModuleCmd().Execute(new CoMultipleObjectParamsClass(new TApiObjCollectionClass { TApiObjClass.Of(modules[0]) }));
 
             Assert.False(File.Exists(s_file));
+        }
+
+        [Fact]
+        public void ExpressionElementsFollowTheSignalsOfTheCurrentProgram()
+        {
+            TxPlcProgram program = Study.Open();
+            CApPlcExpressionElementsFactory elements = CApPlcExpressionElementsFactory.Instance;
+            TxPlcInputSignal start = Input(program, "Start", TxPlcSignalDataType.Bool);
+            TxPlcInputSignal stop = Input(program, "Stop", TxPlcSignalDataType.Bool);
+
+            start.Name = "Go";
+            stop.Delete();
+
+            Assert.Equal(new[] { "Go" }, elements.Signals.Select(s => s.Name));
+            Assert.Equal(new[] { "EdgeDetection", "Negation", "LatchSet", "LatchReset" }, elements.Functions.Select(f => f.Name));
         }
     }
 }
