@@ -25,6 +25,7 @@ namespace SolroTor
         public override void Execute(object cmdParams)
         {
             TxApplication.ActiveUndoManager.StartTransaction();
+            m_logicBehavior = null;
 
             // Set units
             TxLinearUnitEnumEx linearUnitOption = TxLinearUnitEnumEx.TxGeneralLinearUnit_Millimeters;
@@ -72,6 +73,12 @@ namespace SolroTor
                 EngineeringInternalExtension.TxLogicResourceEx.ConnectLogicResource(lrComponent);
                 TxPlcLogicBehaviorCreationData lbCreatationData = new TxPlcLogicBehaviorCreationData("Logic Behavior");
                 m_logicBehavior = lrLogic.CreateLogicBehavior(lbCreatationData);
+            }
+            if (m_logicBehavior == null)
+            {
+                // No logic behavior was created, so no editor will end the transaction.
+                TxApplication.ActiveUndoManager.EndTransaction();
+                return;
             }
 
             // Set logic behavior units

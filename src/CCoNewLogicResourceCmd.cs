@@ -4,7 +4,8 @@
  * IsTcAnyPlatform is true or through the ComponentOperations.NewResource command. It then connects
  * the resource to the database, converts it to a logic resource, gives it a logic behavior whose
  * units follow the application's unit options, and shows the editor window without blocking. The
- * transaction is closed in lbDlg_Closed, so creation and editing form one undo step.
+ * transaction is closed in lbDlg_Closed, so creation and editing form one undo step (or at once
+ * when no resource was created).
  * m_logicResource carries the created object between the two methods, so closing without OK or
  * Apply deletes it.
  */
@@ -56,8 +57,9 @@ namespace SolroTor
         public override void Execute(object cmdParams)
         {
             // The matching EndTransaction is in lbDlg_Closed, which runs only after the editor
-            // window closes.
+            // window closes, or at the end when no resource was created.
             TxApplication.ActiveUndoManager.StartTransaction();
+            m_logicResource = null;
 
             // check for TCx platform
             if (Tecnomatix.Engineering.PrivateImplementationDetails.TxTcUtilities.IsTcAnyPlatform)
@@ -94,8 +96,8 @@ namespace SolroTor
 
                 // execute the new resource command
                 TxApplication.CommandsManager.ExecuteCommand("ComponentOperations.NewResource", newLogicResource);
-                // Read after ExecuteCommand returns; when it is null the rest of Execute does
-                // nothing.
+                // Read after ExecuteCommand returns; when it is null the rest of Execute only ends
+                // the undo transaction.
                 m_logicResource = newLogicResource.CreatedObject;
             }
 
@@ -164,6 +166,11 @@ namespace SolroTor
                 // the undo transaction still open while the editor stays up.
                 lbDlg.Closed += new EventHandler(lbDlg_Closed);
                 lbDlg.Show();
+            }
+            else
+            {
+                // No resource was created, so no editor will end the transaction.
+                TxApplication.ActiveUndoManager.EndTransaction();
             }
         }
 

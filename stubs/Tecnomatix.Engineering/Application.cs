@@ -131,11 +131,27 @@ namespace Tecnomatix.Engineering
     /// <summary>Runs host commands by id. The stand-in only says that it was asked to.</summary>
     public class TxCommandsManager
     {
+        /// <summary>Runs the host's command: ComponentOperations.NewResource creates a resource of the
+        /// given nice name under the physical root and hands it back; other commands only say that they
+        /// were asked to run.</summary>
         public bool ExecuteCommand(string commandId, object cmdParams)
         {
             TxCommandManager.Executed.Add(commandId);
             System.Console.WriteLine("Host command {0} asked to run.", commandId);
-            return false;
+            EngineeringInternalExtension.CommandParameters.TxNewPartResourceParametersEx newResource =
+                cmdParams as EngineeringInternalExtension.CommandParameters.TxNewPartResourceParametersEx;
+            if (commandId != "ComponentOperations.NewResource" || newResource == null)
+            {
+                return false;
+            }
+            TxPhysicalRoot root = TxApplication.ActiveDocument.PhysicalRoot;
+            string name = newResource.TypeNiceName;
+            for (int i = 1; root.GetAllDescendants(new TxTypeFilter(typeof(ITxObject))).Any(o => o.Name == name); i++)
+            {
+                name = newResource.TypeNiceName + i;
+            }
+            newResource.CreatedObject = root.AddObject(new TxComponent(name));
+            return true;
         }
     }
 
@@ -214,13 +230,22 @@ namespace Tecnomatix.Engineering
             Centimeter,
             Meter,
             Inch,
-            Foot
+            Foot,
+            Decimeter,
+            Micron,
+            Yard,
+            Millimeters = Millimeter,
+            Meters = Meter,
+            Inches = Inch,
+            Feet = Foot
         }
 
         public enum TxAngularUnit
         {
             Degree,
-            Radians
+            Radians,
+            Degrees = Degree,
+            Radian = Radians
         }
 
         public TxLinearUnit LinearUnit { get; set; }

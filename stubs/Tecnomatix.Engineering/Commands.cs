@@ -30,6 +30,12 @@ namespace Tecnomatix.Engineering
         public virtual bool Licensed { get { return true; } }
     }
 
+    /// <summary>A command that stays enabled while the host is in a semi-modal mode.</summary>
+    public interface ITxSemiModalCommandBehavior
+    {
+        bool StayEnabledInSemiModalMode { get; }
+    }
+
     /// <summary>The host's licences. The stand-in holds none: every licence is false.</summary>
     public static class TxCommandLicenser
     {
@@ -46,6 +52,8 @@ namespace Tecnomatix.Engineering
         public static bool ConnectionMappingLicense { get { return false; } }
         public static bool ModuleEditorLicense { get { return false; } }
         public static bool ImportExportModuleLicense { get { return false; } }
+        public static bool NewLogicResourceLicense { get { return false; } }
+        public static bool LBEditorLicense { get { return false; } }
     }
 
     /// <summary>An error raised by the host.</summary>

@@ -91,7 +91,20 @@ namespace EngineeringInternalExtension
         TxLinearUnitEx_Centimeter = eTxLinearUnitEnumCentimeter,
         TxLinearUnitEx_Meter = eTxLinearUnitEnumMeter,
         TxLinearUnitEx_Inch = eTxLinearUnitEnumInch,
-        TxLinearUnitEx_Foot = eTxLinearUnitEnumFeet
+        TxLinearUnitEx_Foot = eTxLinearUnitEnumFeet,
+        eTxLinearUnitEnumDecimeter,
+        eTxLinearUnitEnumMicron,
+        eTxLinearUnitEnumYard,
+        TxLinearUnitEnum_Millimeters = eTxLinearUnitEnumMillimeter,
+        TxLinearUnitEnum_Centimeters = eTxLinearUnitEnumCentimeter,
+        TxLinearUnitEnum_Meters = eTxLinearUnitEnumMeter,
+        TxLinearUnitEnum_Decimeters = eTxLinearUnitEnumDecimeter,
+        TxLinearUnitEnum_Microns = eTxLinearUnitEnumMicron,
+        TxGeneralLinearUnit_Millimeters = eTxLinearUnitEnumMillimeter,
+        TxGeneralLinearUnit_Meters = eTxLinearUnitEnumMeter,
+        TxGeneralLinearUnit_Inches = eTxLinearUnitEnumInch,
+        TxGeneralLinearUnit_Feet = eTxLinearUnitEnumFeet,
+        TxGeneralLinearUnit_Yard = eTxLinearUnitEnumYard
     }
 
     public enum TxAngularUnitEnumEx
@@ -99,7 +112,42 @@ namespace EngineeringInternalExtension
         eTxAngularUnitEnumDegree,
         eTxAngularUnitEnumRadian,
         TxAngularUnitEx_Degree = eTxAngularUnitEnumDegree,
-        TxAngularUnitEx_Radian = eTxAngularUnitEnumRadian
+        TxAngularUnitEx_Radian = eTxAngularUnitEnumRadian,
+        TxAngularUnitEnum_Degrees = eTxAngularUnitEnumDegree,
+        TxAngularUnitEnum_Radians = eTxAngularUnitEnumRadian,
+        TxGeneralAngularUnit_Degrees = eTxAngularUnitEnumDegree,
+        TxGeneralAngularUnit_Radians = eTxAngularUnitEnumRadian
+    }
+
+    /// <summary>Connects a new resource to the study's database and layout; the stand-in's study
+    /// holds every object it creates already.</summary>
+    public static class TxComponentEx
+    {
+        public static void ConnectComponentToDatabase(ITxObject component)
+        {
+        }
+    }
+
+    /// <summary>Makes a resource a logic resource; every stand-in component is one already.</summary>
+    public static class TxLogicResourceEx
+    {
+        public static void ConnectLogicResource(ITxObject resource)
+        {
+        }
+    }
+
+    /// <summary>Resources of the team-center platform; the stand-in host is not on it.</summary>
+    public static class TxTcUtilities
+    {
+        public static bool CanCreateTcResource(ITxObjectCollection collection, DataTypes.TxTcResourceCreationDataEx data)
+        {
+            return false;
+        }
+
+        public static ITxObject CreateTcResource(ITxObjectCollection collection, DataTypes.TxTcResourceCreationDataEx data)
+        {
+            throw new TxException("The host is not on the team-center platform.");
+        }
     }
 
     public static class TxLogicBehaviorEx
@@ -311,6 +359,38 @@ namespace Tecnomatix.Engineering.PrivateImplementationDetails
     {
         /// <summary>The stand-in host is not on the team-center platform.</summary>
         public static bool IsTcAnyPlatform { get { return false; } }
+    }
+}
+
+namespace EngineeringInternalExtension.DataTypes
+{
+    /// <summary>What a team-center resource is created as.</summary>
+    public class TxTcResourceCreationDataEx
+    {
+        public TxTcResourceCreationDataEx(string name, string type)
+        {
+            Name = name;
+            Type = type;
+        }
+
+        public string Name { get; set; }
+
+        public string Type { get; set; }
+    }
+}
+
+namespace EngineeringInternalExtension.CommandParameters
+{
+    using Tecnomatix.Engineering;
+
+    /// <summary>The parameters of the host's new-resource command; it writes the resource it made back.</summary>
+    public class TxNewPartResourceParametersEx
+    {
+        public string Type { get; set; }
+
+        public string TypeNiceName { get; set; }
+
+        public ITxObject CreatedObject { get; set; }
     }
 }
 

@@ -18,6 +18,11 @@ namespace Tecnomatix.Engineering.Plc
         TxPlcLogicBehavior CreateLogicBehavior(TxPlcLogicBehaviorCreationData data);
     }
 
+    /// <summary>An object that can become a logic resource.</summary>
+    public interface ITxPlcLogicResourceCreation
+    {
+    }
+
     public class TxPlcLogicBehaviorCreationData
     {
         public TxPlcLogicBehaviorCreationData() : this("Logic Behavior")

@@ -253,7 +253,7 @@ namespace Tecnomatix.Engineering
     /// <summary>A resource of the study. It can hold a logic behaviour, and its 3D data lies in a
     /// folder under <see cref="TxApplication.SystemRootDirectory"/>.</summary>
     public class TxComponent : TxObjectCollection, ITxComponent, ITxStorable, ITxProcessModelObject,
-        ITxPlcLogicResource, ITxPlcLogicBehaviorCreation
+        ITxPlcLogicResource, ITxPlcLogicBehaviorCreation, ITxPlcLogicResourceCreation
     {
         public TxComponent(string name, string id = null) : base(name, id)
         {
