@@ -9,7 +9,7 @@ using System.Collections;
 using Tecnomatix.Engineering;
 using Tecnomatix.Engineering.PrivateImplementationDetails;
 using Tecnomatix.Engineering.Utilities;
-using CApImportAMLLogger;
+using static SolroTor.ImportAML.CApImportAMLLogger;
 
 namespace SolroTor.ImportAML
 {

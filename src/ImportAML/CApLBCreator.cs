@@ -1,4 +1,4 @@
-using CApImportAMLLogger;
+using static SolroTor.ImportAML.CApImportAMLLogger;
 using EngineeringInternalExtension;
 using EngineeringInternalExtension.CommandParameters;
 using EngineeringInternalExtension.DataTypes;

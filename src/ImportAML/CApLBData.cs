@@ -226,89 +226,56 @@ namespace SolroTor.ImportAML
                 {
                     if (conversionResult = supportedOperators.ContainsKey(operand))
                     {
-                        if (plcExpressionBuilder.TryAdd(supportedOperators[operand]))
-                        {
-                            plcExpressionBuilder.Add(supportedOperators[operand]);
-                        }
+                        conversionResult = plcExpressionBuilder.TryAdd(supportedOperators[operand]);
                     }
                     else if (conversionResult = ((foundVar = GetEntryByName(operand)) != null))
                     {
                         if (foundVar.IsImported())
                         {
-                            if (plcExpressionBuilder.TryAdd(foundVar.CreatedPlcElement as ITxPlcLogicBehaviorEntry))
-                            {
-                                plcExpressionBuilder.Add(foundVar.CreatedPlcElement as ITxPlcLogicBehaviorEntry);
-                            }
+                            conversionResult = plcExpressionBuilder.TryAdd(foundVar.CreatedPlcElement as ITxPlcLogicBehaviorEntry);
                         }
                     }
                     else if (conversionResult = ((foundVar = GetParameterByName(operand)) != null))
                     {
                         if (foundVar.IsImported())
                         {
-                            if (plcExpressionBuilder.TryAdd(foundVar.CreatedPlcElement as ITxPlcLogicBehaviorParameter))
-                            {
-                                plcExpressionBuilder.Add(foundVar.CreatedPlcElement as ITxPlcLogicBehaviorParameter);
-                            }
+                            conversionResult = plcExpressionBuilder.TryAdd(foundVar.CreatedPlcElement as ITxPlcLogicBehaviorParameter);
                         }
                     }
                     else if (conversionResult = ((foundVar = GetConstantByName(operand)) != null))
                     {
                         if (foundVar.IsImported())
                         {
-                            if (plcExpressionBuilder.TryAdd(foundVar.CreatedPlcElement as ITxPlcLogicBehaviorConstant))
-                            {
-                                plcExpressionBuilder.Add(foundVar.CreatedPlcElement as ITxPlcLogicBehaviorConstant);
-                            }
+                            conversionResult = plcExpressionBuilder.TryAdd(foundVar.CreatedPlcElement as ITxPlcLogicBehaviorConstant);
                         }
                     }
                     else if (conversionResult = CApLBDataConstant.ConvertStringValueToPlcValue(operand, TxPlcHardwareType.Bool, out plcValue))
                     {
-                        if (plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Bool, plcValue))
-                        {
-                            plcExpressionBuilder.Add(TxPlcSignalDataType.Bool, plcValue);
-                        }
+                        conversionResult = plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Bool, plcValue);
                     }
                     else if (conversionResult = CApLBDataConstant.ConvertStringValueToPlcValue(operand, TxPlcHardwareType.Byte, out plcValue))
                     {
-                        if (plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Byte, plcValue))
-                        {
-                            plcExpressionBuilder.Add(TxPlcSignalDataType.Byte, plcValue);
-                        }
+                        conversionResult = plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Byte, plcValue);
                     }
                     else if (conversionResult = CApLBDataConstant.ConvertStringValueToPlcValue(operand, TxPlcHardwareType.Word, out plcValue))
                     {
-                        if (plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Word, plcValue))
-                        {
-                            plcExpressionBuilder.Add(TxPlcSignalDataType.Word, plcValue);
-                        }
+                        conversionResult = plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Word, plcValue);
                     }
                     else if (conversionResult = CApLBDataConstant.ConvertStringValueToPlcValue(operand, TxPlcHardwareType.DWord, out plcValue))
                     {
-                        if (plcExpressionBuilder.TryAdd(TxPlcSignalDataType.DWord, plcValue))
-                        {
-                            plcExpressionBuilder.Add(TxPlcSignalDataType.DWord, plcValue);
-                        }
+                        conversionResult = plcExpressionBuilder.TryAdd(TxPlcSignalDataType.DWord, plcValue);
                     }
                     else if (conversionResult = CApLBDataConstant.ConvertStringValueToPlcValue(operand, TxPlcHardwareType.Int, out plcValue))
                     {
-                        if (plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Int, plcValue))
-                        {
-                            plcExpressionBuilder.Add(TxPlcSignalDataType.Int, plcValue);
-                        }
+                        conversionResult = plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Int, plcValue);
                     }
                     else if (conversionResult = CApLBDataConstant.ConvertStringValueToPlcValue(operand, TxPlcHardwareType.DInt, out plcValue))
                     {
-                        if (plcExpressionBuilder.TryAdd(TxPlcSignalDataType.DInt, plcValue))
-                        {
-                            plcExpressionBuilder.Add(TxPlcSignalDataType.DInt, plcValue);
-                        }
+                        conversionResult = plcExpressionBuilder.TryAdd(TxPlcSignalDataType.DInt, plcValue);
                     }
                     else if (conversionResult = CApLBDataConstant.ConvertStringValueToPlcValue(operand, TxPlcHardwareType.Float, out plcValue))
                     {
-                        if (plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Float, plcValue))
-                        {
-                            plcExpressionBuilder.Add(TxPlcSignalDataType.Float, plcValue);
-                        }
+                        conversionResult = plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Float, plcValue);
                     }
                 }
                 catch (System.Exception)

@@ -31,6 +31,9 @@ namespace Tecnomatix.Engineering
 
         public static TxSelection ActiveSelection { get { return m_selection; } }
 
+        /// <summary>The host's key under the current user's registry.</summary>
+        public static string RegistryPath { get; } = @"Software\SolroTorHost";
+
         public static TxDocumentCollection DocumentCollection { get; } = new TxDocumentCollection();
 
         public static TxCommandsManager CommandsManager { get; } = new TxCommandsManager();
@@ -132,8 +135,8 @@ namespace Tecnomatix.Engineering
     public class TxCommandsManager
     {
         /// <summary>Runs the host's command: ComponentOperations.NewResource creates a resource of the
-        /// given nice name under the physical root and hands it back; other commands only say that they
-        /// were asked to run.</summary>
+        /// given nice name in the one selected collection (else under the physical root) and hands it
+        /// back; other commands only say that they were asked to run.</summary>
         public bool ExecuteCommand(string commandId, object cmdParams)
         {
             TxCommandManager.Executed.Add(commandId);
@@ -144,7 +147,9 @@ namespace Tecnomatix.Engineering
             {
                 return false;
             }
-            TxPhysicalRoot root = TxApplication.ActiveDocument.PhysicalRoot;
+            TxObjectList selection = TxApplication.ActiveSelection.GetItems();
+            TxObjectCollection root = selection.Count == 1 && selection[0] is TxObjectCollection
+                ? (TxObjectCollection)selection[0] : TxApplication.ActiveDocument.PhysicalRoot;
             string name = newResource.TypeNiceName;
             for (int i = 1; root.GetAllDescendants(new TxTypeFilter(typeof(ITxObject))).Any(o => o.Name == name); i++)
             {

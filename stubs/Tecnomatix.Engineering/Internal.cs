@@ -104,7 +104,12 @@ namespace EngineeringInternalExtension
         TxGeneralLinearUnit_Meters = eTxLinearUnitEnumMeter,
         TxGeneralLinearUnit_Inches = eTxLinearUnitEnumInch,
         TxGeneralLinearUnit_Feet = eTxLinearUnitEnumFeet,
-        TxGeneralLinearUnit_Yard = eTxLinearUnitEnumYard
+        TxGeneralLinearUnit_Yard = eTxLinearUnitEnumYard,
+        Millimeter = eTxLinearUnitEnumMillimeter,
+        Meter = eTxLinearUnitEnumMeter,
+        Inch = eTxLinearUnitEnumInch,
+        Foot = eTxLinearUnitEnumFeet,
+        Micron = eTxLinearUnitEnumMicron
     }
 
     public enum TxAngularUnitEnumEx
@@ -116,7 +121,17 @@ namespace EngineeringInternalExtension
         TxAngularUnitEnum_Degrees = eTxAngularUnitEnumDegree,
         TxAngularUnitEnum_Radians = eTxAngularUnitEnumRadian,
         TxGeneralAngularUnit_Degrees = eTxAngularUnitEnumDegree,
-        TxGeneralAngularUnit_Radians = eTxAngularUnitEnumRadian
+        TxGeneralAngularUnit_Radians = eTxAngularUnitEnumRadian,
+        Degree = eTxAngularUnitEnumDegree,
+        Radian = eTxAngularUnitEnumRadian
+    }
+
+    /// <summary>The do-not-show-again answers; the stand-in keeps none, so there is nothing to forget.</summary>
+    public static class TxDoNotShowThisMessageAgainMessageBoxEx
+    {
+        public static void CleanRegistry(string id)
+        {
+        }
     }
 
     /// <summary>Connects a new resource to the study's database and layout; the stand-in's study
@@ -405,6 +420,28 @@ namespace EngineeringInternalExtension.Options
 
 // Namespaces that the plug-in imports but takes nothing from.
 namespace EngineeringInternalExtension.ModelObjects
+{
+    internal static class NamespaceHolder
+    {
+    }
+}
+
+namespace EngineeringInternalExtension.Utilities
+{
+    using System.Windows.Forms;
+    using Tecnomatix.Engineering;
+
+    /// <summary>A message box the user can tell not to show again; the stand-in always shows it.</summary>
+    public static class TxDoNotShowAgainMessageBox
+    {
+        public static DialogResult Show(string text, string caption, string id)
+        {
+            return TxMessageBox.Show(text, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+        }
+    }
+}
+
+namespace EngineeringInternalExtension.Plc
 {
     internal static class NamespaceHolder
     {

@@ -682,22 +682,22 @@ namespace Tecnomatix.Engineering.Plc
         public TxPlcHardwareType HardwareType { get; set; }
     }
 
-    public class TxPlcLogicBehaviorEntryCreationData
+    public class TxPlcLogicBehaviorEntryCreationData : TxObjectCreationData
     {
+        public TxPlcLogicBehaviorEntryCreationData()
+        {
+        }
+
         public TxPlcLogicBehaviorEntryCreationData(string name)
         {
             Name = name;
         }
 
-        public string Name { get; set; }
-
         public TxPlcHardwareType HardwareType { get; set; }
     }
 
-    public class TxPlcLogicBehaviorExitCreationData
+    public class TxPlcLogicBehaviorExitCreationData : TxObjectCreationData
     {
-        public string Name { get; set; }
-
         public TxPlcHardwareType HardwareType { get; set; }
     }
 

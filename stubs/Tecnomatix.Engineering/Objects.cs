@@ -97,6 +97,20 @@ namespace Tecnomatix.Engineering
         }
     }
 
+    /// <summary>The stand-in's base for the data of new objects: their name.</summary>
+    public class TxObjectCreationData
+    {
+        public string Name { get; set; }
+    }
+
+    /// <summary>A resource made of other resources.</summary>
+    public class TxCompoundResource : TxObjectCollection
+    {
+        public TxCompoundResource(string name, string id = null) : base(name, id)
+        {
+        }
+    }
+
     /// <summary>A typed list of objects.</summary>
     public class TxObjectList<T> : List<T>
     {

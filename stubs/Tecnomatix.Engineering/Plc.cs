@@ -128,7 +128,9 @@ namespace Tecnomatix.Engineering
         /// <summary>The value of a joint-distance sensor, in the data type the PLC reads it.</summary>
         TxPlcHardwareType_GenericIO = 101,
         /// <summary>The on/off input of a joint-value sensor.</summary>
-        TxPlcHardwareType_DigitalInput = 102
+        TxPlcHardwareType_DigitalInput = 102,
+        Float = Real,
+        Undefined = NoHardware
     }
 
     /// <summary>The data type of a PLC signal. The project's files spell it several ways; each
@@ -153,6 +155,7 @@ namespace Tecnomatix.Engineering
         Sint,
         Boolean = Bool,
         Bit = Bool,
+        Float = Real,
         DWord = Dword,
         DInt = Dint,
         eTypeBool = Bool,

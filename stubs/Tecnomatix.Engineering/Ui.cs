@@ -2,6 +2,7 @@
 // not the product's code. They write their text to standard output and answer without a user.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Tecnomatix.Engineering
@@ -60,5 +61,20 @@ namespace Tecnomatix.Engineering.Utilities
                 Console.WriteLine("  " + line);
             }
         }
+
+        /// <summary>Shows the errors and warnings: each key with the items listed under it.</summary>
+        public static void ShowDialog(string title, string message, System.Collections.Hashtable errors, System.Collections.Hashtable warnings, bool modal)
+        {
+            List<string> lines = new List<string>();
+            foreach (System.Collections.Hashtable table in new[] { errors, warnings })
+            {
+                foreach (System.Collections.DictionaryEntry entry in table)
+                {
+                    lines.Add(entry.Key + ": " + string.Join(", ", ((System.Collections.IEnumerable)entry.Value).Cast<object>()));
+                }
+            }
+            Show(title, message, lines.ToArray(), modal);
+        }
     }
+
 }
