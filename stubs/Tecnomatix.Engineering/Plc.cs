@@ -77,12 +77,12 @@ namespace Tecnomatix.Engineering
 
         public TxPlcOutputSignal CreatePlcOutputSignal(TxPlcOutputSignalCreationData data)
         {
-            return data.Apply(AddObject(new TxPlcOutputSignal(data.Name)));
+            return AddObject(data.Apply(new TxPlcOutputSignal(data.Name)));
         }
 
         public TxPlcInputSignal CreatePlcInputSignal(TxPlcInputSignalCreationData data)
         {
-            return data.Apply(AddObject(new TxPlcInputSignal(data.Name)));
+            return AddObject(data.Apply(new TxPlcInputSignal(data.Name)));
         }
 
         public TxPlcToRobotSignal CreateToRobotSignal(TxPlcToRobotSignalCreationData data)
