@@ -273,7 +273,7 @@ namespace SolroTor.ImportAML
                     {
                         conversionResult = plcExpressionBuilder.TryAdd(TxPlcSignalDataType.DInt, plcValue);
                     }
-                    else if (conversionResult = CApLBDataConstant.ConvertStringValueToPlcValue(operand, TxPlcHardwareType.Float, out plcValue))
+                    else if (conversionResult = CApLBDataConstant.ConvertStringValueToPlcValue(operand, TxPlcHardwareType.Real, out plcValue))
                     {
                         conversionResult = plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Float, plcValue);
                     }

@@ -70,7 +70,7 @@ namespace SolroTor.ImportAML
                             isStringValueOk = plcValue.DIntValue.ToString().Equals(stringValue, System.StringComparison.OrdinalIgnoreCase);
                         }
                         break;
-                    case TxPlcHardwareType.Float:
+                    case TxPlcHardwareType.Real:
                         float floatValue;
                         if (float.TryParse(stringValue, out floatValue))
                         {
@@ -112,7 +112,7 @@ namespace SolroTor.ImportAML
                     case TxPlcHardwareType.DInt:
                         plcValue.DIntValue = 0;
                         break;
-                    case TxPlcHardwareType.Float:
+                    case TxPlcHardwareType.Real:
                         plcValue.RealValue = 0.0f;
                         break;
                     default:

@@ -358,14 +358,64 @@ namespace Tecnomatix.Engineering
         }
     }
 
+    public class TxSimulationPlayer_SignificantTimeReachedEventArgs : System.EventArgs
+    {
+    }
+
+    public delegate void TxSimulationPlayer_SignificantTimeReachedEventHandler(object sender, TxSimulationPlayer_SignificantTimeReachedEventArgs args);
+
+    public class TxSimulationPlayer_SimulationStoppedEventArgs : System.EventArgs
+    {
+    }
+
+    public delegate void TxSimulationPlayer_SimulationStoppedEventHandler(object sender, TxSimulationPlayer_SimulationStoppedEventArgs args);
+
+    /// <summary>The simulation: whether it runs, its time, and the values of signals and LB elements
+    /// now and at the previous significant time (the host's part sets them and advances the time).</summary>
     public class TxSimulationPlayer
     {
+        private Dictionary<ITxObject, TxPlcValue> m_values = new Dictionary<ITxObject, TxPlcValue>();
+        private Dictionary<ITxObject, TxPlcValue> m_previousValues = new Dictionary<ITxObject, TxPlcValue>();
+
         /// <summary>Whether a simulation runs (the host's part sets it).</summary>
         public bool Running { get; set; }
+
+        public double CurrentTime { get; private set; }
+
+        public event TxSimulationPlayer_SignificantTimeReachedEventHandler SignificantTimeReached;
+
+        public event TxSimulationPlayer_SimulationStoppedEventHandler SimulationStopped;
 
         public bool IsSimulationRunning()
         {
             return Running;
+        }
+
+        /// <summary>Sets the value of a signal or LB element at the current time.</summary>
+        public void SetValue(ITxObject obj, TxPlcValue value)
+        {
+            m_values[obj] = value;
+        }
+
+        /// <summary>The value now or at the previous significant time; false (zero) when never set.</summary>
+        internal TxPlcValue GetValue(ITxObject obj, bool previous)
+        {
+            TxPlcValue value;
+            return (previous ? m_previousValues : m_values).TryGetValue(obj, out value) ? value : new TxPlcValue();
+        }
+
+        /// <summary>Moves the simulation to a significant time: today's values become the previous ones.</summary>
+        public void ReachSignificantTime(double time)
+        {
+            m_previousValues = new Dictionary<ITxObject, TxPlcValue>(m_values);
+            CurrentTime = time;
+            SignificantTimeReached?.Invoke(this, new TxSimulationPlayer_SignificantTimeReachedEventArgs());
+        }
+
+        public void Stop()
+        {
+            Running = false;
+            SimulationStopped?.Invoke(this, new TxSimulationPlayer_SimulationStoppedEventArgs());
         }
     }
 

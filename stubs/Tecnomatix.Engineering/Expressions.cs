@@ -66,6 +66,35 @@ namespace Tecnomatix.Engineering
 
         public float RealValue { get { return Convert.ToSingle(m_value); } set { m_value = value; } }
 
+        public int CharValue { get { return Convert.ToInt32(Number); } }
+
+        public long LIntValue { get { return Convert.ToInt64(Number); } }
+
+        public double LRealValue { get { return Number; } }
+
+        public ulong LWordNumericValue { get { return Convert.ToUInt64(Number); } }
+
+        public sbyte SIntValue { get { return Convert.ToSByte(Number); } }
+
+        public uint UDIntValue { get { return Convert.ToUInt32(Number); } }
+
+        public ushort UIntValue { get { return Convert.ToUInt16(Number); } }
+
+        public ulong ULIntValue { get { return Convert.ToUInt64(Number); } }
+
+        public byte USIntValue { get { return Convert.ToByte(Number); } }
+
+        /// <summary>The value as a number; true is 1.</summary>
+        internal double Number { get { return m_value is bool ? ((bool)m_value ? 1 : 0) : Convert.ToDouble(m_value); } }
+
+        /// <summary>A value of a number, as a bool when the type is Bool.</summary>
+        internal static TxPlcValue Of(double number, TxPlcHardwareType type)
+        {
+            TxPlcValue value = new TxPlcValue();
+            value.m_value = type == TxPlcHardwareType.Bool ? (object)(number != 0) : type == TxPlcHardwareType.Real ? (object)(float)number : number;
+            return value;
+        }
+
         /// <summary>The value as the type that holds the hardware type.</summary>
         public object GetValueByType(TxPlcHardwareType type)
         {
@@ -128,6 +157,9 @@ namespace Tecnomatix.Engineering
         public TxPlcExpressionFunctionType FunctionType;
         public List<TxPlcExpression> Parameters;
 
+        /// <summary>The state of a latch function call.</summary>
+        public bool Latched;
+
         /// <summary>The token as the user reads it; operands whose names would split are quoted.</summary>
         public string Text
         {
@@ -173,15 +205,205 @@ namespace Tecnomatix.Engineering
         }
     }
 
+    /// <summary>A node of an expression's syntax tree: the token range it covers, whether that range
+    /// is wrapped in parentheses, and its operator and operands (none for a single token).</summary>
+    internal class TxPlcExpressionNode
+    {
+        public int Start;
+        public int End;
+        public bool Parenthesized;
+        public TxPlcExpressionToken Operator;
+        public List<TxPlcExpressionNode> Operands = new List<TxPlcExpressionNode>();
+
+        private static readonly Dictionary<TxPlcExpressionOperator, int> s_precedence = new Dictionary<TxPlcExpressionOperator, int>
+        {
+            { TxPlcExpressionOperator.OR, 1 }, { TxPlcExpressionOperator.XOR, 2 }, { TxPlcExpressionOperator.AND, 3 },
+            { TxPlcExpressionOperator.EQUAL_TO, 4 }, { TxPlcExpressionOperator.GREATER, 4 }, { TxPlcExpressionOperator.LESS, 4 },
+            { TxPlcExpressionOperator.ADD, 5 }, { TxPlcExpressionOperator.NEG, 5 },
+            { TxPlcExpressionOperator.MULTIPLIES, 6 }, { TxPlcExpressionOperator.DIVIDES, 6 }
+        };
+
+        /// <summary>Parses the tokens (a complete expression) by operator precedence.</summary>
+        public static TxPlcExpressionNode Parse(List<TxPlcExpressionToken> tokens)
+        {
+            int position = 0;
+            return tokens.Count == 0 ? null : ParseBinary(tokens, ref position, 1);
+        }
+
+        private static TxPlcExpressionNode ParseBinary(List<TxPlcExpressionToken> tokens, ref int position, int minimum)
+        {
+            TxPlcExpressionNode left = ParseUnary(tokens, ref position);
+            int precedence;
+            while (position < tokens.Count && tokens[position].Kind == TxPlcExpressionTokenKind.Operator
+                && s_precedence.TryGetValue(tokens[position].Operator, out precedence) && precedence >= minimum)
+            {
+                TxPlcExpressionToken op = tokens[position++];
+                TxPlcExpressionNode right = ParseBinary(tokens, ref position, precedence + 1);
+                left = new TxPlcExpressionNode { Start = left.Start, End = right.End, Operator = op, Operands = { left, right } };
+            }
+            return left;
+        }
+
+        private static TxPlcExpressionNode ParseUnary(List<TxPlcExpressionToken> tokens, ref int position)
+        {
+            TxPlcExpressionToken token = tokens[position];
+            int start = position++;
+            if (token.Kind != TxPlcExpressionTokenKind.Operator)
+            {
+                return new TxPlcExpressionNode { Start = start, End = position };
+            }
+            if (token.Operator == TxPlcExpressionOperator.PARENTHESES_OPENING)
+            {
+                TxPlcExpressionNode inner = ParseBinary(tokens, ref position, 1);
+                position++;
+                if (inner.Parenthesized)
+                {
+                    inner = new TxPlcExpressionNode { Operands = { inner } };
+                }
+                inner.Start = start;
+                inner.End = position;
+                inner.Parenthesized = true;
+                return inner;
+            }
+            TxPlcExpressionNode operand = ParseUnary(tokens, ref position);
+            return new TxPlcExpressionNode { Start = start, End = operand.End, Operator = token, Operands = { operand } };
+        }
+    }
+
     /// <summary>A PLC expression: a checked list of tokens.</summary>
     public class TxPlcExpression : ITxExpression
     {
+        private TxPlcValue m_value;
+
         internal TxPlcExpression(IEnumerable<TxPlcExpressionToken> tokens)
         {
             Tokens = tokens.ToList();
         }
 
         internal List<TxPlcExpressionToken> Tokens { get; private set; }
+
+        public string ExpressionString { get { return ToString(); } }
+
+        /// <summary>While set, the value read last is read again; reading the value sets it.</summary>
+        public bool EvaluationLock { get; set; }
+
+        internal TxPlcExpressionNode Root { get { return TxPlcExpressionNode.Parse(Tokens); } }
+
+        /// <summary>The expression of the tokens that a node of its tree covers.</summary>
+        internal TxPlcExpression Part(TxPlcExpressionNode node)
+        {
+            return new TxPlcExpression(Tokens.GetRange(node.Start, node.End - node.Start));
+        }
+
+        /// <summary>The value at the simulation player's current time.</summary>
+        internal TxPlcValue Value
+        {
+            get
+            {
+                if (!EvaluationLock || m_value == null)
+                {
+                    TxPlcExpressionNode root = Root;
+                    m_value = root == null ? new TxPlcValue() : TxPlcValue.Of(Evaluate(root, false), TypeOf(root));
+                    EvaluationLock = true;
+                }
+                return m_value;
+            }
+        }
+
+        /// <summary>The hardware type of the node's value: comparisons and logic give Bool, arithmetic
+        /// gives Real when an operand is Real and else the type of its first operand.</summary>
+        internal TxPlcHardwareType TypeOf(TxPlcExpressionNode node)
+        {
+            if (node.Operator == null && node.Operands.Count == 1)
+            {
+                return TypeOf(node.Operands[0]);
+            }
+            if (node.Operator == null)
+            {
+                TxPlcExpressionToken token = Tokens[node.Start];
+                switch (token.Kind)
+                {
+                    case TxPlcExpressionTokenKind.Operand:
+                        ITxPlcSignal signal = token.Object as ITxPlcSignal;
+                        return signal != null ? (TxPlcHardwareType)(int)signal.DataType : ((ITxPlcLogicBehaviorElement)token.Object).HardwareType;
+                    case TxPlcExpressionTokenKind.Value:
+                        return (TxPlcHardwareType)(int)token.ValueType;
+                    default:
+                        return TxPlcHardwareType.Bool;
+                }
+            }
+            switch (node.Operator.Operator)
+            {
+                case TxPlcExpressionOperator.ADD:
+                case TxPlcExpressionOperator.MULTIPLIES:
+                case TxPlcExpressionOperator.DIVIDES:
+                case TxPlcExpressionOperator.NEG:
+                    return node.Operands.Any(o => TypeOf(o) == TxPlcHardwareType.Real) ? TxPlcHardwareType.Real : TypeOf(node.Operands[0]);
+                default:
+                    return TxPlcHardwareType.Bool;
+            }
+        }
+
+        /// <summary>The node's value as a number (true is 1), now or at the previous significant time.</summary>
+        private double Evaluate(TxPlcExpressionNode node, bool previous)
+        {
+            if (node.Operator == null)
+            {
+                return node.Operands.Count == 1 ? Evaluate(node.Operands[0], previous) : EvaluateToken(Tokens[node.Start], previous);
+            }
+            double first = Evaluate(node.Operands[0], previous);
+            if (node.Operands.Count == 1)
+            {
+                return node.Operator.Operator == TxPlcExpressionOperator.NOT ? (first == 0 ? 1 : 0) : -first;
+            }
+            double second = Evaluate(node.Operands[1], previous);
+            switch (node.Operator.Operator)
+            {
+                case TxPlcExpressionOperator.AND: return first != 0 && second != 0 ? 1 : 0;
+                case TxPlcExpressionOperator.OR: return first != 0 || second != 0 ? 1 : 0;
+                case TxPlcExpressionOperator.XOR: return (first != 0) != (second != 0) ? 1 : 0;
+                case TxPlcExpressionOperator.EQUAL_TO: return first == second ? 1 : 0;
+                case TxPlcExpressionOperator.GREATER: return first > second ? 1 : 0;
+                case TxPlcExpressionOperator.LESS: return first < second ? 1 : 0;
+                case TxPlcExpressionOperator.ADD: return first + second;
+                case TxPlcExpressionOperator.NEG: return first - second;
+                case TxPlcExpressionOperator.MULTIPLIES: return first * second;
+                default: return first / second;
+            }
+        }
+
+        /// <summary>A signal or LB element reads the simulation player; a value is itself; the functions
+        /// detect a rising edge, negate, or latch (set or reset first) in the call's own state.</summary>
+        private double EvaluateToken(TxPlcExpressionToken token, bool previous)
+        {
+            TxSimulationPlayer player = TxApplication.ActiveDocument.SimulationPlayer;
+            switch (token.Kind)
+            {
+                case TxPlcExpressionTokenKind.Operand:
+                    return player.GetValue(token.Object, previous).Number;
+                case TxPlcExpressionTokenKind.Value:
+                    return token.Value.Number;
+                case TxPlcExpressionTokenKind.Function:
+                    double[] values = token.Parameters.Select(p => p.Evaluate(p.Root, previous)).ToArray();
+                    switch (token.Name == null ? token.FunctionType : (TxPlcExpressionFunctionType)(-1))
+                    {
+                        case TxPlcExpressionFunctionType.EdgeDetection:
+                            return values[0] != 0 && token.Parameters[0].Evaluate(token.Parameters[0].Root, true) == 0 ? 1 : 0;
+                        case TxPlcExpressionFunctionType.Negation:
+                            return values[0] == 0 ? 1 : 0;
+                        case TxPlcExpressionFunctionType.LatchSet:
+                            token.Latched = values[0] != 0 || (values[1] == 0 && token.Latched);
+                            return token.Latched ? 1 : 0;
+                        case TxPlcExpressionFunctionType.LatchReset:
+                            token.Latched = values[1] == 0 && (values[0] != 0 || token.Latched);
+                            return token.Latched ? 1 : 0;
+                        default:
+                            return 0;
+                    }
+                default:
+                    return 0;
+            }
+        }
 
         /// <summary>Every token, those inside function parameters included.</summary>
         internal IEnumerable<TxPlcExpressionToken> AllTokens
@@ -592,8 +814,77 @@ namespace EngineeringInternalExtension
             return new TxObjectList(((TxPlcExpression)expression).AllTokens.Select(t => t.Object).OfType<ITxPlcSignal>().Distinct());
         }
 
+        public static bool IsFunction(this TxPlcExpression expression)
+        {
+            return expression.Tokens.Count == 1 && expression.Tokens[0].Kind == TxPlcExpressionTokenKind.Function;
+        }
+
+        public static List<ITxExpression> GetFunctionParameters(this TxPlcExpression expression)
+        {
+            return expression.IsFunction() ? expression.Tokens[0].Parameters.Cast<ITxExpression>().ToList() : new List<ITxExpression>();
+        }
+
+        /// <summary>The operands of the expression's outermost operator (inside its parentheses); none
+        /// for a single operand, value or function call.</summary>
+        public static List<ITxExpression> GetChildrenFromExpression(this TxPlcExpression expression)
+        {
+            TxPlcExpressionNode root = expression.Root;
+            return root == null ? new List<ITxExpression>() : root.Operands.Select(o => (ITxExpression)expression.Part(o)).ToList();
+        }
+
+        public static bool GetHasParethsFromExpression(this TxPlcExpression expression)
+        {
+            TxPlcExpressionNode root = expression.Root;
+            return root != null && root.Parenthesized;
+        }
+
+        public static TxPlcHardwareType GetValueTypeFromExpression(this TxPlcExpression expression)
+        {
+            TxPlcExpressionNode root = expression.Root;
+            return root == null ? TxPlcHardwareType.Bool : expression.TypeOf(root);
+        }
+
+        public static TxPlcValue GetValueFromExpression(this TxPlcExpression expression)
+        {
+            return expression.Value;
+        }
+
+        /// <summary>The kind of a single-token expression: PcmExprSignal, PcmExprLBEntry, PcmExprLBExit,
+        /// PcmExprLBAction, PcmExprLBInternalParam, PcmExprLBInternalConst, PcmExprConst, PcmExprFunction;
+        /// PcmExprOperator for the rest.</summary>
+        public static string GetTypeNameFromExpression(this TxPlcExpression expression)
+        {
+            TxPlcExpressionToken token = expression.Tokens.Count == 1 ? expression.Tokens[0] : null;
+            if (token == null)
+            {
+                return "PcmExprOperator";
+            }
+            switch (token.Kind)
+            {
+                case TxPlcExpressionTokenKind.Operand:
+                    return token.Object is ITxPlcSignal ? "PcmExprSignal" : token.Object is ITxPlcLogicBehaviorEntry ? "PcmExprLBEntry"
+                        : token.Object is ITxPlcLogicBehaviorExit ? "PcmExprLBExit" : token.Object is ITxPlcLogicBehaviorAction ? "PcmExprLBAction"
+                        : token.Object is ITxPlcLogicBehaviorConstant ? "PcmExprLBInternalConst" : "PcmExprLBInternalParam";
+                case TxPlcExpressionTokenKind.Function:
+                    return "PcmExprFunction";
+                default:
+                    return "PcmExprConst";
+            }
+        }
+
+        /// <summary>The function's name, the outermost operator, or the single token's text.</summary>
+        public static string GetNameFromExpression(this TxPlcExpression expression)
+        {
+            TxPlcExpressionNode root = expression.Root;
+            if (expression.IsFunction())
+            {
+                return expression.Tokens[0].Name ?? expression.Tokens[0].FunctionType.ToString();
+            }
+            return root == null ? "" : (root.Operator ?? expression.Tokens[root.Start]).Text;
+        }
+
         /// <summary>The elements of the logic behaviour that the expression reads, each once.</summary>
-        public static IEnumerable<ITxPlcLogicBehaviorElement> GetLogicBehaviorElementsFromExpression(this TxPlcExpression expression, TxPlcLogicBehavior logicBehavior)
+        public static List<ITxPlcLogicBehaviorElement> GetLogicBehaviorElementsFromExpression(this TxPlcExpression expression, TxPlcLogicBehavior logicBehavior)
         {
             return expression.AllTokens.Select(t => t.Object).OfType<ITxPlcLogicBehaviorElement>()
                 .Where(e => e.Collection == logicBehavior).Distinct().ToList();

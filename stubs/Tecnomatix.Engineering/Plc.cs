@@ -112,7 +112,8 @@ namespace Tecnomatix.Engineering
 
     /// <summary>The PLC data type of a logic-behaviour element. A data type shares its value with the
     /// signal data type of the same name (the plug-in compares them by value); the other kinds have
-    /// values of their own.</summary>
+    /// values of their own. Bool to Real have no second spelling: the plug-in parses their names, and
+    /// the name an aliased value prints is not fixed.</summary>
     public enum TxPlcHardwareType
     {
         NoHardware = -1,
@@ -129,8 +130,18 @@ namespace Tecnomatix.Engineering
         TxPlcHardwareType_GenericIO = 101,
         /// <summary>The on/off input of a joint-value sensor.</summary>
         TxPlcHardwareType_DigitalInput = 102,
-        Float = Real,
-        Undefined = NoHardware
+        /// <summary>A type that is none of the PLC basic types.</summary>
+        Undefined = -2,
+        TX_CHAR = TxPlcSignalDataType.Char,
+        TX_LWORD = TxPlcSignalDataType.Lword,
+        TX_LINT = TxPlcSignalDataType.Lint,
+        TX_LREAL = TxPlcSignalDataType.Lreal,
+        TX_USINT = TxPlcSignalDataType.Usint,
+        TX_UINT = TxPlcSignalDataType.Uint,
+        TX_UDINT = TxPlcSignalDataType.Udint,
+        TX_ULINT = TxPlcSignalDataType.Ulint,
+        TX_SINT = TxPlcSignalDataType.Sint,
+        Sint = TX_SINT
     }
 
     /// <summary>The data type of a PLC signal. The project's files spell it several ways; each
