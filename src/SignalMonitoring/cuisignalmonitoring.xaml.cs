@@ -67,6 +67,10 @@ namespace SolroTor.SignalMonitoring
         {
             InitializeComponent();
             c1FGWatchTree.AllowResizing = C1.WPF.FlexGrid.AllowResizing.Columns;
+            c1FGWatchTree.CellFactory = new CApPlcSignalMonitoringCellFactory();
+            // The command inserts data right after Show, before Loaded.
+            _dataModel = new CApPlcExpressionDataModel();
+            c1FGWatchTree.ItemsSource = _dataModel.Data;
         }
 
         public void Initialize()
@@ -83,8 +87,6 @@ namespace SolroTor.SignalMonitoring
 
         private void TxWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            _dataModel = new CApPlcExpressionDataModel();
-            c1FGWatchTree.ItemsSource = _dataModel.Data;
             TxApplication.ActiveDocument.SimulationPlayer.SimulationStopped += SimulationPlayer_SimulationStopped;
             TxApplication.ActiveDocument.Unloading += ActiveDocument_Unloading;
             RegisterForEvents();
@@ -400,9 +402,9 @@ namespace SolroTor.SignalMonitoring
                 foreach (var expressionData in _dataModel.Data)
                 {
                     var signalExpressionData = expressionData as CApPlcSignalExpressionData;
-                    if (signalExpressionData != null)
+                    if (signalExpressionData != null && signalExpressionData.Module != null)
                     {
-                        foreach (TxPlcModuleExpression plcModuleExpression in signalExpressionData.Module.PlcEntries)
+                        foreach (TxPlcModuleExpression plcModuleExpression in signalExpressionData.Module.PlcEntries.OfType<TxPlcModuleExpression>())
                         {
                             bool bApplyExpressionModification = false;
                             if (plcModuleExpression.UniqueId == signalExpressionData.ModuleExpressionEntry.UniqueId) //signal entry was clearly identified

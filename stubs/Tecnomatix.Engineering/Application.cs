@@ -134,12 +134,27 @@ namespace Tecnomatix.Engineering
     /// <summary>Runs host commands by id. The stand-in only says that it was asked to.</summary>
     public class TxCommandsManager
     {
-        /// <summary>Runs the host's command: ComponentOperations.NewResource creates a resource of the
-        /// given nice name in the one selected collection (else under the physical root) and hands it
-        /// back; other commands only say that they were asked to run.</summary>
+        private readonly Dictionary<string, ITxCommand> m_commands = new Dictionary<string, ITxCommand>();
+
+        /// <summary>Registers a plug-in's command under its id (the host's part, as it loads plug-ins).</summary>
+        public void Register(string commandId, ITxCommand command)
+        {
+            m_commands[commandId] = command;
+        }
+
+        /// <summary>Runs a registered command with the parameters. Of the host's own commands,
+        /// ComponentOperations.NewResource creates a resource of the given nice name in the one selected
+        /// collection (else under the physical root) and hands it back; the others only say that they
+        /// were asked to run.</summary>
         public bool ExecuteCommand(string commandId, object cmdParams)
         {
             TxCommandManager.Executed.Add(commandId);
+            ITxCommand command;
+            if (m_commands.TryGetValue(commandId, out command))
+            {
+                command.Execute(cmdParams);
+                return true;
+            }
             System.Console.WriteLine("Host command {0} asked to run.", commandId);
             EngineeringInternalExtension.CommandParameters.TxNewPartResourceParametersEx newResource =
                 cmdParams as EngineeringInternalExtension.CommandParameters.TxNewPartResourceParametersEx;
@@ -375,6 +390,7 @@ namespace Tecnomatix.Engineering
     public class TxSimulationPlayer
     {
         private Dictionary<ITxObject, TxPlcValue> m_values = new Dictionary<ITxObject, TxPlcValue>();
+        private Dictionary<ITxObject, TxPlcValue> m_timeValues = new Dictionary<ITxObject, TxPlcValue>();
         private Dictionary<ITxObject, TxPlcValue> m_previousValues = new Dictionary<ITxObject, TxPlcValue>();
 
         /// <summary>Whether a simulation runs (the host's part sets it).</summary>
@@ -404,10 +420,12 @@ namespace Tecnomatix.Engineering
             return (previous ? m_previousValues : m_values).TryGetValue(obj, out value) ? value : new TxPlcValue();
         }
 
-        /// <summary>Moves the simulation to a significant time: today's values become the previous ones.</summary>
+        /// <summary>Moves the simulation to a significant time: the values at the time reached before
+        /// become the previous ones.</summary>
         public void ReachSignificantTime(double time)
         {
-            m_previousValues = new Dictionary<ITxObject, TxPlcValue>(m_values);
+            m_previousValues = m_timeValues;
+            m_timeValues = new Dictionary<ITxObject, TxPlcValue>(m_values);
             CurrentTime = time;
             SignificantTimeReached?.Invoke(this, new TxSimulationPlayer_SignificantTimeReachedEventArgs());
         }

@@ -136,6 +136,8 @@ namespace COMMANDPARAMSLib
         void GetModule(int index, ref ITApiObj module);
         void GetModuleEntry(int index, ref ITApiObj module, ref string entryId);
         void GetLBElement(int index, ref ITApiObj logicBehavior, ref string elementName, ref int elementType);
+        void GetExpressionText(ref string text, int index);
+        void GetIsPersistencyString(out int isPersistencyString, int index);
     }
 
     public interface CoPlcSignalMonitoringCommandParams : ICoPlcSignalMonitoringCommandParams
@@ -185,6 +187,17 @@ namespace COMMANDPARAMSLib
             logicBehavior = m_items[index].Object;
             elementName = m_items[index].Name;
             elementType = m_items[index].ElementType;
+        }
+
+        /// <summary>The expression text of an item; modules, entries and LB elements carry none.</summary>
+        public void GetExpressionText(ref string text, int index)
+        {
+            text = null;
+        }
+
+        public void GetIsPersistencyString(out int isPersistencyString, int index)
+        {
+            isPersistencyString = 0;
         }
     }
 

@@ -15,6 +15,7 @@ namespace EngineeringInternalExtension
         PlcMes = eTxTbmModeParts,
         eTxTbmLine,
         TX_SIM = eTxTbmLine,
+        ttmeTbmm = eTxTbmLine,
         Line_Simulation = eTxTbmLine
     }
 
