@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
@@ -146,13 +147,29 @@ namespace Tecnomatix.Engineering.Ui.WPF
         public static readonly DependencyProperty IsValidProperty =
             DependencyProperty.Register("IsValid", typeof(bool), typeof(TxExpressionEditor), new PropertyMetadata(true));
 
-        private readonly TextBox m_textBox = new TextBox { AcceptsReturn = false };
+        public static readonly DependencyProperty OperandsProperty =
+            DependencyProperty.Register("Operands", typeof(IEnumerable<ITxExpressionOperand>), typeof(TxExpressionEditor), new PropertyMetadata(null));
+
+        private readonly RichTextBox m_textBox = new RichTextBox { AcceptsReturn = false };
         private bool m_updating;
 
         public TxExpressionEditor()
         {
             Content = m_textBox;
             m_textBox.TextChanged += (sender, e) => ParseText();
+        }
+
+        /// <summary>The text area of the editor.</summary>
+        public RichTextBox TextBox
+        {
+            get { return m_textBox; }
+        }
+
+        /// <summary>The operands (besides the signals) that the user may type or drop into the text.</summary>
+        public IEnumerable<ITxExpressionOperand> Operands
+        {
+            get { return (IEnumerable<ITxExpressionOperand>)GetValue(OperandsProperty); }
+            set { SetValue(OperandsProperty, value); }
         }
 
         public List<ITxExpressionOperator> Operators { get; set; }
@@ -178,10 +195,20 @@ namespace Tecnomatix.Engineering.Ui.WPF
             private set { SetValue(IsValidProperty, value); }
         }
 
+        /// <summary>The text of the text area (without the end of its last paragraph).</summary>
         public string Text
         {
-            get { return m_textBox.Text; }
-            set { m_textBox.Text = value; }
+            get { return new TextRange(m_textBox.Document.ContentStart, m_textBox.Document.ContentEnd).Text.TrimEnd('\r', '\n'); }
+            set { new TextRange(m_textBox.Document.ContentStart, m_textBox.Document.ContentEnd).Text = value ?? ""; }
+        }
+
+        /// <summary>Writes the operand's name into the text at the caret, set apart by spaces.</summary>
+        public void AddElement(ITxExpressionOperand operand)
+        {
+            if (operand != null)
+            {
+                m_textBox.CaretPosition.InsertTextInRun(" " + operand.Name + " ");
+            }
         }
 
         private static void OnExpressionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -61,7 +61,9 @@ namespace Tecnomatix.Engineering.Ui
 
     public enum TxGridColumnType
     {
-        TG_COLUMN_OBJECT
+        TG_COLUMN_OBJECT,
+        String_t,
+        Object = TG_COLUMN_OBJECT
     }
 
     public class TxGridColumnData

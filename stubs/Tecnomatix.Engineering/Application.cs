@@ -108,6 +108,11 @@ namespace Tecnomatix.Engineering
             s_values[m_prefix + key] = value;
         }
     }
+}
+
+namespace EngineeringInternalExtension
+{
+    using Tecnomatix.Engineering;
 
     /// <summary>Runs the host's own commands by ProgID: the stand-in says which command it was asked to
     /// run, and with what, and keeps the ProgIDs in order.</summary>
@@ -127,13 +132,16 @@ namespace Tecnomatix.Engineering
                 objects == null ? "" : " on " + string.Join(", ", objects.Select(o => o.Name)));
         }
     }
+}
 
+namespace Tecnomatix.Engineering
+{
     /// <summary>Runs host commands by id. The stand-in only says that it was asked to.</summary>
     public class TxCommandsManager
     {
         public bool ExecuteCommand(string commandId, object cmdParams)
         {
-            TxCommandManager.Executed.Add(commandId);
+            EngineeringInternalExtension.TxCommandManager.Executed.Add(commandId);
             System.Console.WriteLine("Host command {0} asked to run.", commandId);
             return false;
         }
@@ -229,7 +237,7 @@ namespace Tecnomatix.Engineering
     }
 
     /// <summary>A study: its physical, operation and PLC program roots.</summary>
-    public class TxDocument
+    public partial class TxDocument
     {
         private TxPlcProgramRoot m_plcProgramRoot;
         private EngineeringInternalExtension.TxTbmModeEnum m_mode;
@@ -328,7 +336,7 @@ namespace Tecnomatix.Engineering
         }
     }
 
-    public class TxSimulationPlayer
+    public partial class TxSimulationPlayer
     {
         /// <summary>Whether a simulation runs (the host's part sets it).</summary>
         public bool Running { get; set; }

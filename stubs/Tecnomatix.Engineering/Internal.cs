@@ -23,7 +23,8 @@ namespace EngineeringInternalExtension
         BestPerformance,
         Tree,
         TxPerformanceModeDefault,
-        TX_ALL_NO_RESPONSE
+        TX_ALL_NO_RESPONSE,
+        BatchChanges
     }
 
 
@@ -53,7 +54,7 @@ namespace EngineeringInternalExtension
         }
     }
 
-    public static class TxApplicationEx
+    public static partial class TxApplicationEx
     {
         private static readonly TxPerformanceModeManager s_performanceModeManager = new TxPerformanceModeManager();
 

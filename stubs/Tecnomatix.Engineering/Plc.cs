@@ -97,7 +97,12 @@ namespace Tecnomatix.Engineering
 
         public TxPlcDisplaySignal CreatePlcDisplaySignal(TxPlcDisplaySignalCreationData data)
         {
-            return AddObject(new TxPlcDisplaySignal(data.Name));
+            return AddObject(new TxPlcDisplaySignal(data.Name) { DataType = data.DataType });
+        }
+
+        public TxPlcKeySignal CreatePlcKeySignal(TxPlcKeySignalCreationData data)
+        {
+            return data.Apply(AddObject(new TxPlcKeySignal(data.Name)));
         }
 
         /// <summary>Creates the signal that moves the pose's device to the pose.</summary>
@@ -123,6 +128,11 @@ namespace Tecnomatix.Engineering
         Int = TxPlcSignalDataType.Int,
         DInt = TxPlcSignalDataType.Dint,
         Real = TxPlcSignalDataType.Real,
+        Sint = TxPlcSignalDataType.Sint,
+        /// <summary>Another spelling of <see cref="Real"/>.</summary>
+        Float = Real,
+        /// <summary>Another spelling of <see cref="NoHardware"/>.</summary>
+        UNDEFINED = NoHardware,
         /// <summary>An entry of equipment inside compound equipment that reads internal exits as well as signals.</summary>
         Software = 100,
         /// <summary>The value of a joint-distance sensor, in the data type the PLC reads it.</summary>
@@ -354,18 +364,29 @@ namespace Tecnomatix.Engineering
         }
     }
 
-    /// <summary>The settings of a new input or output signal.</summary>
-    public abstract class TxPlcIOSignalCreationData
+    /// <summary>The settings of a new signal.</summary>
+    public abstract class TxPlcSignalCreationData
     {
-        protected TxPlcIOSignalCreationData(string name)
+        protected TxPlcSignalCreationData(string name)
         {
             Name = name;
-            Address = new TxPlcSignalAddress();
         }
 
         public string Name { get; set; }
 
         public TxPlcSignalDataType DataType { get; set; }
+
+        /// <summary>Whether the name is to be unique in the program; the stand-in keeps the name as given.</summary>
+        public bool IsNameUnique { get; set; }
+    }
+
+    /// <summary>The settings of a new input or output signal.</summary>
+    public abstract class TxPlcIOSignalCreationData : TxPlcSignalCreationData
+    {
+        protected TxPlcIOSignalCreationData(string name) : base(name)
+        {
+            Address = new TxPlcSignalAddress();
+        }
 
         public TxPlcSignalAddress Address { get; set; }
 
@@ -396,6 +417,13 @@ namespace Tecnomatix.Engineering
     public class TxPlcInputSignalCreationData : TxPlcIOSignalCreationData
     {
         public TxPlcInputSignalCreationData(string name) : base(name)
+        {
+        }
+    }
+
+    public class TxPlcKeySignalCreationData : TxPlcIOSignalCreationData
+    {
+        public TxPlcKeySignalCreationData(string name) : base(name)
         {
         }
     }
@@ -487,14 +515,11 @@ namespace Tecnomatix.Engineering
         }
     }
 
-    public class TxPlcDisplaySignalCreationData
+    public class TxPlcDisplaySignalCreationData : TxPlcSignalCreationData
     {
-        public TxPlcDisplaySignalCreationData(string name)
+        public TxPlcDisplaySignalCreationData(string name) : base(name)
         {
-            Name = name;
         }
-
-        public string Name { get; set; }
     }
 
     public class TxPlcMoveToPoseSignalCreationData
