@@ -70,7 +70,17 @@ namespace SolroTor.LBEditor
                 m_selectedElements = value;
                 NotifyPropertyChanged("SelectedElements");
                 NotifyPropertyChanged("SelectedElement");
+                NotifyPropertyChanged("Expanders");
             }
+        }
+
+        /// <summary>
+        /// Gets the expanders of the selected element (of the logic behavior itself on the overview);
+        /// none when no single element is selected. They are made anew whenever the selection changes.
+        /// </summary>
+        public List<CApLBEditorExpanderData> Expanders
+        {
+            get { return CApLBEditoExpanderDataFactory.CreateExpanders(SelectedElement); }
         }
 
         public CApLBEditorElement SelectedElement

@@ -768,28 +768,28 @@ namespace SolroTor.LBEditor
                     if (signalType == SignalTypes.Input)
                     {
                         signalCreationData = new TxPlcInputSignalCreationData(signalName);
-                        signalCreationData.DataType = element.HWType;
+                        signalCreationData.DataType = (TxPlcSignalDataType)element.HWType;
                         signalCreationData.IsNameUnique = true;
                         signal = currentProgram.CreatePlcInputSignal(signalCreationData as TxPlcInputSignalCreationData);
                     }
                     else if (signalType == SignalTypes.Output)
                     {
                         signalCreationData = new TxPlcOutputSignalCreationData(signalName);
-                        signalCreationData.DataType = element.HWType;
+                        signalCreationData.DataType = (TxPlcSignalDataType)element.HWType;
                         signalCreationData.IsNameUnique = true;
                         signal = currentProgram.CreatePlcOutputSignal(signalCreationData as TxPlcOutputSignalCreationData);
                     }
                     else if (signalType == SignalTypes.Key)
                     {
                         signalCreationData = new TxPlcKeySignalCreationData(signalName);
-                        signalCreationData.DataType = element.HWType;
+                        signalCreationData.DataType = (TxPlcSignalDataType)element.HWType;
                         signalCreationData.IsNameUnique = true;
                         signal = currentProgram.CreatePlcKeySignal(signalCreationData as TxPlcKeySignalCreationData);
                     }
                     else if (signalType == SignalTypes.Display)
                     {
                         signalCreationData = new TxPlcDisplaySignalCreationData(signalName);
-                        signalCreationData.DataType = element.HWType;
+                        signalCreationData.DataType = (TxPlcSignalDataType)element.HWType;
                         signalCreationData.IsNameUnique = true;
                         signal = currentProgram.CreatePlcDisplaySignal(signalCreationData as TxPlcDisplaySignalCreationData);
                     }

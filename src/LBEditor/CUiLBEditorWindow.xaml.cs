@@ -41,9 +41,11 @@ namespace SolroTor.LBEditor
             viewModel.Initialize(new CApLBEditorLB(lb));
             InitBucketsElements();
         
-            foreach(Expander expander in m_expanders.Items)
+            foreach(object expanderData in m_expanders.Items)
             {
-                AdjustExpander(expander);
+                // The items are expander data; each one's expander lies in its generated container
+                DependencyObject container = m_expanders.ItemContainerGenerator.ContainerFromItem(expanderData);
+                AdjustExpander(container == null ? null : FindVisualChild<Expander>(container));
             }
         }
         
@@ -510,6 +512,13 @@ namespace SolroTor.LBEditor
         private void m_expanders_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             ResetAllExpanders();
+
+            // The overview (a tab of no element type) shows the expanders of the logic behavior itself
+            CApLBEditorLBEditor viewModel = DataContext as CApLBEditorLBEditor;
+            if (viewModel != null && e.NewValue is CApTabData && !(e.NewValue is CApElementTabData))
+            {
+                viewModel.SelectedElements = new List<CApLBEditorElement>() { viewModel.Element };
+            }
         }
 
         private void ActiveDocument_Unloading(object sender, TxDocument_UnloadingEventArgs args)

@@ -1,4 +1,3 @@
-using SolroTor.LBEditor.ViewModel.UserControls;
 using System.Windows.Controls;
 using System.Windows.Data;
 

@@ -58,5 +58,35 @@ namespace SolroTor.LBEditor {
                 return ResourceManager.GetString("INVALID_OPERAND_ELEMENT_NAME", resourceCulture);
             }
         }
+
+        public static string MSG_UNAPPLIED_CHANGES_SIGNAL_MONITOR {
+            get {
+                return ResourceManager.GetString("MSG_UNAPPLIED_CHANGES_SIGNAL_MONITOR", resourceCulture);
+            }
+        }
+
+        public static string WARNING {
+            get {
+                return ResourceManager.GetString("WARNING", resourceCulture);
+            }
+        }
+
+        public static string WATCH_ACTIONS_IN_SIGNAL_MONITOR {
+            get {
+                return ResourceManager.GetString("WATCH_ACTIONS_IN_SIGNAL_MONITOR", resourceCulture);
+            }
+        }
+
+        public static string WATCH_EXITS_IN_SIGNAL_MONITOR {
+            get {
+                return ResourceManager.GetString("WATCH_EXITS_IN_SIGNAL_MONITOR", resourceCulture);
+            }
+        }
+
+        public static string WATCH_PARAMS_IN_SIGNAL_MONITOR {
+            get {
+                return ResourceManager.GetString("WATCH_PARAMS_IN_SIGNAL_MONITOR", resourceCulture);
+            }
+        }
     }
 }
