@@ -275,7 +275,7 @@ namespace SolroTor.ImportAML
                     }
                     else if (conversionResult = CApLBDataConstant.ConvertStringValueToPlcValue(operand, TxPlcHardwareType.Real, out plcValue))
                     {
-                        conversionResult = plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Float, plcValue);
+                        conversionResult = plcExpressionBuilder.TryAdd(TxPlcSignalDataType.Real, plcValue);
                     }
                 }
                 catch (System.Exception)

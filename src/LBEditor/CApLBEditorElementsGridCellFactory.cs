@@ -82,7 +82,7 @@ namespace SolroTor.LBEditor
                             numBox.Minimum = UInt32.MinValue; //0
                             numBox.Maximum = UInt32.MaxValue; //4,294,967,295
                             break;
-                        case TxPlcHardwareType.Float:
+                        case TxPlcHardwareType.Real:
                             numBox.Format = "N" + 2;
                             numBox.Minimum = float.MinValue;
                             numBox.Maximum = float.MaxValue;
@@ -198,7 +198,7 @@ namespace SolroTor.LBEditor
                             numBox.Minimum = UInt32.MinValue; //0
                             numBox.Maximum = UInt32.MaxValue; //4,294,967,295
                             break;
-                        case TxPlcHardwareType.Float:
+                        case TxPlcHardwareType.Real:
                             numBox.Format = "N" + 2;
                             numBox.Minimum = float.MinValue;
                             numBox.Maximum = float.MaxValue;

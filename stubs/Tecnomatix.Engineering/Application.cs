@@ -111,6 +111,11 @@ namespace Tecnomatix.Engineering
             s_values[m_prefix + key] = value;
         }
     }
+}
+
+namespace EngineeringInternalExtension
+{
+    using Tecnomatix.Engineering;
 
     /// <summary>Runs the host's own commands by ProgID: the stand-in says which command it was asked to
     /// run, and with what, and keeps the ProgIDs in order.</summary>
@@ -130,7 +135,10 @@ namespace Tecnomatix.Engineering
                 objects == null ? "" : " on " + string.Join(", ", objects.Select(o => o.Name)));
         }
     }
+}
 
+namespace Tecnomatix.Engineering
+{
     /// <summary>Runs host commands by id. The stand-in only says that it was asked to.</summary>
     public class TxCommandsManager
     {
@@ -148,7 +156,7 @@ namespace Tecnomatix.Engineering
         /// were asked to run.</summary>
         public bool ExecuteCommand(string commandId, object cmdParams)
         {
-            TxCommandManager.Executed.Add(commandId);
+            EngineeringInternalExtension.TxCommandManager.Executed.Add(commandId);
             ITxCommand command;
             if (m_commands.TryGetValue(commandId, out command))
             {
@@ -274,7 +282,7 @@ namespace Tecnomatix.Engineering
     }
 
     /// <summary>A study: its physical, operation and PLC program roots.</summary>
-    public class TxDocument
+    public partial class TxDocument
     {
         private TxPlcProgramRoot m_plcProgramRoot;
         private EngineeringInternalExtension.TxTbmModeEnum m_mode;
@@ -387,7 +395,7 @@ namespace Tecnomatix.Engineering
 
     /// <summary>The simulation: whether it runs, its time, and the values of signals and LB elements
     /// now and at the previous significant time (the host's part sets them and advances the time).</summary>
-    public class TxSimulationPlayer
+    public partial class TxSimulationPlayer
     {
         private Dictionary<ITxObject, TxPlcValue> m_values = new Dictionary<ITxObject, TxPlcValue>();
         private Dictionary<ITxObject, TxPlcValue> m_timeValues = new Dictionary<ITxObject, TxPlcValue>();

@@ -24,7 +24,8 @@ namespace EngineeringInternalExtension
         BestPerformance,
         Tree,
         TxPerformanceModeDefault,
-        TX_ALL_NO_RESPONSE
+        TX_ALL_NO_RESPONSE,
+        BatchChanges
     }
 
 
@@ -54,7 +55,7 @@ namespace EngineeringInternalExtension
         }
     }
 
-    public static class TxApplicationEx
+    public static partial class TxApplicationEx
     {
         private static readonly TxPerformanceModeManager s_performanceModeManager = new TxPerformanceModeManager();
 
