@@ -110,7 +110,7 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
       bool success = false;
       if (null != _excelApp)
       {
-        SetThreadCultureInfo();
+        SetThreadCultureInfo(new System.Globalization.CultureInfo("en-US"));
         _workbook = _excelApp.Workbooks.Open((object)openInfo.FilePath, System.Type.Missing,
                                      (object)true, (object)5, "", "", (object)true,
                                      XlPlatform.xlWindows, "\t", (object)false, (object)false,

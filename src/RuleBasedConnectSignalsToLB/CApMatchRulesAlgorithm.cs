@@ -477,7 +477,7 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
             // Check changed signals.
             foreach (CApRBCChangedSignal changedSignal in change.ChangedSignals)
             {
-                if (changedSignal.Change == CApRBCChangedSignal.EChange.SignalIdChanged)
+                if (changedSignal.Change == CApRBCChangedSignal.ChangeType.NameChanged)
                 {
                     CApRulesAppMatchResult result = _rules.MatchPathRule(lb, changedSignal.Signal);
                     if (result != null)

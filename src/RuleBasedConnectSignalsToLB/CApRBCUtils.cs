@@ -63,26 +63,21 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
         // Used to find the PGrid object that is the data context of a visual row
         public static T FindChild<T>(DependencyObject current) where T : DependencyObject
         {
-            do
+            if (current is T)
             {
-                // Should not need to test VisualTreeHelper.GetChildrenCount(current)
-                // because only the root should satisfy it, but just in case it doesn't:
-                if (current is T)
-                {
-                    return (T)current;
-                }
+                return (T)current;
+            }
 
-                int cnt = VisualTreeHelper.GetChildrenCount(current);
-                for (int i = 0; i < cnt; ++i)
+            // Depth first through every child; a leaf that is not a T ends its branch.
+            int cnt = VisualTreeHelper.GetChildrenCount(current);
+            for (int i = 0; i < cnt; ++i)
+            {
+                T found = FindChild<T>(VisualTreeHelper.GetChild(current, i));
+                if (found != null)
                 {
-                    current = VisualTreeHelper.GetChild(current, i);
-                    if (current != null)
-                    {
-                        return FindChild<T>(current);
-                    }
+                    return found;
                 }
             }
-            while (current != null);
 
             return default(T);
         }

@@ -803,7 +803,7 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
             bool matched = false;
             bool validRange = IsValidTextRange(io.Input.Text, io.CurrentRange);
             int foundIndex = validRange ? io.Input.Text.IndexOf(Text, io.CurrentRange.Start, io.CurrentRange.Count, CApRBCUtils.StringComparison()) : -1;
-            if (io.NeedExactStart && foundIndex == io.Input.Range.Start || foundIndex >= io.CurrentRange.Start)
+            if (io.NeedExactStart ? foundIndex == io.CurrentRange.Start : foundIndex >= io.CurrentRange.Start)
             {
                 int length = Text.Length;
                 int skipped = foundIndex - io.CurrentRange.Start;
@@ -839,7 +839,7 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
         {
             bool validRange = IsValidTextRange(io.Input.Text, io.CurrentRange);
             int foundIndex = validRange ? io.Input.Text.IndexOf(Text, io.CurrentRange.Start, io.CurrentRange.Count, CApRBCUtils.StringComparison()) : -1;
-            if (io.NeedExactStart && foundIndex == io.Input.Range.Start || foundIndex >= io.CurrentRange.Start)
+            if (io.NeedExactStart ? foundIndex == io.CurrentRange.Start : foundIndex >= io.CurrentRange.Start)
             {
                 int length = Text.Length;
                 int skipped = foundIndex - io.CurrentRange.Start;
@@ -1189,5 +1189,78 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
             builder.Append(string.Format("Lookups={0}", LookupsCount));
             return builder.ToString();
         }
+    }
+
+    /// <summary>
+    /// Where the pin rule found the pin in a signal's name: the lookup that matched and the part of
+    /// the name that stands for the pin.
+    /// </summary>
+    public class CApRuleMatchPinInfo
+    {
+        public readonly CApRuleLookupOutput Lookup;
+        public readonly CApRuleSubString PinInSignal;
+
+        public CApRuleMatchPinInfo(CApRuleLookupOutput lookup, CApRuleSubString pinInSignal)
+        {
+            Lookup = lookup;
+            PinInSignal = pinInSignal;
+        }
+
+        public override string ToString()
+        {
+            return PinInSignal.ToString();
+        }
+    }
+
+    /// <summary>
+    /// The outcome of matching a signal by the rules: where the logic behavior and the pin stand in
+    /// the signal's name (the pin part is null after the path rule alone).
+    /// </summary>
+    public class CApRulesAppMatchResult
+    {
+        public readonly CApRuleMatchLBPathInfo LBPathInfo;
+        public readonly CApRuleMatchPinInfo PinInfo;
+
+        public CApRulesAppMatchResult(CApRuleMatchLBPathInfo lbPathInfo, CApRuleMatchPinInfo pinInfo)
+        {
+            LBPathInfo = lbPathInfo;
+            PinInfo = pinInfo;
+        }
+    }
+
+    /// <summary>
+    /// What a rule is matched on and what it found. The path rule reads LB and Signal and sets
+    /// LBPathInfo; the pin rule reads Pin, Signal and LBPathInfo and sets PinInfo.
+    /// </summary>
+    public class CApRuleMatchIO
+    {
+        public CApRuleMatchIO(CApLBModel lb, CApLBPinModel pin, CApSignalModel signal)
+        {
+            LB = lb;
+            Pin = pin;
+            Signal = signal;
+        }
+
+        public CApLBModel LB { get; private set; }
+
+        public CApLBPinModel Pin { get; private set; }
+
+        public CApSignalModel Signal { get; private set; }
+
+        public CApRuleMatchLBPathInfo LBPathInfo { get; set; }
+
+        public CApRuleMatchPinInfo PinInfo { get; set; }
+    }
+
+    /// <summary>
+    /// A rule that matches a signal to a logic behavior (path rule) or to a pin (pin rule).
+    /// </summary>
+    public interface IApRule
+    {
+        /// <summary>
+        /// Matches and writes what was found into io.
+        /// </summary>
+        /// <returns>True if the signal matches</returns>
+        bool Match(CApRuleMatchIO io);
     }
 }

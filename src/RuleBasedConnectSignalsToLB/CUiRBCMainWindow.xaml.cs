@@ -129,6 +129,10 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
     private void Sortable_GridViewColumnHeader_Click(object sender, RoutedEventArgs e)
     {
       GridViewColumnHeader column = sender as GridViewColumnHeader;
+      if (column.Tag == null)
+      {
+        return; // *** the padding header right of the last column sorts nothing ***
+      }
       ListView listView = CApRBCUtils.FindAncestor<ListView>(column);
 
       string field = column.Tag.ToString();

@@ -255,7 +255,7 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
                 }
                 // if import result is ok, check if file still exists 
                 // it can be deleted from disk
-                else if ((info.ImportResult == CApImportRulesParams.eImportResult.All_OK))
+                else if ((info.ImportResult == CApImportRulesParams.eImportResult.None))
                 {
                     if (!CApRBCUtils.FileExists(info.FilePath))
                     {

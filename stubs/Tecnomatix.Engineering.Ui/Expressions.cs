@@ -131,7 +131,7 @@ namespace Tecnomatix.Engineering.Ui.WPF
     }
 
     /// <summary>The host's WPF window.</summary>
-    public class TxWindow : Window
+    public partial class TxWindow : Window
     {
         public bool IsInDesignMode { get { return System.ComponentModel.DesignerProperties.GetIsInDesignMode(this); } }
     }

@@ -370,7 +370,7 @@ namespace Tecnomatix.Engineering
     }
 
     /// <summary>The objects the user has selected.</summary>
-    public class TxSelection
+    public partial class TxSelection
     {
         private readonly TxObjectList m_items = new TxObjectList();
 
@@ -402,6 +402,7 @@ namespace Tecnomatix.Engineering
         {
             m_items.Clear();
             m_items.AddRange(items);
+            RaiseItemsSet();
         }
     }
 

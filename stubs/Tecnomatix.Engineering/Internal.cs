@@ -23,11 +23,13 @@ namespace EngineeringInternalExtension
         BestPerformance,
         Tree,
         TxPerformanceModeDefault,
-        TX_ALL_NO_RESPONSE
+        TX_ALL_NO_RESPONSE,
+        CreationOfSignals,
+        UndoManager
     }
 
 
-    public class TxPerformanceModeEx
+    public partial class TxPerformanceModeEx
     {
         public TxPerformanceModeEx(TxPerformanceModeType type)
         {
@@ -38,18 +40,20 @@ namespace EngineeringInternalExtension
     }
 
     /// <summary>Performance modes begin and end; it counts those open.</summary>
-    public class TxPerformanceModeManager
+    public partial class TxPerformanceModeManager
     {
         public int OpenModes { get; private set; }
 
         public void BeginMode(TxPerformanceModeEx mode)
         {
             OpenModes++;
+            RaiseModeBegin(mode);
         }
 
         public void EndMode(TxPerformanceModeEx mode)
         {
             OpenModes--;
+            RaiseModeEnd(mode);
         }
     }
 
@@ -204,7 +208,7 @@ namespace EngineeringInternalExtension
         }
     }
 
-    public static class TxEngineeringDataInternal
+    public static partial class TxEngineeringDataInternal
     {
         /// <summary>The mode the active study is open in.</summary>
         public static TxTbmModeEnum GlobalGetPartsMode()

@@ -235,7 +235,7 @@ namespace Tecnomatix.Engineering
         }
     }
 
-    public class TxPhysicalRoot : TxObjectCollection
+    public class TxPhysicalRoot : TxObjectCollection, ITxObjectRoot
     {
         public TxPhysicalRoot() : base("Resources")
         {
@@ -246,6 +246,7 @@ namespace Tecnomatix.Engineering
     {
         bool IsOpenForModeling { get; }
         bool IsEquipment { get; }
+        bool CanOpenForModeling { get; }
         void SetModelingScope();
     }
 
@@ -266,7 +267,7 @@ namespace Tecnomatix.Engineering
 
     /// <summary>A resource of the study. It can hold a logic behaviour, and its 3D data lies in a
     /// folder under <see cref="TxApplication.SystemRootDirectory"/>.</summary>
-    public class TxComponent : TxObjectCollection, ITxComponent, ITxStorable, ITxProcessModelObject,
+    public partial class TxComponent : TxObjectCollection, ITxComponent, ITxStorable, ITxProcessModelObject,
         ITxPlcLogicResource, ITxPlcLogicBehaviorCreation, ITxPlcLogicResourceCreation
     {
         public TxComponent(string name, string id = null) : base(name, id)

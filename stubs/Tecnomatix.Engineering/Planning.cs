@@ -18,7 +18,7 @@ namespace Tecnomatix.Engineering
         public int InternalId { get; set; }
     }
 
-    public class TxPlanningObject : TxObject
+    public partial class TxPlanningObject : TxObject
     {
         private static int s_lastInternalId;
 

@@ -173,7 +173,16 @@ namespace Tecnomatix.Engineering
         eTypeUint = Uint,
         eTypeUdint = Udint,
         eTypeUlint = Ulint,
-        eTypeSint = Sint
+        eTypeSint = Sint,
+        TxBool = Bool,
+        LWord = Lword,
+        LInt = Lint,
+        LReal = Lreal,
+        SInt = Sint,
+        USInt = Usint,
+        UInt = Uint,
+        UDInt = Udint,
+        ULInt = Ulint
     }
 
     /// <summary>A signal data type with its PLC name.</summary>
@@ -268,7 +277,7 @@ namespace Tecnomatix.Engineering
     {
     }
 
-    public class TxPlcSignalBase : TxObject, ITxPlcSignal
+    public partial class TxPlcSignalBase : TxObject, ITxPlcSignal
     {
         public TxPlcSignalBase(string name) : base(name)
         {
@@ -277,11 +286,11 @@ namespace Tecnomatix.Engineering
             ExternalConnection = "";
         }
 
-        public TxPlcSignalDataType DataType { get; set; }
+        public TxPlcSignalDataType DataType { get { return m_dataType; } set { m_dataType = value; RaiseDataTypeSet(); } }
 
-        public TxPlcSignalAddress Address { get; set; }
+        public TxPlcSignalAddress Address { get { return m_address; } set { m_address = value; RaiseAddressSet(); } }
 
-        public string Comment { get; set; }
+        public string Comment { get { return m_comment; } set { m_comment = value; RaiseCommentSet(); } }
 
         public string ExternalConnection { get; set; }
 
@@ -358,7 +367,7 @@ namespace Tecnomatix.Engineering
     }
 
     /// <summary>The settings of a new input or output signal.</summary>
-    public abstract class TxPlcIOSignalCreationData
+    public abstract partial class TxPlcIOSignalCreationData
     {
         protected TxPlcIOSignalCreationData(string name)
         {
