@@ -446,7 +446,7 @@ namespace Tecnomatix.Engineering
     }
 
     /// <summary>The objects the user has selected.</summary>
-    public class TxSelection
+    public partial class TxSelection
     {
         private readonly TxObjectList m_items = new TxObjectList();
 
@@ -478,6 +478,7 @@ namespace Tecnomatix.Engineering
         {
             m_items.Clear();
             m_items.AddRange(items);
+            RaiseItemsSet();
         }
     }
 

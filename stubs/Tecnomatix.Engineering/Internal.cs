@@ -25,11 +25,13 @@ namespace EngineeringInternalExtension
         Tree,
         TxPerformanceModeDefault,
         TX_ALL_NO_RESPONSE,
-        BatchChanges
+        BatchChanges,
+        CreationOfSignals,
+        UndoManager
     }
 
 
-    public class TxPerformanceModeEx
+    public partial class TxPerformanceModeEx
     {
         public TxPerformanceModeEx(TxPerformanceModeType type)
         {
@@ -40,18 +42,20 @@ namespace EngineeringInternalExtension
     }
 
     /// <summary>Performance modes begin and end; it counts those open.</summary>
-    public class TxPerformanceModeManager
+    public partial class TxPerformanceModeManager
     {
         public int OpenModes { get; private set; }
 
         public void BeginMode(TxPerformanceModeEx mode)
         {
             OpenModes++;
+            RaiseModeBegin(mode);
         }
 
         public void EndMode(TxPerformanceModeEx mode)
         {
             OpenModes--;
+            RaiseModeEnd(mode);
         }
     }
 
@@ -206,7 +210,7 @@ namespace EngineeringInternalExtension
         }
     }
 
-    public static class TxEngineeringDataInternal
+    public static partial class TxEngineeringDataInternal
     {
         /// <summary>The mode the active study is open in.</summary>
         public static TxTbmModeEnum GlobalGetPartsMode()
