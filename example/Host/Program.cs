@@ -47,6 +47,12 @@ namespace Host
                 // Under Mono, which has no WPF, the classes built on WPF windows do not load.
                 types = e.Types.Where(t => t != null).ToArray();
             }
+            // The plug-in's commands that other commands run by id.
+            Type monitoring = types.FirstOrDefault(t => t.FullName == "SolroTor.CCoSignalMonitoringCmd");
+            if (monitoring != null)
+            {
+                TxApplication.CommandsManager.Register("SolroTor.SignalMonitoring", (ITxCommand)Activator.CreateInstance(monitoring));
+            }
             Type commandType = types.FirstOrDefault(t => t.Name == args[0] || t.FullName == args[0]);
             if (commandType == null || !typeof(TxButtonCommand).IsAssignableFrom(commandType))
             {

@@ -95,7 +95,7 @@ namespace SolroTor.SignalMonitoring
                 }
 
                 CApPlcExpressionData plcExpressionData = _grid.Rows[_range.Row].DataItem as CApPlcExpressionData;
-                if (plcExpressionData != null && plcExpressionData.UIExpressionProperties.HWType == Tecnomatix.Engineering.TxPlcHardwareType.TX_BOOL)
+                if (plcExpressionData != null && plcExpressionData.UIExpressionProperties.HWType == Tecnomatix.Engineering.TxPlcHardwareType.Bool)
                 {
                     if (plcExpressionData.UIExpressionProperties.ExpressionValue.BooleanValue)
                     {
@@ -205,13 +205,13 @@ namespace SolroTor.SignalMonitoring
                 case UIExpressionProperties.UIExpressionType.FUNCTION:
                     AddStyledExpressionElement(expression.UIExpressionProperties.ExpressionValue,
                         expression.UIExpressionProperties.ExpressionString,
-                        expression.UIExpressionProperties.HWType == Tecnomatix.Engineering.TxPlcHardwareType.TX_BOOL);
+                        expression.UIExpressionProperties.HWType == Tecnomatix.Engineering.TxPlcHardwareType.Bool);
                     break;
 
                 case UIExpressionProperties.UIExpressionType.OPERAND:
                     AddStyledExpressionElement(expression.UIExpressionProperties.ExpressionValue,
                         expression.UIExpressionProperties.ExpressionString,
-                        expression.UIExpressionProperties.HWType == Tecnomatix.Engineering.TxPlcHardwareType.TX_BOOL);
+                        expression.UIExpressionProperties.HWType == Tecnomatix.Engineering.TxPlcHardwareType.Bool);
                     break;
 
                 case UIExpressionProperties.UIExpressionType.CONSTANT:

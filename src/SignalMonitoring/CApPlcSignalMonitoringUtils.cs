@@ -57,25 +57,25 @@ namespace SolroTor.SignalMonitoring
             string value = string.Empty;
             switch (expression.GetValueTypeFromExpression())
             {
-                case TxPlcHardwareType.TX_BOOL:
+                case TxPlcHardwareType.Bool:
                     value = expression.GetValueFromExpression().BooleanValue.ToString();
                     break;
-                case TxPlcHardwareType.TX_BYTE:
+                case TxPlcHardwareType.Byte:
                     value = expression.GetValueFromExpression().ByteValue.ToString();
                     break;
-                case TxPlcHardwareType.TX_DINT:
+                case TxPlcHardwareType.DInt:
                     value = expression.GetValueFromExpression().DIntValue.ToString();
                     break;
-                case TxPlcHardwareType.TX_DWORD:
+                case TxPlcHardwareType.DWord:
                     value =  expression.GetValueFromExpression().DWordValue.ToString();
                     break;
-                case TxPlcHardwareType.TX_INT:
+                case TxPlcHardwareType.Int:
                     value = expression.GetValueFromExpression().IntValue.ToString();
                     break;
-                case TxPlcHardwareType.TX_REAL:
+                case TxPlcHardwareType.Real:
                     value = expression.GetValueFromExpression().RealValue.ToString();
                     break;
-                case TxPlcHardwareType.TX_WORD:
+                case TxPlcHardwareType.Word:
                     value = expression.GetValueFromExpression().WordValue.ToString();
                     break;
                 case TxPlcHardwareType.TX_CHAR:

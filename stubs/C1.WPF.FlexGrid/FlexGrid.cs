@@ -21,7 +21,7 @@ using C1.WPF;
 namespace C1.WPF.FlexGrid
 {
     /// <summary>A cell, or a row or column of cells: the index of its row and of its column.</summary>
-    public struct CellRange
+    public partial struct CellRange
     {
         public CellRange(int row, int column)
         {
@@ -59,7 +59,7 @@ namespace C1.WPF.FlexGrid
     }
 
     /// <summary>The cell under a point; -1 where there is none.</summary>
-    public class HitTestInfo
+    public partial class HitTestInfo
     {
         public int Row { get; internal set; }
 
@@ -67,7 +67,7 @@ namespace C1.WPF.FlexGrid
     }
 
     /// <summary>A row of the grid: the data item it shows and whether it is selected.</summary>
-    public class Row
+    public partial class Row
     {
         private bool m_selected;
 
@@ -192,7 +192,7 @@ namespace C1.WPF.FlexGrid
     }
 
     /// <summary>The rows of a grid.</summary>
-    public class RowCollection : ObservableCollection<Row>
+    public partial class RowCollection : ObservableCollection<Row>
     {
         /// <summary>The selected rows, in their order.</summary>
         public List<Row> Selected
@@ -311,7 +311,7 @@ namespace C1.WPF.FlexGrid
     }
 
     /// <summary>The grid. Its rows follow the items source (and its collection changes); its columns are declared.</summary>
-    public class C1FlexGrid : Control
+    public partial class C1FlexGrid : Control
     {
         public static readonly DependencyProperty ItemsSourceProperty =
             DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(C1FlexGrid), new PropertyMetadata(null, OnItemsSourceChanged));
@@ -548,7 +548,7 @@ namespace C1.WPF.FlexGrid
             {
                 foreach (object item in ItemsSource)
                 {
-                    m_rows.Add(new Row(this, item) { Selected = selectedItems.Contains(item) });
+                    AddRows(item, 0, true, selectedItems);
                 }
             }
             Refresh();
@@ -587,7 +587,7 @@ namespace C1.WPF.FlexGrid
             }
             for (int row = -1; row < m_rows.Count; row++)
             {
-                m_cellsPanel.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                m_cellsPanel.RowDefinitions.Add(new RowDefinition { Height = row < 0 || m_rows[row].IsVisible ? GridLength.Auto : new GridLength(0) });
                 for (int column = 0; column < m_columns.Count; column++)
                 {
                     Border border = new Border { BorderBrush = Brushes.LightGray, BorderThickness = new Thickness(0, 0, 1, 1), Padding = new Thickness(1) };

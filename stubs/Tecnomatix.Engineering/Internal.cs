@@ -27,7 +27,9 @@ namespace EngineeringInternalExtension
         TX_ALL_NO_RESPONSE,
         BatchChanges,
         CreationOfSignals,
-        UndoManager
+        UndoManager,
+        TxNoEditingPerformanceMode,
+        TxNoUiPerformanceMode
     }
 
 

@@ -78,6 +78,7 @@ namespace Tecnomatix.Engineering
         public void DeleteEntry(ITxPlcModuleEntry entry)
         {
             m_entries.Remove(entry);
+            (entry as TxPlcModuleExpression)?.RaiseDeleted();
         }
 
         public void MoveEntryAfter(ITxPlcModuleEntry entry, ITxPlcModuleEntry reference)
@@ -127,6 +128,13 @@ namespace Tecnomatix.Engineering.PrivateImplementationDetails
         }
 
         public ITxExpression Expression { get; set; }
+
+        public event TxObject_DeletedEventHandler Deleted;
+
+        internal void RaiseDeleted()
+        {
+            Deleted?.Invoke(this, new TxObject_DeletedEventArgs());
+        }
     }
 
     /// <summary>An entry kept as program text.</summary>
