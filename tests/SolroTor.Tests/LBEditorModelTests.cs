@@ -3,6 +3,7 @@ using System.Linq;
 using SolroTor.LBEditor;
 using Tecnomatix.Engineering;
 using Tecnomatix.Engineering.Plc;
+using EngineeringInternalExtension;
 using Xunit;
 
 namespace SolroTor.Tests
@@ -70,6 +71,33 @@ namespace SolroTor.Tests
             Assert.Equal("Shut1", done.Name);
             editor.UpdateModel();
             Assert.Equal("Shut", logic.Exits[0].Expression.ToString());
+        }
+
+        [Fact]
+        public void ExpressionsParseOverTheElementsAndApplyWithNewOperands()
+        {
+            Study.Open();
+            TxPlcLogicBehavior logic = AddPress();
+            CApLBEditorLB editor = new CApLBEditorLB(logic);
+            editor.AddElement(ElementTypes.Entry, TxPlcHardwareType.Bool);
+            CApLBEditorLBElement done = editor.GetElementByName("Done");
+            CApLBEditorExpression value = (CApLBEditorExpression)done.GetType().GetProperty("ValueExpression").GetValue(done);
+            List<Tecnomatix.Engineering.Ui.WPF.ITxExpressionElement> operands = editor.Entries.Cast<Tecnomatix.Engineering.Ui.WPF.ITxExpressionElement>().ToList();
+
+            value.Elements = operands;
+            value.Text = "Close AND Smoke";
+            done.UpdateValidity();
+            Assert.False(value.IsValid);
+            Assert.False(done.IsValid);
+
+            value.Elements = operands;
+            value.Text = "Close AND NOT entry1";
+            done.UpdateValidity();
+            Assert.True(done.IsValid);
+            editor.UpdateModel();
+
+            Assert.Equal("Close AND NOT entry1", logic.Exits[0].Expression.ToString());
+            Assert.Same(logic.Entries[1], logic.Exits[0].Expression.GetLogicBehaviorElementsFromExpression(logic)[1]);
         }
     }
 }
