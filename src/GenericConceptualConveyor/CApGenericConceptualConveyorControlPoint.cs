@@ -150,6 +150,16 @@ namespace SolroTor.GenericConceptualConveyor
             }
         }
         /// <summary>
+        /// The skids as the grid's Objects column shows them (see PointSkidConverter).
+        /// </summary>
+        public string Objects
+        {
+            get
+            {
+                return (string)new PointSkidConverter().Convert(_skidObjectsList, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture);
+            }
+        }
+        /// <summary>
         /// Appends one skid and, for Skid-type points, builds its preview from the skid object and
         /// the frame relative to the point.
         /// </summary>
@@ -205,6 +215,8 @@ namespace SolroTor.GenericConceptualConveyor
             if (PropertyChanged != null)
             {
                 PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+                if (propertyName == "SkidObjectsList")
+                    PropertyChanged(this, new PropertyChangedEventArgs("Objects"));
             }
         }
     }

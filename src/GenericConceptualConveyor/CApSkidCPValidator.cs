@@ -63,6 +63,7 @@ namespace SolroTor.GenericConceptualConveyor
             if (obj == null)
             {
                 errorMessage = Resources.StringTable.INVALID_SKID_ERROR;
+                isValid = false;
             }
             else
             {

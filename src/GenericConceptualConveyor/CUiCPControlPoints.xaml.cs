@@ -885,8 +885,8 @@ namespace SolroTor.GenericConceptualConveyor
 
         private void populatePickedSkidData(ITxObject skidObj)
         {
-            Cursor tempCursor = Cursor.Current;
-            Cursor.Current = Cursors.WaitCursor;
+            Cursor tempCursor = System.Windows.Forms.Cursor.Current;
+            System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
 
             // delete the ghost skid
             List<CApGenericConceptualConveyorControlPoint> listSelectedItem = new List<CApGenericConceptualConveyorControlPoint>();
@@ -915,7 +915,7 @@ namespace SolroTor.GenericConceptualConveyor
 
             _viewModel.ConveyorData.CurrentCotrolPoint.AddItemToSkidObjectsList(new TxPlcControlPointSkidData(transformation, skidObj));
             
-            Cursor.Current = tempCursor;
+            System.Windows.Forms.Cursor.Current = tempCursor;
         }
 
         private void _skidPicker_Picked(object sender, TxObjEditBoxCtrl_PickedEventArgs args)

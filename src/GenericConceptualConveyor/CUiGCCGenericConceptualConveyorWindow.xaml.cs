@@ -89,6 +89,14 @@ namespace SolroTor.GenericConceptualConveyor
         }
         #endregion
 
+        private void editCtrlCurve_Picked(object sender, TxObjEditBoxCtrl_PickedEventArgs args)
+        {
+            if (args.IsValidObjectPicked)
+            {
+                viewModel.ConveyorData.CurveObject = args.Object;
+            }
+        }
+
         private void btnControlPoints_Click(object sender, RoutedEventArgs e)
         {
             _controlPoints = new CUiCPControlPoints(viewModel);

@@ -56,6 +56,9 @@ namespace C1.WPF.FlexGrid
         public CellEditEventArgs(CellRange range) : base(range)
         {
         }
+
+        /// <summary>The editor of the cell (when the edit has ended).</summary>
+        public FrameworkElement Editor { get; internal set; }
     }
 
     /// <summary>The cell under a point; -1 where there is none.</summary>
@@ -226,7 +229,7 @@ namespace C1.WPF.FlexGrid
     /// <summary>Makes the content of the cells. A column with a template shows its template; otherwise a
     /// true/false value gets a check box and a number a numeric box (both edit the value in place), and
     /// any other value a text, edited in a text box.</summary>
-    public class CellFactory
+    public partial class CellFactory
     {
         public virtual void CreateCellContent(C1FlexGrid grid, Border bdr, CellRange range)
         {
@@ -311,7 +314,7 @@ namespace C1.WPF.FlexGrid
     }
 
     /// <summary>The grid. Its rows follow the items source (and its collection changes); its columns are declared.</summary>
-    public class C1FlexGrid : Control
+    public partial class C1FlexGrid : Control
     {
         public static readonly DependencyProperty ItemsSourceProperty =
             DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(C1FlexGrid), new PropertyMetadata(null, OnItemsSourceChanged));
@@ -453,7 +456,7 @@ namespace C1.WPF.FlexGrid
             GetCellFactory().CreateCellContent(this, m_editedBorder, edited);
             m_editedCell = new CellRange(-1, -1);
             m_editedBorder = null;
-            CellEditEnded?.Invoke(this, new CellEditEventArgs(edited));
+            CellEditEnded?.Invoke(this, new CellEditEventArgs(edited) { Editor = editor });
         }
 
         /// <summary>The cell under a point given in the grid's coordinates.</summary>

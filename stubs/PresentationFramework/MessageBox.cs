@@ -19,8 +19,22 @@ namespace System.Windows
         No = 7
     }
 
+    public enum MessageBoxImage
+    {
+        None = 0,
+        Hand = 16,
+        Question = 32,
+        Exclamation = 48,
+        Asterisk = 64
+    }
+
     public static class MessageBox
     {
+        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
+        {
+            return Show(messageBoxText, caption, button);
+        }
+
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
         {
             MessageBoxResult answer = button == MessageBoxButton.OK || button == MessageBoxButton.OKCancel ? MessageBoxResult.OK : MessageBoxResult.Yes;

@@ -37,6 +37,7 @@ namespace Tecnomatix.Engineering.Ui
 
     public class TxObjEditBoxCtrl_PickedEventArgs : TxObjectEventArgs
     {
+        public bool IsValidObjectPicked { get; internal set; }
     }
 
     public delegate void TxObjGridCtrl_PickedEventHandler(object sender, TxObjGridCtrl_PickedEventArgs args);

@@ -50,7 +50,9 @@ namespace Tecnomatix.Engineering.Ui
     public enum TxPickLevel
     {
         All,
-        PL_ITEM = All
+        PL_ITEM = All,
+        TxPickLevel_Item = All,
+        tx_pick_conveyor_curve
     }
 
     public enum TxValidatorType

@@ -44,6 +44,8 @@ namespace Tecnomatix.Engineering
 
         public static TxOptions Options { get; } = new TxOptions();
 
+        public static TxApplicationEvents ApplicationEvents { get; } = new TxApplicationEvents();
+
         /// <summary>The folder the host is installed in: a folder of this machine.</summary>
         public static string InstallationDirectory { get; set; } =
             System.IO.Path.Combine(System.IO.Path.GetTempPath(), "SolroTorInstallation");
@@ -250,7 +252,7 @@ namespace Tecnomatix.Engineering
     }
 
     /// <summary>The units the user works in.</summary>
-    public class TxUnitsOptions
+    public partial class TxUnitsOptions
     {
         public enum TxLinearUnit
         {
@@ -451,6 +453,8 @@ namespace Tecnomatix.Engineering
         private readonly TxObjectList m_items = new TxObjectList();
 
         public int TotalCount { get { return m_items.Count; } }
+
+        public int Count { get { return m_items.Count; } }
 
         public TxObjectList GetItems()
         {

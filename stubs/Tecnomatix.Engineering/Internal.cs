@@ -16,7 +16,9 @@ namespace EngineeringInternalExtension
         eTxTbmLine,
         TX_SIM = eTxTbmLine,
         ttmeTbmm = eTxTbmLine,
-        Line_Simulation = eTxTbmLine
+        Line_Simulation = eTxTbmLine,
+        TX_TBM_PARTS_MODE_LINE_SIMULATIONS = eTxTbmLine,
+        tx_separate_vers = MODE_APPLICATION
     }
 
     public enum TxPerformanceModeType
@@ -206,7 +208,7 @@ namespace EngineeringInternalExtension
         }
     }
 
-    public static class TxEngineeringDataInternal
+    public static partial class TxEngineeringDataInternal
     {
         /// <summary>The mode the active study is open in.</summary>
         public static TxTbmModeEnum GlobalGetPartsMode()
@@ -245,10 +247,9 @@ namespace EngineeringInternalExtension
             return obj is TxPlcConveyor;
         }
 
-        /// <summary>The stand-in's studies hold no conceptual skids.</summary>
         public static bool ObjectIsConceptualSkid(this ITxObject obj)
         {
-            return false;
+            return obj is TxConceptualSkid;
         }
 
         /// <summary>The stand-in's studies hold no sensor resources.</summary>

@@ -235,7 +235,7 @@ namespace Tecnomatix.Engineering
         }
     }
 
-    public class TxPhysicalRoot : TxObjectCollection
+    public partial class TxPhysicalRoot : TxObjectCollection
     {
         public TxPhysicalRoot() : base("Resources")
         {
@@ -266,7 +266,7 @@ namespace Tecnomatix.Engineering
 
     /// <summary>A resource of the study. It can hold a logic behaviour, and its 3D data lies in a
     /// folder under <see cref="TxApplication.SystemRootDirectory"/>.</summary>
-    public class TxComponent : TxObjectCollection, ITxComponent, ITxStorable, ITxProcessModelObject,
+    public partial class TxComponent : TxObjectCollection, ITxComponent, ITxStorable, ITxProcessModelObject,
         ITxPlcLogicResource, ITxPlcLogicBehaviorCreation, ITxPlcLogicResourceCreation
     {
         public TxComponent(string name, string id = null) : base(name, id)
@@ -463,7 +463,7 @@ namespace Tecnomatix.Engineering
     }
 
     /// <summary>A frame: a named location under a resource.</summary>
-    public class TxFrame : TxObject
+    public partial class TxFrame : TxObject
     {
         public TxFrame(string name) : base(name)
         {

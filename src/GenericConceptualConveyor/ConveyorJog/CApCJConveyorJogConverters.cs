@@ -84,3 +84,26 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
         #endregion IValueConverter Members
     }
 }
+
+namespace SolroTor.GenericConceptualConveyor.ConveyorJog
+{
+    /// <summary>
+    /// The names of a list of positions, for the positions combobox (its selected value is a name).
+    /// </summary>
+    public class PositionDataListValueConverter : IValueConverter
+    {
+        private readonly PositionNameValueConverter _nameConverter = new PositionNameValueConverter();
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var positions = value as System.Collections.Generic.IEnumerable<TxPlcGenericConceptualConveyorPositionData>;
+            return positions == null ? null : System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(positions,
+                position => (string)_nameConverter.Convert(position, typeof(string), parameter, culture)));
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return Binding.DoNothing;
+        }
+    }
+}
