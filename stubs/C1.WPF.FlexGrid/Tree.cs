@@ -28,13 +28,6 @@ namespace C1.WPF.FlexGrid
         All
     }
 
-    public enum CellType
-    {
-        None,
-        Cell,
-        ColumnHeader
-    }
-
     public partial struct CellRange
     {
         public CellRange(int row, int column, int row2, int column2) : this(row, column)
@@ -112,9 +105,6 @@ namespace C1.WPF.FlexGrid
         public static readonly DependencyProperty SelectionBackgroundProperty = Register<Brush>("SelectionBackground");
 
         public event EventHandler<CellRangeEventArgs> GroupCollapsedChanged;
-#pragma warning disable CS0067
-        public event EventHandler ScrollPositionChanged;
-#pragma warning restore CS0067
 
         public Style ColumnHeaderStyle { get { return (Style)GetValue(ColumnHeaderStyleProperty); } set { SetValue(ColumnHeaderStyleProperty, value); } }
         public Style BottomLeftCornerStyle { get { return (Style)GetValue(BottomLeftCornerStyleProperty); } set { SetValue(BottomLeftCornerStyleProperty, value); } }
@@ -140,12 +130,6 @@ namespace C1.WPF.FlexGrid
 
         public double TreeIndent { get; set; } = 16;
 
-        /// <summary>The data item of the current row.</summary>
-        public object SelectedItem
-        {
-            get { return Selection.Row >= 0 && Selection.Row < Rows.Count ? Rows[Selection.Row].DataItem : null; }
-        }
-
         public void Select(int row, int column, bool scrollIntoView)
         {
             Select(row, column);
@@ -161,11 +145,6 @@ namespace C1.WPF.FlexGrid
         }
 
         /// <summary>Makes the cells again.</summary>
-        public void Invalidate()
-        {
-            Refresh();
-        }
-
         public void Invalidate(CellRange range)
         {
             Refresh();

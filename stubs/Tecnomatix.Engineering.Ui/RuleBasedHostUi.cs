@@ -25,11 +25,15 @@ namespace Tecnomatix.Engineering.Ui.WPF
 
     /// <summary>A box that holds one object: a name typed and confirmed (Enter, or leaving the box)
     /// goes through the validator; the host's part calls <see cref="Pick"/> for a pick. An empty or
-    /// invalid text leaves the box without an object.</summary>
+    /// invalid text leaves the box without an object; <see cref="Picked"/> tells whether a picked
+    /// object was valid.</summary>
     public class TxObjEditBoxControl : UserControl
     {
         public static readonly DependencyProperty ObjectProperty = DependencyProperty.Register("Object", typeof(ITxObject),
             typeof(TxObjEditBoxControl), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnObjectChanged));
+
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string),
+            typeof(TxObjEditBoxControl), new PropertyMetadata("", (d, e) => ((TxObjEditBoxControl)d).m_textBox.Text = (string)e.NewValue ?? ""));
 
         private readonly TextBox m_textBox = new TextBox();
         private ITxValidator m_validator;
@@ -58,8 +62,8 @@ namespace Tecnomatix.Engineering.Ui.WPF
 
         public string Text
         {
-            get { return m_textBox.Text; }
-            set { m_textBox.Text = value; }
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
         }
 
         public void SetValidator(ITxValidator validator)
@@ -67,16 +71,17 @@ namespace Tecnomatix.Engineering.Ui.WPF
             m_validator = validator;
         }
 
-        /// <summary>The user picks the object in the host; an object the validator refuses is ignored.</summary>
+        /// <summary>The user picks the object in the host (null: nothing); an object the validator refuses
+        /// leaves the box as it was.</summary>
         public void Pick(ITxObject obj)
         {
             string errorMessage;
-            if (m_validator != null && !m_validator.IsValidObject(obj, out errorMessage))
+            bool valid = obj != null && (m_validator == null || m_validator.IsValidObject(obj, out errorMessage));
+            if (valid)
             {
-                return;
+                Object = obj;
             }
-            Object = obj;
-            Picked?.Invoke(this, new TxObjEditBoxCtrl_PickedEventArgs { Object = obj });
+            Picked?.Invoke(this, new TxObjEditBoxCtrl_PickedEventArgs { Object = obj, IsValidObjectPicked = valid });
         }
 
         private static void OnObjectChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -93,10 +98,15 @@ namespace Tecnomatix.Engineering.Ui.WPF
         private void TypeObject()
         {
             string errorMessage;
+            string text = m_textBox.Text;
             ITxObject typed = null;
-            if (Text.Trim().Length > 0 && m_validator != null && m_validator.IsValidText(Text, out errorMessage))
+            if (text.Trim().Length > 0 && m_validator != null && m_validator.IsValidText(text, out errorMessage))
             {
-                typed = m_validator.GetObject(Text);
+                typed = m_validator.GetObject(text);
+            }
+            if (text != Text)
+            {
+                Pick(typed);
             }
             Object = typed;
         }

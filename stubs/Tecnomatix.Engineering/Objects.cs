@@ -235,7 +235,7 @@ namespace Tecnomatix.Engineering
         }
     }
 
-    public class TxPhysicalRoot : TxObjectCollection, ITxObjectRoot
+    public partial class TxPhysicalRoot : TxObjectCollection, ITxObjectRoot
     {
         public TxPhysicalRoot() : base("Resources")
         {
@@ -464,7 +464,7 @@ namespace Tecnomatix.Engineering
     }
 
     /// <summary>A frame: a named location under a resource.</summary>
-    public class TxFrame : TxObject
+    public partial class TxFrame : TxObject
     {
         public TxFrame(string name) : base(name)
         {
