@@ -50,6 +50,13 @@ namespace C1.WPF.FlexGrid
         public bool Cancel { get; set; }
     }
 
+    /// <summary>What a click selects; the stand-in's grid selects rows whatever it is set to.</summary>
+    public enum SelectionMode
+    {
+        Cell,
+        Row
+    }
+
     /// <summary>The cell about to be edited.</summary>
     public class CellEditEventArgs : CellRangeEventArgs
     {
@@ -373,6 +380,11 @@ namespace C1.WPF.FlexGrid
 
         public CellFactory CellFactory { get; set; }
 
+        public SelectionMode SelectionMode { get; set; }
+
+        /// <summary>When true, no cell is edited.</summary>
+        public bool IsReadOnly { get; set; }
+
         /// <summary>The editor of the cell being edited; null while no cell is edited.</summary>
         public FrameworkElement ActiveEditor { get; private set; }
 
@@ -395,6 +407,12 @@ namespace C1.WPF.FlexGrid
             set { Select(value, Math.Max(m_selection.Column, 0)); }
         }
 
+        /// <summary>The data item of the current row; null while no row is current.</summary>
+        public object SelectedItem
+        {
+            get { return SelectedIndex >= 0 && SelectedIndex < m_rows.Count ? m_rows[SelectedIndex].DataItem : null; }
+        }
+
         /// <summary>Makes the cell the current one and its row the only selected row.</summary>
         public void Select(int row, int column)
         {
@@ -405,12 +423,12 @@ namespace C1.WPF.FlexGrid
             Selection = new CellRange(row, column);
         }
 
-        /// <summary>Opens the editor of a cell unless the column is read-only or a handler of
+        /// <summary>Opens the editor of a cell unless the grid or the column is read-only or a handler of
         /// <see cref="BeginningEdit"/> cancels it.</summary>
         public bool StartEditing(bool fullEdit, int row, int column)
         {
             FinishEditing();
-            if (row < 0 || row >= m_rows.Count || column < 0 || column >= m_columns.Count || m_columns[column].IsReadOnly)
+            if (row < 0 || row >= m_rows.Count || column < 0 || column >= m_columns.Count || IsReadOnly || m_columns[column].IsReadOnly)
             {
                 return false;
             }

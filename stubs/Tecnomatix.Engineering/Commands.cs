@@ -55,6 +55,7 @@ namespace Tecnomatix.Engineering
         public static bool NewLogicResourceLicense { get { return false; } }
         public static bool LBEditorLicense { get { return false; } }
         public static bool SignalMonitoringLicense { get { return false; } }
+        public static bool ExportPlcSimAdvancedSignalsLicense { get { return false; } }
     }
 
     /// <summary>An error raised by the host.</summary>

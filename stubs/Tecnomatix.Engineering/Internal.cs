@@ -360,7 +360,8 @@ namespace Tecnomatix.Engineering.PrivateImplementationDetails
     public enum TxDnFeatureToggleContent
     {
         TX_DN_USE_SIGNAL_PROTECTION,
-        EnablePlcSupport
+        EnablePlcSupport,
+        EnablePlcSignalExportForAllSignals
     }
 
     public static class TxFeatureManager

@@ -130,6 +130,8 @@ namespace Tecnomatix.Engineering
         DInt = TxPlcSignalDataType.Dint,
         Real = TxPlcSignalDataType.Real,
         Sint = TxPlcSignalDataType.Sint,
+        INT8 = Sint,
+        UINT8 = TX_USINT,
         /// <summary>Another spelling of <see cref="NoHardware"/>.</summary>
         UNDEFINED = NoHardware,
         /// <summary>An entry of equipment inside compound equipment that reads internal exits as well as signals.</summary>
@@ -175,6 +177,13 @@ namespace Tecnomatix.Engineering
         Bit = Bool,
         DWord = Dword,
         DInt = Dint,
+        BOOL = Bool,
+        BYTE = Byte,
+        WORD = Word,
+        DWORD = Dword,
+        INT16 = Int,
+        INT32 = Dint,
+        CHAR = Char,
         eTypeBool = Bool,
         eTypeByte = Byte,
         eTypeWord = Word,
@@ -194,7 +203,7 @@ namespace Tecnomatix.Engineering
     }
 
     /// <summary>A signal data type with its PLC name.</summary>
-    public struct TxPlcSignalDataTypeEx
+    public partial struct TxPlcSignalDataTypeEx
     {
         private static readonly string[] s_names =
             { "Bool", "Byte", "Word", "Dword", "Int", "Dint", "Real", "Char", "Lword", "Lint", "Lreal", "Usint", "Uint", "Udint", "Ulint", "Sint" };
@@ -212,7 +221,7 @@ namespace Tecnomatix.Engineering
 
         public override string ToString()
         {
-            return s_names[(int)m_type];
+            return m_name ?? s_names[(int)m_type];
         }
     }
 
