@@ -503,7 +503,7 @@ namespace SolroTor.ExportPLCSIMSignals
                     type += Convert.ToString(TxPlcHardwareTypeEx.BCD8);
                     break;
                 case TxEDataType.BYTE:
-                    type += Convert.ToString(TxPlcHardwareType.BYTE);
+                    type += Convert.ToString(TxPlcHardwareType.Byte);
                     break;
                 case TxEDataType.CHAR:
                     type += Convert.ToString(TxPlcHardwareTypeEx.CHAR);
@@ -512,10 +512,10 @@ namespace SolroTor.ExportPLCSIMSignals
                     type += Convert.ToString(TxPlcHardwareTypeEx.UINT32);
                     break;
                 case TxEDataType.INT16:
-                    type += Convert.ToString(TxPlcHardwareType.INT16);
+                    type += Convert.ToString(TxPlcHardwareType.Int);
                     break;
                 case TxEDataType.INT32:
-                    type += Convert.ToString(TxPlcHardwareType.INT32);
+                    type += Convert.ToString(TxPlcHardwareType.DInt);
                     break;
                 case TxEDataType.INT64:
                     type += Convert.ToString(TxPlcHardwareType.INT8);
@@ -536,16 +536,16 @@ namespace SolroTor.ExportPLCSIMSignals
                     type += Convert.ToString(TxPlcHardwareType.UINT8);
                     break;
                 case TxEDataType.WORD:
-                    type += Convert.ToString(TxPlcHardwareType.WORD);
+                    type += Convert.ToString(TxPlcHardwareType.Word);
                     break;
                 case TxEDataType.BOOL:
-                    type += Convert.ToString(TxPlcHardwareType.BOOL);
+                    type += Convert.ToString(TxPlcHardwareType.Bool);
                     break;
                 case TxEDataType.UNKNOWN:
-                    type += Convert.ToString(TxPlcHardwareType.BYTE);
+                    type += Convert.ToString(TxPlcHardwareType.Byte);
                     break;
                 default:
-                    type += Convert.ToString(TxPlcHardwareType.BYTE);
+                    type += Convert.ToString(TxPlcHardwareType.Byte);
                     break;
             }
 

@@ -475,7 +475,7 @@ namespace SolroTor.ExportPLCSIMSignals
                 {
                     range.Value = values;
 
-                    Marshal.ReleaseComObject(range);
+                    ReleaseComObject(range);
                 }
 
                 // Color the rows of signals with invalid hardware types
@@ -490,7 +490,7 @@ namespace SolroTor.ExportPLCSIMSignals
                     {
                         range.Interior.Color = currMapping.Value;
 
-                        Marshal.ReleaseComObject(range);
+                        ReleaseComObject(range);
                     }
                 }
 
@@ -509,7 +509,7 @@ namespace SolroTor.ExportPLCSIMSignals
                     range.EntireColumn.NumberFormat = "@"; //Formatting as text
                         
 
-                    Marshal.ReleaseComObject(range);
+                    ReleaseComObject(range);
                 }
                 
                 return true;
@@ -558,19 +558,19 @@ namespace SolroTor.ExportPLCSIMSignals
         {
             if (m_sheet != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(m_sheet);
+                ReleaseComObject(m_sheet);
                 m_sheet = null;
             }
 
             if (m_workbook != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(m_workbook);
+                ReleaseComObject(m_workbook);
                 m_workbook = null;
             }
 
             if (m_excelApp != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(m_excelApp);
+                ReleaseComObject(m_excelApp);
                 m_excelApp = null;
             }
 
@@ -581,13 +581,25 @@ namespace SolroTor.ExportPLCSIMSignals
             ResetThreadCultureInfo();
         }
 
+        /// <summary>
+        /// Releases an Excel object. An object that is not a COM object holds no COM reference to release.
+        /// </summary>
+        /// <param name="excelObject">The Excel object.</param>
+        private static void ReleaseComObject(object excelObject)
+        {
+            if (excelObject != null && Marshal.IsComObject(excelObject))
+            {
+                Marshal.ReleaseComObject(excelObject);
+            }
+        }
+
         private void Quit()
         {
             if (m_excelApp != null)
             {
                 if (m_sheet != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(m_sheet);
+                    ReleaseComObject(m_sheet);
                     m_sheet = null;
                 }
 
@@ -595,14 +607,14 @@ namespace SolroTor.ExportPLCSIMSignals
                 {
                     m_workbook.Close(false, Type.Missing, Type.Missing);
 
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(m_workbook);
+                    ReleaseComObject(m_workbook);
                     m_workbook = null;
                 }
 
                 m_excelApp.Workbooks.Close();
                 m_excelApp.Quit();
 
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(m_excelApp);
+                ReleaseComObject(m_excelApp);
                 m_excelApp = null;
 
                 GC.Collect();
@@ -694,7 +706,7 @@ namespace SolroTor.ExportPLCSIMSignals
                     res = true;
                 }
 
-                Marshal.ReleaseComObject(range);
+                ReleaseComObject(range);
                 range = null;
             }
 
@@ -743,7 +755,7 @@ namespace SolroTor.ExportPLCSIMSignals
                     val = cellRange.Value2;
                 }
 
-                Marshal.ReleaseComObject(cellRange);
+                ReleaseComObject(cellRange);
                 cellRange = null;
             }
 

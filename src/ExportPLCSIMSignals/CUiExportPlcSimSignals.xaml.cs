@@ -94,6 +94,9 @@ namespace SolroTor.ExportPLCSIMSignals
         }
         private void EnableToolbarButtons()
         {
+            bool connectionSelected = _viewModel != null && _viewModel.CurentConnection != null;
+            _validateBtnn.IsEnabled = connectionSelected;
+            _exportBtn.IsEnabled = connectionSelected;
         }
 
         private void RegisterForEvents()
