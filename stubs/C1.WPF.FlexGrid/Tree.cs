@@ -122,8 +122,6 @@ namespace C1.WPF.FlexGrid
 
         public int FrozenRows { get; set; }
 
-        public bool IsReadOnly { get; set; }
-
         public HeadersVisibility HeadersVisibility { get; set; }
 
         public AllowResizing AllowResizing { get; set; }

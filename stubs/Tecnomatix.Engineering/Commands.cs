@@ -56,6 +56,7 @@ namespace Tecnomatix.Engineering
         public static bool LBEditorLicense { get { return false; } }
         public static bool SignalMonitoringLicense { get { return false; } }
         public static bool DefineAsGenericConceptualConveyorLicense { get { return false; } }
+        public static bool ExportPlcSimAdvancedSignalsLicense { get { return false; } }
     }
 
     /// <summary>An error raised by the host.</summary>

@@ -367,7 +367,8 @@ namespace Tecnomatix.Engineering.PrivateImplementationDetails
     public enum TxDnFeatureToggleContent
     {
         TX_DN_USE_SIGNAL_PROTECTION,
-        EnablePlcSupport
+        EnablePlcSupport,
+        EnablePlcSignalExportForAllSignals
     }
 
     public static class TxFeatureManager
