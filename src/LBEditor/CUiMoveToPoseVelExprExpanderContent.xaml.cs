@@ -43,6 +43,20 @@ namespace SolroTor.LBEditor
                 {
                     CApLBEditorAction lbEditorAction = lbEditorVm.SelectedElement as CApLBEditorAction;
 
+                    // The editor shows the action's velocity expression, and the typed text is parsed by it
+                    // over the logic behavior's operands.
+                    m_grid.DataContext = lbEditorAction;
+                    if (lbEditorAction != null)
+                    {
+                        m_expressionEditor.Text = lbEditorAction.VelocityExpression.Text;
+                        m_expressionEditor.TextBox.TextChanged += (s, args) =>
+                        {
+                            lbEditorAction.VelocityExpression.Elements = (m_expressionEditor.Operands ?? Enumerable.Empty<ITxExpressionOperand>()).Cast<ITxExpressionElement>().ToList();
+                            lbEditorAction.VelocityExpression.Text = m_expressionEditor.Text;
+                            lbEditorAction.UpdateValidity();
+                        };
+                    }
+
                     if (lbEditorAction != null && lbEditorAction.VelocityExpression.Expression != null)
                     {
 

@@ -94,7 +94,8 @@ namespace SolroTor.LBEditor
                     }
 
                     m_InterferenceObjects.Objects = objects;
-                    this.nbTolerance.Value = posSensorParam.Tolerance;
+                    // The tolerance box edits the parameter's tolerance.
+                    this.nbTolerance.SetBinding(C1.WPF.C1NumericBox.ValueProperty, new System.Windows.Data.Binding("Tolerance") { Source = posSensorParam, Mode = System.Windows.Data.BindingMode.TwoWay });
                 }
             }
 
