@@ -135,6 +135,18 @@ namespace SolroTor.LBEditor
         #region Methods
 
         /// <summary>
+        /// Sets a text typed in an expression editor: it is parsed over the given operands (none when
+        /// null), the signals and the functions.
+        /// </summary>
+        /// <param name="text">The typed text</param>
+        /// <param name="operands">The operands the editor offers</param>
+        public void SetTypedText(string text, IEnumerable<ITxExpressionOperand> operands)
+        {
+            Elements = (operands ?? Enumerable.Empty<ITxExpressionOperand>()).Cast<ITxExpressionElement>().ToList();
+            Text = text;
+        }
+
+        /// <summary>
         /// Parses the text into elements and builds the expression from them.
         /// </summary>
         void Parse()

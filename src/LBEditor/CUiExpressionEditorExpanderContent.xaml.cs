@@ -111,10 +111,8 @@ namespace SolroTor.LBEditor
                 return;
             }
 
-            IEnumerable<ITxExpressionOperand> operands = m_expressionEditor.Operands ?? Enumerable.Empty<ITxExpressionOperand>();
             m_isUpdating = true;
-            m_expression.Elements = operands.Cast<ITxExpressionElement>().ToList();
-            m_expression.Text = m_expressionEditor.Text;
+            m_expression.SetTypedText(m_expressionEditor.Text, m_expressionEditor.Operands);
             m_isUpdating = false;
             m_element.UpdateValidity();
         }

@@ -51,8 +51,7 @@ namespace SolroTor.LBEditor
                         m_expressionEditor.Text = lbEditorAction.VelocityExpression.Text;
                         m_expressionEditor.TextBox.TextChanged += (s, args) =>
                         {
-                            lbEditorAction.VelocityExpression.Elements = (m_expressionEditor.Operands ?? Enumerable.Empty<ITxExpressionOperand>()).Cast<ITxExpressionElement>().ToList();
-                            lbEditorAction.VelocityExpression.Text = m_expressionEditor.Text;
+                            lbEditorAction.VelocityExpression.SetTypedText(m_expressionEditor.Text, m_expressionEditor.Operands);
                             lbEditorAction.UpdateValidity();
                         };
                     }

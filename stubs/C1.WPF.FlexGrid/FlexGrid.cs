@@ -564,7 +564,7 @@ namespace C1.WPF.FlexGrid
             {
                 foreach (object item in ItemsSource)
                 {
-                    AddRows(item, 0, true, selectedItems);
+                    AddRows(item, 0, selectedItems);
                 }
             }
             Refresh();

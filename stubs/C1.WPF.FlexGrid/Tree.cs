@@ -154,7 +154,7 @@ namespace C1.WPF.FlexGrid
         }
 
         /// <summary>Adds the item's row and, under a child-items path, its children's rows after it.</summary>
-        private void AddRows(object item, int level, bool visible, HashSet<object> selectedItems)
+        private void AddRows(object item, int level, HashSet<object> selectedItems)
         {
             IEnumerable children = ChildItemsPath == null || item == null ? null : item.GetType().GetProperty(ChildItemsPath)?.GetValue(item, null) as IEnumerable;
             List<object> childList = new List<object>();
@@ -167,12 +167,11 @@ namespace C1.WPF.FlexGrid
             }
             Row row = childList.Count > 0 ? new GroupRow(this, item) : new Row(this, item);
             row.Depth = level;
-            row.IsVisible = visible;
             row.Selected = selectedItems.Contains(item);
             Rows.Add(row);
             foreach (object child in childList)
             {
-                AddRows(child, level + 1, visible, selectedItems);
+                AddRows(child, level + 1, selectedItems);
             }
         }
 

@@ -82,16 +82,14 @@ namespace SolroTor.Tests
             editor.AddElement(ElementTypes.Entry, TxPlcHardwareType.Bool);
             CApLBEditorLBElement done = editor.GetElementByName("Done");
             CApLBEditorExpression value = (CApLBEditorExpression)done.GetType().GetProperty("ValueExpression").GetValue(done);
-            List<Tecnomatix.Engineering.Ui.WPF.ITxExpressionElement> operands = editor.Entries.Cast<Tecnomatix.Engineering.Ui.WPF.ITxExpressionElement>().ToList();
+            List<Tecnomatix.Engineering.Ui.WPF.ITxExpressionOperand> operands = editor.Entries.Cast<Tecnomatix.Engineering.Ui.WPF.ITxExpressionOperand>().ToList();
 
-            value.Elements = operands;
-            value.Text = "Close AND Smoke";
+            value.SetTypedText("Close AND Smoke", operands);
             done.UpdateValidity();
             Assert.False(value.IsValid);
             Assert.False(done.IsValid);
 
-            value.Elements = operands;
-            value.Text = "Close AND NOT entry1";
+            value.SetTypedText("Close AND NOT entry1", operands);
             done.UpdateValidity();
             Assert.True(done.IsValid);
             editor.UpdateModel();
