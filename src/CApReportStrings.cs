@@ -123,7 +123,7 @@ namespace SolroTor {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to All signals were successfully connected &lt;{0} {1}&gt;, {2} {3}.
+        ///   Looks up a localized string similar to Signals were connected &lt;{0} {1}&gt;, {2} {3}.
         /// </summary>
         internal static string finalSuccessfulReport {
             get {
@@ -258,7 +258,7 @@ namespace SolroTor {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to exit is taken..
+        ///   Looks up a localized string similar to {0} is already connected to a signal..
         /// </summary>
         internal static string thereIsconnectedSignalToLeg {
             get {

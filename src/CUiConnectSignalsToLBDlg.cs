@@ -130,6 +130,7 @@ namespace SolroTor
             m_resourceGridCtrl.PickLevel = TxPickLevel.All;
             m_resourceGridCtrl.ReadOnly = false;
             m_resourceGridCtrl.ValidatorType = TxValidatorType.NoValidation;
+            m_resourceGridCtrl.SetValidator(m_logicBehaviourValidator);
             // 
             // CUiConnectSignalsToLBDlg
             // 

@@ -414,6 +414,7 @@ namespace SolroTor
                     signal.Name = entry.ElectricalName;
             }
 
+            ApplyRobotPoseSensorName(entry, signal);
             ApplyRobotDefaultSignalFunction(entry, signal);
             ApplySignalType(signal, entry);
             ApplySignalAddress(signal, entry);

@@ -22,7 +22,7 @@ namespace SolroTor.ImportAML
     public enum CApLBImportBodyStatusEnum
     {
         NotImported,
-        Pending,
+        Pending = NotImported,
         Success,
         LanguageNotSupported,
         ParsingFailed,
@@ -37,7 +37,7 @@ namespace SolroTor.ImportAML
     public enum CApLBImportVariableStatusEnum
     {
         NotImported,
-        Pending,
+        Pending = NotImported,
         Duplicate,
         Success,
         TypeNotSupported,

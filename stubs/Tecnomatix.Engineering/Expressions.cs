@@ -372,7 +372,7 @@ namespace Tecnomatix.Engineering
             }
         }
 
-        /// <summary>A signal or LB element reads the simulation player; a value is itself; the functions
+        /// <summary>A signal or LB element reads the simulation player; a value or an LB constant is its own value; the functions
         /// detect a rising edge, negate, or latch (set or reset first) in the call's own state.</summary>
         private double EvaluateToken(TxPlcExpressionToken token, bool previous)
         {
@@ -380,7 +380,8 @@ namespace Tecnomatix.Engineering
             switch (token.Kind)
             {
                 case TxPlcExpressionTokenKind.Operand:
-                    return player.GetValue(token.Object, previous).Number;
+                    TxPlcLogicBehaviorConstant constant = token.Object as TxPlcLogicBehaviorConstant;
+                    return (constant != null ? constant.Value : player.GetValue(token.Object, previous)).Number;
                 case TxPlcExpressionTokenKind.Value:
                     return token.Value.Number;
                 case TxPlcExpressionTokenKind.Function:

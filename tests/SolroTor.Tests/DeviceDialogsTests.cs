@@ -81,6 +81,7 @@ namespace SolroTor.Tests
 
             command.Execute(null);
             CUiCreateLBPoseActionAndSensorsDlg dialog = Dialogs.Open<CUiCreateLBPoseActionAndSensorsDlg>();
+            Assert.False(Dialogs.Find<Button>(dialog, "m_okButton").Enabled);
             Dialogs.Find<ListView>(dialog, "m_deviceListView").Items[1].Checked = true;
             Dialogs.Find<CheckBox>(dialog, "m_createConnectSignalsCheckBox").Checked = true;
             Dialogs.Click(dialog, "m_okButton");

@@ -24,6 +24,14 @@ namespace SolroTor.Tests
             Find<Button>(form, button).PerformClick();
         }
 
+        /// <summary>Types the text into the control's text box and presses Enter.</summary>
+        public static void Type(Control control, string text)
+        {
+            TextBox box = control.Controls.OfType<TextBox>().Single();
+            box.Text = text;
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Enter) });
+        }
+
         /// <summary>Runs the action; a file dialog it shows gets the path typed in and Open (or Save) clicked.</summary>
         public static void ChoosingFile(string path, Action action)
         {

@@ -42,7 +42,7 @@ namespace SolroTor.Tests
         }
 
         /// <summary>Runs the action and gives what it printed (the host's message boxes, the shown workbook).</summary>
-        private static string Output(Action action)
+        internal static string Output(Action action)
         {
             TextWriter console = Console.Out;
             StringWriter output = new StringWriter();

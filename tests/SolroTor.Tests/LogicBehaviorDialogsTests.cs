@@ -59,10 +59,13 @@ namespace SolroTor.Tests
             TxComponent press = AddPress("Press");
             program.SetTranslation("Open", "OPN");
             program.CreatePlcOutputSignal(new TxPlcOutputSignalCreationData("Press_OPN"));
+            program.CreatePlcOutputSignal(new TxPlcOutputSignalCreationData("Press2_OPN"));
+            TxComponent press2 = AddPress("Press2");
             Study.Select(press);
 
             new CCoConnectSignalsToLBCmd().Execute(null);
             CUiConnectSignalsToLBDlg dialog = Dialogs.Open<CUiConnectSignalsToLBDlg>();
+            Dialogs.Type(Dialogs.Find<TxObjGridCtrl>(dialog, "m_resourceGridCtrl"), "Press2");
             Dialogs.Find<CheckBox>(dialog, "m_translationTableCheckBox").Checked = true;
             using (new ModalAnswers())
             {
@@ -70,6 +73,7 @@ namespace SolroTor.Tests
             }
 
             Assert.Equal(new[] { "Press_OPN" }, Connected(press.LogicBehavior.Entries[1]));
+            Assert.Equal(new[] { "Press2_OPN" }, Connected(press2.LogicBehavior.Entries[1]));
         }
 
         /// <summary>A device with joint j1 and poses OPEN and CLOSE.</summary>

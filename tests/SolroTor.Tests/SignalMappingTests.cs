@@ -45,16 +45,19 @@ namespace SolroTor.Tests
             TxPlcProgram program = Study.Open();
             TxPlcOutputSignal close = program.CreatePlcOutputSignal(new TxPlcOutputSignalCreationData("clamp_close"));
             TxRobot robot = TxApplication.ActiveDocument.PhysicalRoot.AddObject(new TxRobot("R1"));
+            ITxPlcRobotPoseSensor home = robot.CreateRobotPoseSensor(new TxPlcRobotPoseSensorCreationData(robot.AddObject(new TxPose("HOME")), "R1_at_HOME"));
             Study.Select(robot);
 
             string log = Apply(Workbook(
                 new[] { "clamp_close", "Clamp_Close_Q", "BOOL", "Q4.1", "closes the clamp", "OPC1", "", "" },
+                new[] { "<Robot>_at_HOME", "<Robot>_AT_HOME", "BOOL", "", "", "", "", "" },
                 new[] { "<Robot>_start", "<Robot>_start", "BOOL", "Q10.0", "", "", "startProgram", "Starting Program" }));
 
             Assert.Equal("Clamp_Close_Q", close.Name);
             Assert.Equal("4.1", close.Address.ToString());
             Assert.Equal("Ex: clamp_close. closes the clamp. ", close.Comment);
             Assert.Equal("OPC1", close.ExternalConnection);
+            Assert.Equal("R1_AT_HOME", home.Name);
             Assert.Equal("R1_start", robot.StartProgramSignal.Name);
             Assert.Equal("startProgram", robot.StartProgramSignal.PrivateName);
             Assert.Contains("Robot R1: 1 signal was created", log);
