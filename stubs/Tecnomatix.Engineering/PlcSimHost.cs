@@ -63,8 +63,8 @@ namespace EngineeringInternalExtension
         NotConnected = -15
     }
 
-    /// <summary>A connection to a PLC simulation instance: its endpoint, and (the host's part) the
-    /// instance's state and the tags of its PLC program.</summary>
+    /// <summary>A connection to a PLC simulation instance: its endpoint, server (empty for this machine),
+    /// port and PLC program, and (the host's part) the instance's state and the tags of its PLC program.</summary>
     public class TxPlcSimAdvConnectionDataEx : TxPlcExternalConnectionDataEx
     {
         public TxPlcSimAdvConnectionDataEx(string name, string endpointName) : base(name)
@@ -74,6 +74,12 @@ namespace EngineeringInternalExtension
         }
 
         public string EndpointName { get; set; }
+
+        public string Server { get; set; }
+
+        public int Port { get; set; }
+
+        public string ProgramPath { get; set; }
 
         public TxPlcSimAdvInstanceState InstanceState { get; set; }
 

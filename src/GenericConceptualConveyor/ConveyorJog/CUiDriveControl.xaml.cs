@@ -294,7 +294,7 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
         //--------------------------------------------------------------------------------------------
         void _zeroPopsition_ValueChanged(object sender, RoutedEventArgs e)
         {
-            if (IsExecutingUpdateUI)
+            if (IsExecutingUpdateUI || _viewModel == null)
             {
                 return;
             }
