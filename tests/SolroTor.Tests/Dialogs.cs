@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -44,6 +45,23 @@ namespace SolroTor.Tests
                 };
                 action();
             }
+        }
+
+        /// <summary>Runs the action and gives what it printed (the host's message boxes, the shown workbook).</summary>
+        public static string Output(Action action)
+        {
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
         }
 
         public static void CloseAll()

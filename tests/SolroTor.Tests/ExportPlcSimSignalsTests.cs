@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using ClosedXML.Excel;
@@ -41,23 +40,6 @@ namespace SolroTor.Tests
             return model;
         }
 
-        /// <summary>Runs the action and gives what it printed (the host's message boxes, the shown workbook).</summary>
-        internal static string Output(Action action)
-        {
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
-        }
-
         [Fact]
         public void ExportShowsANewWorkbookWithOneRowPerTag()
         {
@@ -69,8 +51,8 @@ namespace SolroTor.Tests
             line1.Tags.Add(Tag("Recipe", TxEDataType.UNKNOWN, TxEArea.Marker, 20));
             PlcSimAdvacedViewModel model = SelectLine1();
 
-            Assert.Contains("Connection Line1 is valid.", Output(model.ValidateConnection));
-            string output = Output(model.ExportS7Singals);
+            Assert.Contains("Connection Line1 is valid.", Dialogs.Output(model.ValidateConnection));
+            string output = Dialogs.Output(model.ExportS7Singals);
 
             string path = Regex.Match(output, @"Excel shows workbook \S+: (.+\.xlsx)").Groups[1].Value;
             using (XLWorkbook workbook = new XLWorkbook(path))
@@ -99,8 +81,8 @@ namespace SolroTor.Tests
             line1.InstanceState = TxPlcSimAdvInstanceState.NotRunning;
             PlcSimAdvacedViewModel model = SelectLine1();
 
-            Assert.Contains("Connection Line1 is not valid", Output(model.ValidateConnection));
-            string output = Output(model.ExportS7Singals);
+            Assert.Contains("Connection Line1 is not valid", Dialogs.Output(model.ValidateConnection));
+            string output = Dialogs.Output(model.ExportS7Singals);
 
             Assert.Contains("PLCSIM Advanced instance Line1Instance (connection Line1) is not running.", output);
             Assert.DoesNotContain("Excel shows workbook", output);
