@@ -385,6 +385,12 @@ namespace SolroTor.LBEditor
 
         void ConnectedInternal_OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // as for an entry loaded with internal exits: a non software entry reads them while any is connected
+            if (this.HWType != TxPlcHardwareType.Software)
+            {
+                ConnectedObjectsType = ConnectedInternals.Count > 0 ? ConnectedObjectsTypes.InternalLBElements : ConnectedObjectsTypes.Signals;
+            }
+
             NotifyPropertyChanged("ConnectedSignalsString");
         }
         #endregion

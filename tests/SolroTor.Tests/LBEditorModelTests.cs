@@ -97,5 +97,25 @@ namespace SolroTor.Tests
             Assert.Equal("Close AND NOT entry1", logic.Exits[0].Expression.ToString());
             Assert.Same(logic.Entries[1], logic.Exits[0].Expression.GetLogicBehaviorElementsFromExpression(logic)[1]);
         }
+
+        [Fact]
+        public void AnInternalExitDroppedOnABoolEntryOfSubEquipmentConnectsAtApply()
+        {
+            Study.Open();
+            TxComponent station = TxApplication.ActiveDocument.PhysicalRoot.AddObject(new TxComponent("Station") { IsEquipment = true, IsOpenForModeling = true });
+            TxPlcLogicBehavior stationLB = station.CreateLogicBehavior(new TxPlcLogicBehaviorCreationData());
+            ITxPlcLogicBehaviorParameter exit1 = stationLB.CreateParameter(new TxPlcLogicBehaviorInternalExitParameterCreationData { Name = "int_exit1", HardwareType = TxPlcHardwareType.Bool });
+            TxPlcLogicBehavior clampLB = station.AddObject(new TxComponent("Clamp")).CreateLogicBehavior(new TxPlcLogicBehaviorCreationData());
+            CApLBEditorLBEditor editor = new CApLBEditorLBEditor();
+            editor.Initialize(new CApLBEditorLB(clampLB));
+            editor.Element.AddElement(ElementTypes.Entry, TxPlcHardwareType.Bool);
+            CApLBEditorEntry entry = (CApLBEditorEntry)editor.Element.Entries.Last();
+
+            entry.ConnectedInternals.Add((TxPlcLogicBehaviorInternalExitParameter)exit1);
+            Assert.Equal("int_exit1", entry.ConnectedSignalsString);
+            editor.Element.UpdateModel();
+
+            Assert.Same(exit1, clampLB.Entries[0].ConnectedInternalExits.Single());
+        }
     }
 }
