@@ -56,29 +56,37 @@ namespace SolroTor
                     // Initialize Excel                   
                     CApConnectionMappingManager manager = new CApConnectionMappingManager(openFileDialog.FileName);
                     manager.Initialize();
+                    try
+                    {
+                        // Start executing command
+                        TxApplication.ActiveUndoManager.StartTransaction();
 
-                    // Start executing command
-                    TxApplication.ActiveUndoManager.StartTransaction();
+                        // Changed the mouse to be an hour glass
+                        Cursor original = Cursor.Current;
+                        Cursor.Current = Cursors.WaitCursor;
+                        try
+                        {
+                            //report log: save the file name for reporting
+                            CApReportLog.ExternalSource = openFileDialog.FileName;
+                            CApReportLog.StartTime = System.Convert.ToString(System.DateTime.Now);
 
-                    // Changed the mouse to be an hour glass
-                    Cursor original = Cursor.Current;
-                    Cursor.Current = Cursors.WaitCursor;
-
-                    //report log: save the file name for reporting
-                    CApReportLog.ExternalSource = openFileDialog.FileName;
-                    CApReportLog.StartTime = System.Convert.ToString(System.DateTime.Now);
-
-                    //Create and connect executes operation and set signals values
-                    manager.CreateAndConnectExternalSignals();
-
-                    // Return the mouse to normal
-                    Cursor.Current = original;
-                    TxApplication.ActiveUndoManager.EndTransaction();
-                    CApReportLog.EndTime = System.Convert.ToString(System.DateTime.Now);
-                    manager.ShowReport();
-                    
-                    //Uninitialize Excel
-                    manager.Uninitialize();
+                            //Create and connect executes operation and set signals values
+                            manager.CreateAndConnectExternalSignals();
+                        }
+                        finally
+                        {
+                            // Return the mouse to normal
+                            Cursor.Current = original;
+                            TxApplication.ActiveUndoManager.EndTransaction();
+                        }
+                        CApReportLog.EndTime = System.Convert.ToString(System.DateTime.Now);
+                        manager.ShowReport();
+                    }
+                    finally
+                    {
+                        //Uninitialize Excel
+                        manager.Uninitialize();
+                    }
                 }
             }
         }
