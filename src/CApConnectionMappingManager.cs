@@ -496,7 +496,7 @@ namespace SolroTor
                         }
                         else
                         {
-                            String errorDesc = m_reportLog.FormatMessage(CApReportStrings.ilegalLegType, "", ((ITxPlcLogicBehaviorEntry)element).Name, "", "", "", "", "");
+                            String errorDesc = m_reportLog.FormatMessage(CApReportStrings.ilegalLegType, "", element.Name, "", "", "", "", "");
                             m_reportLog.InsertMessage(errorDesc, CApReportLog.ReportType.WARNING);
 
                             if (illegalAddress)
@@ -617,7 +617,7 @@ namespace SolroTor
                         }
                         else
                         {
-                            String errorDesc = m_reportLog.FormatMessage(CApReportStrings.ilegalLegType, "", ((ITxPlcLogicBehaviorExit)element).Name, "", "", "", "", "");
+                            String errorDesc = m_reportLog.FormatMessage(CApReportStrings.ilegalLegType, "", element.Name, "", "", "", "", "");
                             m_reportLog.InsertMessage(errorDesc, CApReportLog.ReportType.WARNING);
 
                             if (illegalAddress)

@@ -77,7 +77,7 @@ namespace SolroTor.Tests
         public void BadRowsAreReportedAndChangeNothing()
         {
             TxPlcProgram program = Study.Open();
-            AddPress();
+            AddPress().LogicBehavior.CreateExit(new TxPlcLogicBehaviorExitCreationData { Name = "Level", HardwareType = TxPlcHardwareType.TX_LREAL });
             string report = Map(Workbook(s_headers,
                 new object[] { "Nowhere", "Acme", "Close", "Lost", "Q", "", "", "" },
                 new object[] { "Press", "Acme", "Close", "Wrong", "X", "", "", "" }));
@@ -89,6 +89,11 @@ namespace SolroTor.Tests
             report = Map(Workbook(s_headers.Where(h => h != "PinName").ToArray(), new object[] { "Press", "Acme", "PressClose", "Q" }));
             Assert.Empty(Study.SignalNames(program));
             Assert.Contains("PinName", report);
+
+            // A leg of a type that no signal type matches is reported, and the rows after it are still read.
+            report = Map(Workbook(s_headers, new object[] { "Press", "Acme", "Level", "Odd", "Q", "", "", "" }, new object[] { "Nowhere", "Acme", "Close", "Lost", "Q", "", "", "" }));
+            Assert.Contains("Level", report);
+            Assert.Contains("Nowhere", report);
         }
     }
 }
