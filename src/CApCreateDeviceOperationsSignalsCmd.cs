@@ -29,6 +29,8 @@ namespace SolroTor
                 if (null != selectedDeviceList)
                 {
                     TxApplication.ActiveUndoManager.StartTransaction();
+                    try
+                    {
 
                     if (selectedDeviceList.Count > 1)
                     {
@@ -81,7 +83,11 @@ namespace SolroTor
                         CUiCreateDeviceOperationsSignalsDlg createOperationsDlg = new CUiCreateDeviceOperationsSignalsDlg((ITxDevice)selectedDeviceList[0]);
                         createOperationsDlg.Show();
                     }
-                    TxApplication.ActiveUndoManager.EndTransaction();
+                    }
+                    finally
+                    {
+                        TxApplication.ActiveUndoManager.EndTransaction();
+                    }
                 }
             }
             catch (Exception e)
