@@ -108,10 +108,10 @@ namespace SolroTor
             if (!TxAssemblyInfoEx.IsExcelInstalled(false, ""))
                 return;
 
+            CultureInfo currCulture = Thread.CurrentThread.CurrentCulture;
             try
             {
                 xlApp = new Excel.Application();
-                CultureInfo currCulture = Thread.CurrentThread.CurrentCulture;
                 //Fix ATD to set culture to English US in order to read the file correctly 
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
                 xlWorkbook = xlApp.Workbooks.Open(
@@ -153,6 +153,7 @@ namespace SolroTor
             }
             finally
             {
+                Thread.CurrentThread.CurrentCulture = currCulture;
                 if (xlWorkbook != null && !string.IsNullOrEmpty(m_pathtoExcel))
                 {
                     try
