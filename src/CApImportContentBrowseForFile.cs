@@ -20,7 +20,8 @@ namespace SolroTor
 	        m_openFileDialog.Title = strTitle;
 
          // Start Browse-Dialog, and waiting for response
-	        m_openFileDialog.ShowDialog();
+	        if( m_openFileDialog.ShowDialog() != DialogResult.OK )
+	            return string.Empty;
     		
 	        // Return the selected file name
 	        return m_openFileDialog.FileName;
