@@ -76,7 +76,7 @@ namespace SolroTor
             }
             catch (TxInvalidObjectException ex)
             {
-                TxEngineeringDataInternal.WriteErrorMessageToLog("Error getting Logic behavior from \"" + ((ITxPlcLogicResource)obj).Name + "\", exception: " + ex.Message);
+                TxEngineeringDataInternal.WriteErrorMessageToLog("Error getting Logic behavior from \"" + GetText(obj) + "\", exception: " + ex.Message);
             }
             finally
             {
