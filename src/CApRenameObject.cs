@@ -67,32 +67,19 @@ namespace SolroTor
         private void RenameObjectByObject(ref ITxObject renamedObj, ref ITxObject obj, string propertyName)
         {
             int endOfSignal = renamedObj.Name.IndexOf("_at_");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_to_");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_start_");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_end_");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_emergencyStop");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_errorProgramNumber");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_mirrorProgramNumber");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_programEnded");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_programNumber");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_robotReady");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_startProgram");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_programPause");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_ConvStart");
-            if (endOfSignal < 0)
-                endOfSignal = renamedObj.Name.IndexOf("_ConvPos");
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_to_"));
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_start_"));
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_end_"));
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_emergencyStop"));
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_errorProgramNumber"));
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_mirrorProgramNumber"));
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_programEnded"));
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_programNumber"));
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_robotReady"));
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_startProgram"));
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_programPause"));
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_ConvStart"));
+            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_ConvPos"));
             // Extract old lb name sub string till the appropirate signal name extension and
             // Concatenate it after the new resource name 
             if (endOfSignal >= 0)

@@ -53,6 +53,7 @@ namespace SolroTor.Tests
             TxPlcPropertyProjector lamp = TxApplication.ActiveDocument.PhysicalRoot.AddObject(new TxPlcPropertyProjector("Lamp"));
             lamp.SetPropertySignal("Color", program.CreatePlcDisplaySignal(new TxPlcDisplaySignalCreationData("x")));
             lamp.SetPropertySignal("Blink", program.CreatePlcDisplaySignal(new TxPlcDisplaySignalCreationData("Old_start_blink")));
+            lamp.SetPropertySignal("Dim", program.CreatePlcDisplaySignal(new TxPlcDisplaySignalCreationData("Old_at_Cell_end_dim")));
             Study.Select(clamp, lamp);
 
             RenameByResourceCmd command = new RenameByResourceCmd();
@@ -60,7 +61,7 @@ namespace SolroTor.Tests
             command.Execute(null);
 
             Assert.Equal(new[] { "Fixture_at_HOME", "Fixture_at_OPEN" }, SensorNames(clamp));
-            Assert.Equal(new[] { "Fixture_to_HOME", "Fixture_to_OPEN", "Lamp_Color", "Lamp_start_blink" }, Study.SignalNames(program));
+            Assert.Equal(new[] { "Fixture_to_HOME", "Fixture_to_OPEN", "Lamp_Color", "Lamp_start_blink", "Lamp_end_dim" }, Study.SignalNames(program));
             Assert.Equal(0, TxApplication.ActiveUndoManager.OpenTransactions);
         }
 
