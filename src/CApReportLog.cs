@@ -161,6 +161,7 @@ namespace SolroTor
             m_notePad.StartInfo.FileName = "notepad.exe";
             m_notePad.StartInfo.Arguments = m_tempFileName;
             m_notePad.Start();                 
+            m_notePad.Close();
         }
 
         private void WriteGroupInReportFile(TextWriter writer, ArrayList group)
