@@ -33,7 +33,6 @@ namespace SolroTor
                             TxRobot robot = item as TxRobot;
                             if (robot != null)
                             {
-                                isRobotWithRoboticsOperation = false;
                                 if ( robot.SimulatingOperations != null && robot.SimulatingOperations.Count > 0)
                                 {
                                     isRobotWithRoboticsOperation = true;
