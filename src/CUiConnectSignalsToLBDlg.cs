@@ -204,6 +204,8 @@ namespace SolroTor
             // All connections for all rows form one undo step, ended just before the dialog
             // closes.
             TxApplication.ActiveUndoManager.StartTransaction();
+            try
+            {
             // One handler instance is used for every row, and its warnings are read only after all
             // rows are processed.
             CApConnectSignalsToLBHandler signalHandler = new CApConnectSignalsToLBHandler();
@@ -235,7 +237,11 @@ namespace SolroTor
                 ShowWarningMessage(signalHandler.GetWarningMessages());
             }
 
-            TxApplication.ActiveUndoManager.EndTransaction();
+            }
+            finally
+            {
+                TxApplication.ActiveUndoManager.EndTransaction();
+            }
             // The dialog closes only after the transaction has ended.
             Close();
         }
