@@ -398,6 +398,10 @@ namespace SolroTor
                     item.Checked = !item.Checked;
                     isDblClick = true;
                 }
+                else
+                {
+                    isDblClick = false;
+                }
 
                 Jump();
             }
