@@ -149,6 +149,10 @@ namespace SolroTor
         {
             TxObjectList optionalSelection = null;
             optionalSelection = TxApplication.ActiveDocument.Selection.GetAllItems();
+            if (optionalSelection.PlanningRepresentations.Count == 0)
+            {
+                return "";
+            }
 
             TxPlanningObject firstSelectedItem = optionalSelection.PlanningRepresentations[0] as TxPlanningObject;
             Tecnomatix.Engineering.ITxPlatformServicesProvider iTxPlatformServicesProvider = firstSelectedItem.PlatformServicesProvider as Tecnomatix.Engineering.ITxPlatformServicesProvider;
