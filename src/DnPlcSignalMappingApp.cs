@@ -216,6 +216,10 @@ namespace SolroTor
             TxApplicationEx.PerformanceModeManager().BeginMode(new TxPerformanceModeEx(TxPerformanceModeType.Tree));
 
             bool ignoreFeatureForAllSignals = false;
+            bool abortRun = false;
+
+            try
+            {
 
             foreach (DnPlcSignalMappingEntry inputEntry in m_InputFileMappingEntries)
             {
@@ -267,6 +271,7 @@ namespace SolroTor
                                             AddLogSyntaxError(processingEntry, String.Format(ResString("SIGNAL_MAPPING_LOG_MSG_TYPE_FORMAT_NEW"), InQuotes(processingEntry.Type), InQuotes(processingEntry.MechanicalName)));
                                             AddLogFatalError(ResString("SIGNAL_MAPPING_LOG_MSG_TYPE_ILLEGAL_ABORT"));
                                             bSuccessfulRun = false;
+                                            abortRun = true;
                                             break;
                                         }
                                         else if (answ == DialogResult.Yes)
@@ -319,10 +324,15 @@ namespace SolroTor
                         }
                     }
 
+                    if (abortRun)
+                        break;
                 }
             }
-
-            TxApplicationEx.PerformanceModeManager().EndMode(new TxPerformanceModeEx(TxPerformanceModeType.Tree));
+            }
+            finally
+            {
+                TxApplicationEx.PerformanceModeManager().EndMode(new TxPerformanceModeEx(TxPerformanceModeType.Tree));
+            }
 
             m_MappingLog.PostProcessLogEntres();
 
@@ -2216,9 +2226,9 @@ namespace SolroTor
                             poseSensorSignal.Name = unitedMechAndElecNameWithPose;
                             (poseSensorSignal as ITxPlcRobotSignal).PrivateName = internalNameWithPose;
                         }
-                        catch
+                        catch (Exception e)
                         {
-                            // Ignore
+                            AddLogError(entry, e.Message);
                         }
 
                         ApplySignalAddress(poseSensorSignal, entry);
