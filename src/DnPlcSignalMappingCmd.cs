@@ -67,7 +67,8 @@ namespace SolroTor
                 try
                 {
                     // Open Dialog enabling the user to navigate to the MappingTemplate file.
-                    System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog();
+                    using (System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog())
+                    {
 
                     // Set last retrieved directory as the initial directory.
                     string initialDirectory;
@@ -103,14 +104,20 @@ namespace SolroTor
                         // Make the writer an undoable command. Main use: Rollback at a specific level is available after the operation is committed.
                         TxApplication.ActiveUndoManager.StartTransaction();
 
-                        // Apply the mapping changes to the active "Plc" project.
-                        cmd.ApplyMapping(dialog.FileName, true);
+                        try
+                        {
+                            // Apply the mapping changes to the active "Plc" project.
+                            cmd.ApplyMapping(dialog.FileName, true);
+                        }
+                        finally
+                        {
+                            TxApplication.ActiveUndoManager.EndTransaction();
 
-                        TxApplication.ActiveUndoManager.EndTransaction();
-
-                        cmd.Uninitialize();
+                            cmd.Uninitialize();
+                        }
 
                         Cursor.Current = currCursor;
+                    }
                     }
                 }
                 catch (Exception exp)
