@@ -84,10 +84,16 @@ namespace SolroTor
 
                 CultureInfo originalCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
                 System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-                workbook = excel.Workbooks.Open(filePath, System.Reflection.Missing.Value, true, 5, "", "", true,
-                    Excel.XlPlatform.xlWindows, "\t", false, false, 0, true, System.Reflection.Missing.Value,
-                    System.Reflection.Missing.Value);
-                System.Threading.Thread.CurrentThread.CurrentCulture = originalCulture;
+                try
+                {
+                    workbook = excel.Workbooks.Open(filePath, System.Reflection.Missing.Value, true, 5, "", "", true,
+                        Excel.XlPlatform.xlWindows, "\t", false, false, 0, true, System.Reflection.Missing.Value,
+                        System.Reflection.Missing.Value);
+                }
+                finally
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = originalCulture;
+                }
 
                 Excel.Worksheet sheet = null;
                 
@@ -135,7 +141,8 @@ namespace SolroTor
             // Iterate over sheet to find the first valid row (second row in most physical cases) .
             int row = 1 + HEADERS_ROW_TO_IGNORE;
 
-            object[,] values = sheet.UsedRange.get_Value(Type.Missing);
+            object rawValues = sheet.UsedRange.get_Value(Type.Missing);
+            object[,] values = rawValues as object[,];
             Hashtable headerIdToColumnIndexMap;
 
             // Validate is it's one of our files.
