@@ -518,7 +518,7 @@ namespace SolroTor.ExportPLCSIMSignals
                     type += Convert.ToString(TxPlcHardwareType.DInt);
                     break;
                 case TxEDataType.INT64:
-                    type += Convert.ToString(TxPlcHardwareType.INT8);
+                    type += "INT64";
                     break;
                 case TxEDataType.INT8:
                     type += Convert.ToString(TxPlcHardwareType.INT8);

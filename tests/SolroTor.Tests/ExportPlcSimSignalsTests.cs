@@ -49,6 +49,7 @@ namespace SolroTor.Tests
             line1.Tags.Add(Tag("Status", TxEDataType.WORD, TxEArea.Marker, 10));
             line1.Tags.Add(Tag("Speed", TxEDataType.INT16, TxEArea.Input, 4));
             line1.Tags.Add(Tag("Recipe", TxEDataType.UNKNOWN, TxEArea.Marker, 20));
+            line1.Tags.Add(Tag("Count", TxEDataType.INT64, TxEArea.Marker, 30));
             PlcSimAdvacedViewModel model = SelectLine1();
 
             Assert.Contains("Connection Line1 is valid.", Dialogs.Output(model.ValidateConnection));
@@ -66,7 +67,8 @@ namespace SolroTor.Tests
                 Assert.Equal(new[] { "", "Status", "", "", "WORD", "M10", "", "", "TRUE" }, row(4));
                 Assert.Equal(new[] { "", "Speed", "", "", "INT", "I4", "", "", "TRUE" }, row(5));
                 Assert.Equal(new[] { "", "Recipe", "", "", "BYTE", "", "", "", "" }, row(6));
-                Assert.Equal(6, sheet.LastRowUsed().RowNumber());
+                Assert.Equal("INT64", row(7)[4]);
+                Assert.Equal(7, sheet.LastRowUsed().RowNumber());
                 Assert.True(sheet.Cell(1, 1).Style.Font.Bold);
                 Assert.Equal(XLColor.FromArgb(255, 255, 120), sheet.Cell(6, 1).Style.Fill.BackgroundColor);
                 Assert.Equal(XLFillPatternValues.None, sheet.Cell(5, 1).Style.Fill.PatternType);
