@@ -27,7 +27,7 @@ namespace SolroTor.GenericConceptualConveyor
 
         public static bool IsClosedCurve(ITx1Dimensional curve)
         {
-            return curve.StartPoint == curve.EndPoint;
+            return AreEqualVectors(curve.StartPoint, curve.EndPoint, _EPSILON);
         }
 
         public static double CalculateDistance(TxVector point1, TxVector point2)
