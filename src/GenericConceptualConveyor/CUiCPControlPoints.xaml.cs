@@ -281,7 +281,7 @@ namespace SolroTor.GenericConceptualConveyor
             foreach (CApGenericConceptualConveyorControlPoint cpSelected in _gridControlPoints.SelectedItems)
             {
                 _viewModel.SetControlPointSelectionState(cpSelected, false);
-                if (_viewModel.ConveyorData.CurrentCotrolPoint.ControlPointType == TxConveyorControlPointType.SkidCreate)
+                if (_viewModel.ConveyorData.CurrentCotrolPoint.ControlPointType == TxConveyorControlPointType.SkidCreate && _viewModel.ConveyorData.CurrentCotrolPoint.SkidObjectsList != null && _viewModel.ConveyorData.CurrentCotrolPoint.SkidObjectsList.Count > 0)
                 {
                     TxTransformation newSkidFrame = new TxTransformation();
                     newSkidFrame.Translation = _viewModel.ConveyorData.CurrentCotrolPoint.Point;
@@ -670,6 +670,13 @@ namespace SolroTor.GenericConceptualConveyor
 
         private void exitCreateControlPointMode()
         {
+            if (_btnControlPoint.IsChecked.HasValue)
+            {
+                if (_btnControlPoint.IsChecked.Value)
+                {
+                    _btnControlPoint.IsChecked = false;
+                }
+            }
             if (_btnSkidControlPoint.IsChecked.HasValue)
             {
                 if (_btnSkidControlPoint.IsChecked.Value)
