@@ -183,7 +183,7 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
 						_ignorePositionChangeEvent = false;
 					}
 
-					ConveyorJogPositionRangeChanged(this);
+					NotifyConveyorJogPositionRangeChanged();
 					NotifyPositionChanged();
 				}
 				NotifyPropertyChanged("AutoLimit");
@@ -376,7 +376,7 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
 				_zeroPositionPoint = _conveyorEx.ZeroPosition;
 				_conveyorEx.UpdateLimits();
 				defineConveyorSliderRange();
-				ConveyorJogPositionRangeChanged(this);
+				NotifyConveyorJogPositionRangeChanged();
 				NotifyPropertyChanged("ConveyorPosition");
 				NotifyZeroPositionChanged();
 				return;
