@@ -294,7 +294,7 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
         {
             CheckBox checkBox = GridEx.GetChild(gridColumns, _selectedRow, GRID_CHECK_COL, typeof(CheckBox)) as CheckBox;
           
-            if (checkBox != null)
+            if (checkBox != null && checkBox.IsEnabled)
             {
                 checkBox.IsChecked = checkBox.IsChecked == null ? null : !checkBox.IsChecked;
             }
@@ -357,6 +357,7 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
             if (_selectedRow + 1 < gridColumns.RowDefinitions.Count)
             {
                 GridEx.SwapRows(gridColumns, _selectedRow, _selectedRow + 1);
+                OnRowFocus(GridEx.GetChild(gridColumns, _selectedRow + 1, GRID_CHECK_COL, typeof(UIElement)), null);
             }
         }
 
@@ -370,6 +371,7 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
             if (_selectedRow > 0)
             {
                 GridEx.SwapRows(gridColumns, _selectedRow, _selectedRow - 1);
+                OnRowFocus(GridEx.GetChild(gridColumns, _selectedRow - 1, GRID_CHECK_COL, typeof(UIElement)), null);
             }
         }
     }
