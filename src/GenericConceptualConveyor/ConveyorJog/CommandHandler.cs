@@ -28,7 +28,7 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
 
 		public void Execute(object parameter)
 		{
-			if (parameter != null)
+			if (_paramAction != null)
 				_paramAction(parameter);
 			else
 				_action();
