@@ -371,7 +371,7 @@ namespace SolroTor.ImportAML
         public static string GetLogFolder()
         {
             String folderName = null;
-            RegistryKey regKey = Registry.CurrentUser.OpenSubKey(TxApplication.RegistryPath + @"\PLC\ImportAML");
+            RegistryKey regKey = Registry.CurrentUser.OpenSubKey(TxApplication.RegistryPath + @"\PLC\ImportAML", true);
             if (regKey != null)
             {
                 folderName = regKey.GetValue("LogFolder") as string;
@@ -391,13 +391,18 @@ namespace SolroTor.ImportAML
                 }
             }
 
+            if (regKey != null)
+            {
+                regKey.Close();
+            }
+
             return folderName;
 
         }
 
         public static String GetLogFile(String name)
         {
-            return GetLogFolder() + GetValidFileName(name);
+            return System.IO.Path.Combine(GetLogFolder(), GetValidFileName(name));
         }
 
         public static string GetValidFileName(string fileName)
