@@ -75,7 +75,7 @@ namespace SolroTor.ImportAML
                         if (float.TryParse(stringValue, out floatValue))
                         {
                             plcValue.RealValue = floatValue;
-                            isStringValueOk = plcValue.RealValue.ToString().Equals(stringValue, System.StringComparison.OrdinalIgnoreCase);
+                            isStringValueOk = true;
                         }
                         break;
                     default:
