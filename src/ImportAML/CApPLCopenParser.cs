@@ -24,8 +24,15 @@ namespace SolroTor.ImportAML
         {
             // ParseLBFunctionBlocks(lbType=FB|Function Block|Function)
             FileStream fStream = new FileStream(xmlFilePath, FileMode.Open);
-            bool bRetVal = this.Load(fStream);
-            fStream.Close();
+            bool bRetVal;
+            try
+            {
+                bRetVal = this.Load(fStream);
+            }
+            finally
+            {
+                fStream.Close();
+            }
             return bRetVal;
         }
 
