@@ -80,20 +80,25 @@ namespace SolroTor.ImportExportModules
 
             TxApplicationEx.PerformanceModeManager().BeginMode(new TxPerformanceModeEx(TxPerformanceModeType.TxPerformanceModeDefault));
 
-            foreach (var plcSignal in this._signalsToCreateDictionary.Values)
+            try
             {
-                var signal = CreateSignal(plcSignal, plcProgram);
-                if (signal == null)
+                foreach (var plcSignal in this._signalsToCreateDictionary.Values)
                 {
-                    isSucceeded = false;
-                    break;
+                    var signal = CreateSignal(plcSignal, plcProgram);
+                    if (signal == null)
+                    {
+                        isSucceeded = false;
+                        break;
+                    }
+                    this._logger.AddCreatedSignal(plcSignal, signal);
+                    this._signalsRepository.Add(signal);
                 }
-                this._logger.AddCreatedSignal(plcSignal, signal);
-                this._signalsRepository.Add(signal);
             }
-
-            //Restore Performance Mode.
-            TxApplicationEx.PerformanceModeManager().EndMode(new TxPerformanceModeEx(TxPerformanceModeType.TxPerformanceModeDefault));
+            finally
+            {
+                //Restore Performance Mode.
+                TxApplicationEx.PerformanceModeManager().EndMode(new TxPerformanceModeEx(TxPerformanceModeType.TxPerformanceModeDefault));
+            }
 
             if (!isSucceeded)
                 return isSucceeded;
