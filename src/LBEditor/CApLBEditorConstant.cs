@@ -66,7 +66,7 @@ namespace SolroTor.LBEditor
             base.UpdateModel();
 
             object modelValue = constant.Value.GetValueByType(constant.HardwareType);
-            if (modelValue != Value)
+            if (!object.Equals(modelValue, Value))
             {
                 TxPlcValue value = new TxPlcValue();
                 double numericValue = 0;
