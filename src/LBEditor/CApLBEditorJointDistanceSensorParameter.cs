@@ -14,7 +14,7 @@ namespace SolroTor.LBEditor
         public CApLBEditorJointDistanceSensorParameter(CApLBEditorLB lb, String name, int index)
             : base(lb, name, index, TxPlcHardwareType.TxPlcHardwareType_GenericIO)
         {
-            if (lb.Joints != null && lb.Joints.Count > 0)
+            if (lb.Joints != null && NonOccupiedJoints.Count > 0)
                 Joint = NonOccupiedJoints[0];
         }
 
