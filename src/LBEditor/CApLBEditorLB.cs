@@ -1015,9 +1015,15 @@ namespace SolroTor.LBEditor
                 bool needUpdateModel = false;
 
                 // Were the time critical or error parameters options changed ?
-                if (IsTimeCritical != ModelElement.IsTimeCritical || IsErrorParametersEnabled != ModelElement.IsErrorParametersEnabled)
+                try
                 {
-                    needUpdateModel = true;
+                    if (IsTimeCritical != ModelElement.IsTimeCritical || IsErrorParametersEnabled != ModelElement.IsErrorParametersEnabled)
+                    {
+                        needUpdateModel = true;
+                    }
+                }
+                catch (TxLogicBehaviorLockedWithPasswordException)
+                {
                 }
 
                 // Were signals automatically created ?
