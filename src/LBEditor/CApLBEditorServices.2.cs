@@ -336,9 +336,9 @@ namespace SolroTor.LBEditor
             string strReturnValue = string.Empty;
             try
             {
-                string regexText = @"(?<=\W|^)(" + oldText + @")(?=\W|$)";
+                string regexText = @"(?<=\W|^)(" + Regex.Escape(oldText) + @")(?=\W|$)";
                 Regex reg = new Regex(regexText);
-                strReturnValue = reg.Replace(input, newText);
+                strReturnValue = reg.Replace(input, newText.Replace("$", "$$"));
             }
             catch (Exception)
             {
