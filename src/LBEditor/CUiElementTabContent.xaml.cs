@@ -707,11 +707,12 @@ namespace SolroTor.LBEditor
                 }
 
                 // Selection.Row still holds the old index, which now points to the element that
-                // followed the deleted one; that row is marked selected.
+                // followed the deleted one, or past the end; that row, or else the last row, is
+                // marked selected.
                 if (m_grid.Rows.Count > 0)
                 {
                     // after delete - select another row (same as before)
-                    m_grid.Rows[m_grid.Selection.Row].Selected = true;
+                    m_grid.Rows[Math.Min(m_grid.Selection.Row, m_grid.Rows.Count - 1)].Selected = true;
                 }
 
                 // The validity column width is recomputed from the remaining elements right after
