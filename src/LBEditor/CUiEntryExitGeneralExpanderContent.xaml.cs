@@ -163,12 +163,14 @@ namespace SolroTor.LBEditor
         private void m_signalsGridHost_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Before the first load, the grid has no columns and m_elem is unset, so changes are
-            // ignored. After that, the grid is reloaded from the m_elem captured on load, not from
-            // the new DataContext.
+            // ignored. After that, m_elem is taken from the new DataContext and the grid is reloaded
+            // from it.
             if (!m_isLoaded)
             {
                 return;
             }
+            m_elem = e.NewValue as CApLBEditorLBElement;
+            m_signalsGrid.SetValidator(new CApConnectedSignalsValidator(m_elem));
             UpdateConnectedSignalsGrid();
         }
 
