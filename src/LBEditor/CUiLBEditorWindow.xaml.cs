@@ -595,6 +595,7 @@ namespace SolroTor.LBEditor
                                         break;
                                     }
                                 }
+                                elemTabData = null;
                             }
                         }
                         else
