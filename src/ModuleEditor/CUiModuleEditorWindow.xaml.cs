@@ -60,13 +60,17 @@ namespace SolroTor.ModuleEditor
 
         private void TxWindow_Closed(object sender, EventArgs e)
         {
-            foreach (ITxPlcModuleEntry plcEntry in _sourcePlcModule.PlcEntries)
+            if (_sourcePlcModule != null && _sourcePlcModule.IsValid())
             {
-                UnregisterForSignalsEvents(plcEntry);
+                foreach (ITxPlcModuleEntry plcEntry in _sourcePlcModule.PlcEntries)
+                {
+                    UnregisterForSignalsEvents(plcEntry);
+                }
             }
             
             if (_sourcePlcModule != null)
             {
+                _sourcePlcModule.Deleted -= _sourcePlcModule_Deleted;
                 _sourcePlcModule.NameChanged -= _sourcePlcModule_NameChanged;
             }
             
@@ -796,7 +800,6 @@ namespace SolroTor.ModuleEditor
         {
             List<CUiPlcModuleEntry> entriesToCopy = SelectedEntries.OrderBy(x => _entriesList.IndexOf(x)).ToList();
             CApPasteData.StorePasteList(entriesToCopy);
-            _isModuleChanged = true;
             UpdateToolBarButtons();
         }
 
