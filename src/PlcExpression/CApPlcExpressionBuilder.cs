@@ -380,7 +380,7 @@ namespace SolroTor.PlcExpression
                             CApPlcExpressionFunctionOperand function = element as CApPlcExpressionFunctionOperand;
                             List<TxPlcFunctionParameterData> inner_params = new List<TxPlcFunctionParameterData>();
 
-                            if (ExtractFunctionParameters(iter, function, inner_params) == false)
+                            if (ExtractFunctionParameters(param.Skip(1).GetEnumerator(), function, inner_params) == false)
                             {
                                 return false;
                             }
