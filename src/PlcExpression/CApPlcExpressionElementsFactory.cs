@@ -164,6 +164,10 @@ namespace SolroTor.PlcExpression
             // Reads only the active document's current program, so signals of other documents are
             // never listed.
             TxPlcProgram program = TxApplication.ActiveDocument.PlcProgramRoot.CurrentPlcProgram;
+            if (program == null)
+            {
+                return signals;
+            }
             // The filter keeps only ITxPlcSignal objects, so the cast in the foreach holds for
             // every entry.
             TxTypeFilter filter = new TxTypeFilter(typeof(ITxPlcSignal));
