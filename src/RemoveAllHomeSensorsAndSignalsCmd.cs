@@ -80,6 +80,7 @@ namespace SolroTor
 			catch (Exception ex)
 			{
 				string err = ex.Message;
+				TxMessageBox.Show(err, this.Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
 		#endregion
