@@ -83,6 +83,7 @@ namespace SolroTor
 			catch (Exception ex)
 			{
 				string err = ex.Message;
+				TxMessageBox.Show(err, Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
 		#endregion
