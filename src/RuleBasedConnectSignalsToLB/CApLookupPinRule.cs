@@ -18,7 +18,7 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
       string signalName = io.Signal.Name;
 
       //we process after LB path info is matched
-      int signalAfterLBNameIndex = io.LBPathInfo != null ? io.LBPathInfo.LBInSignal.Range.Start : 0;
+      int signalAfterLBNameIndex = io.LBPathInfo != null ? io.LBPathInfo.LBInSignal.Range.Start + io.LBPathInfo.LBInSignal.Range.Count : 0;
 
       //besides the first string is not a name but a category of names (all pin names are PPI001 for example)
       //there may be problems with look in the pin name only otherwise
