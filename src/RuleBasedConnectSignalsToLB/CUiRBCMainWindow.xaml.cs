@@ -389,6 +389,7 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
       else
       {
         dragEffect = e.Effects = DragDropEffects.None;
+        errorMessageOnValidateSignal = "";
       }
 
       if ((dragEffect == DragDropEffects.None) && (errorMessageOnValidateSignal.Length > 0))
