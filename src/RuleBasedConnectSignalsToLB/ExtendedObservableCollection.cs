@@ -21,12 +21,29 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
             base(list)
         {
             this.CollectionChanged += new NotifyCollectionChangedEventHandler(this.ExtendedObservableCollection_CollectionChanged);
+            foreach (INotifyPropertyChanged changed in this)
+            {
+                changed.PropertyChanged += new PropertyChangedEventHandler(this.CollectionItem_PropertyChanged);
+            }
         }
 
         public ExtendedObservableCollection(IEnumerable<T> collection) :
             base(collection)
         {
             this.CollectionChanged += new NotifyCollectionChangedEventHandler(this.ExtendedObservableCollection_CollectionChanged);
+            foreach (INotifyPropertyChanged changed in this)
+            {
+                changed.PropertyChanged += new PropertyChangedEventHandler(this.CollectionItem_PropertyChanged);
+            }
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (INotifyPropertyChanged changed in this)
+            {
+                changed.PropertyChanged -= new PropertyChangedEventHandler(this.CollectionItem_PropertyChanged);
+            }
+            base.ClearItems();
         }
 
         private void ExtendedObservableCollection_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
