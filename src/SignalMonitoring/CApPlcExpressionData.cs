@@ -241,9 +241,9 @@ namespace SolroTor.SignalMonitoring
 
             if (null != _expression)
             {
-                // A fresh collection replaces the one just cleared, so views bound to the old
-                // collection see it emptied.
+                // A fresh collection replaces the one just cleared, and views are told to bind to it.
                 this.ExpressionChildren = new ObservableCollection<CApPlcExpressionData>();
+                this.NotifyPropertyChanged("ExpressionChildren");
                 
                 List<ITxExpression> expressionChildren;
                 if (newExpression.IsFunction())
