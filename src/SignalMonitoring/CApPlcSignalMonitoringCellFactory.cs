@@ -337,6 +337,8 @@ namespace SolroTor.SignalMonitoring
                 }
 
                 _expressionElements.Add(elementBorder);
+
+                AddElementMouseEvents(elementBorder);
             }
             else
             {
