@@ -207,12 +207,17 @@ namespace SolroTor.SignalMonitoring
         }
 
         /// <summary>
-        /// Outside functions the whole cached text becomes the new signal name, quotes stripped as
-        /// in Update; a function rereads the stored expression's text without that stripping.
+        /// For a leaf with several signals the stored expression's text is reread, quotes stripped
+        /// as in Update; other non-functions take the new signal name as their whole text, stripped
+        /// the same way; a function rereads the stored expression's text without that stripping.
         /// </summary>
         private void CApUIExpressionProperties_NameChanged(object sender, TxObject_NameChangedEventArgs args)
         {
-            if (ExpressionType != UIExpressionType.FUNCTION)
+            if (ExpressionType == UIExpressionType.EXPRESSION)
+            {
+                _expressionString = _expression.ToString().Replace("\"", "").Trim();
+            }
+            else if (ExpressionType != UIExpressionType.FUNCTION)
             {
                 TxPlcSignalBase signal = sender as TxPlcSignalBase;
                 _expressionString = signal.Name.ToString().Replace("\"", "").Trim(); ;
