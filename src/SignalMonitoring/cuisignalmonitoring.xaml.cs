@@ -362,7 +362,7 @@ namespace SolroTor.SignalMonitoring
 
         private void expressionData_Deleted(object sender)
         {
-            _dataModel.Data.Remove((CApPlcExpressionData)sender);
+            RemoveExpressionDataFromWatchTree((CApPlcExpressionData)sender);
             c1FGWatchTree.AutoSizeRows(0, c1FGWatchTree.Rows.Count - 1, 2);
         }
 
@@ -509,6 +509,9 @@ namespace SolroTor.SignalMonitoring
         public void AddExpressionToWatchTree(TxPlcExpression expression)
         {
             CApPlcExpressionData expressionData = new CApPlcExpressionData(expression);
+            expressionData.RegisterForEvents();
+            expressionData.PropertyChanged += expressionData_PropertyChanged;
+            expressionData.Deleted += expressionData_Deleted;
             _dataModel.Data.Add(expressionData);
             c1FGWatchTree.AutoSizeRows(0, c1FGWatchTree.Rows.Count - 1, 2);
             RegisterUISignalExpressionProperties(expressionData);
@@ -540,6 +543,8 @@ namespace SolroTor.SignalMonitoring
             }
             UnRegisterUISignalExpressionProperties(expressionData);
             expressionData.UnregisterForEvents();
+            expressionData.PropertyChanged -= expressionData_PropertyChanged;
+            expressionData.Deleted -= expressionData_Deleted;
             UpdateGridAfterChange();
         }
 
@@ -699,6 +704,13 @@ namespace SolroTor.SignalMonitoring
                 double valueColWidth;
                 if (double.TryParse(valueFromRegistry as string, out valueColWidth))
                     c1FGWatchTree.Columns[1].Width = new GridLength(valueColWidth);
+            }
+            TxWindowSettings.RestoreWindowValue(this, _PATH_COLUMN_WIDTH, out valueFromRegistry);
+            if (valueFromRegistry != null)
+            {
+                double pathColWidth;
+                if (double.TryParse(valueFromRegistry as string, out pathColWidth))
+                    c1FGWatchTree.Columns[2].Width = new GridLength(pathColWidth);
             }
         }
         #endregion
