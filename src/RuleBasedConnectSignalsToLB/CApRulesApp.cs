@@ -1157,7 +1157,7 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
         {
             string pinName = io.Pin.Name;
             string signalName = io.Signal.Name;
-            int searchStart = io.LBPathInfo != null ? io.LBPathInfo.LBInSignal.Range.Start : 0;
+            int searchStart = io.LBPathInfo != null ? io.LBPathInfo.LBInSignal.Range.Start + io.LBPathInfo.LBInSignal.Range.Count : 0;
             int pinIndex = signalName.IndexOf(pinName, searchStart, CApRBCUtils.StringComparison());
             if (pinIndex >= 0)
             {

@@ -172,7 +172,8 @@ namespace SolroTor.Tests
         [Fact]
         public void SimpleRulesMatchSelectedLBsAndMatchAllTakesEverySignal()
         {
-            TxPlcLogicBehavior[] lbs = OpenStudy(new[] { "FX01_Close", "FX02_Close", "FX02_Close2" }, new string[0]);
+            TxPlcLogicBehavior[] lbs = OpenStudy(new[] { "FX01_Close", "FX02_Close", "FX02_Close2", "FX01_Start" }, new string[0]);
+            lbs[0].CreateEntry(new TxPlcLogicBehaviorEntryCreationData("X0") { HardwareType = TxPlcHardwareType.Bool });
             CApRBCMainViewModel vm = new CApRBCMainViewModel(lbs);
             vm.SelectedLBs.Add(vm.LBs[1]);
 
@@ -184,6 +185,8 @@ namespace SolroTor.Tests
             vm.AutoMatchSignals();
             Assert.Equal(new[] { "FX01_Close" }, Names(vm.LBs[0].Entries[0].MatchedObjects));
             Assert.Equal(new[] { "FX02_Close", "FX02_Close2" }, Names(vm.LBs[1].Entries[0].MatchedObjects));
+            // A pin is looked for after the LB's name in the signal, so X0 inside FX01 is no match.
+            Assert.Empty(vm.LBs[0].Entries.Single(e => e.Name == "X0").MatchedObjects);
         }
 
         [Fact]
