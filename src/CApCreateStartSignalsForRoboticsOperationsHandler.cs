@@ -94,17 +94,21 @@ namespace SolroTor
         public static void CreateStartSignalsForRoboticsOperations(ITxRobot robot, ref ArrayList messageList)
         {
             TxApplication.ActiveUndoManager.StartTransaction();
+            try
+            {
+                TxObjectList weldOperations = GetRobotOperations(robot, typeof(ITxWeldOperation));
+                CreateStartSignalsForWeldOperations(weldOperations, ref messageList);
 
-            TxObjectList weldOperations = GetRobotOperations(robot, typeof(ITxWeldOperation));
-            CreateStartSignalsForWeldOperations(weldOperations, ref messageList);
+                TxObjectList pickAndPlaceOperations = GetRobotOperations(robot, typeof(TxGenericRoboticOperation));
+                CreateStartSignalsForPickAndPlaceOperations(pickAndPlaceOperations, ref messageList);
 
-            TxObjectList pickAndPlaceOperations = GetRobotOperations(robot, typeof(TxGenericRoboticOperation));
-            CreateStartSignalsForPickAndPlaceOperations(pickAndPlaceOperations, ref messageList);
-
-            TxObjectList continuousRoboticOperations = GetRobotOperations(robot, typeof(ITxContinuousOperation));
-            CreateStartSignalsForContinuousRoboticOperation(continuousRoboticOperations, ref messageList);
-
-            TxApplication.ActiveUndoManager.EndTransaction();
+                TxObjectList continuousRoboticOperations = GetRobotOperations(robot, typeof(ITxContinuousOperation));
+                CreateStartSignalsForContinuousRoboticOperation(continuousRoboticOperations, ref messageList);
+            }
+            finally
+            {
+                TxApplication.ActiveUndoManager.EndTransaction();
+            }
         }
 
     }

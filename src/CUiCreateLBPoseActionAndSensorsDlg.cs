@@ -152,7 +152,8 @@ namespace SolroTor
         private void m_okButton_Click(object sender, System.EventArgs e)
         {
             TxApplication.ActiveUndoManager.StartTransaction();
-
+            try
+            {
             for (int j = 0; j < m_devices.Length; j++)
             {
                 ITxPlcLogicResource logicResource = m_devices[j] as ITxPlcLogicResource;
@@ -227,7 +228,11 @@ namespace SolroTor
                 ShowWarningMessage(m_warningMessage); 
                 m_warningMessage = "";
             }
-            TxApplication.ActiveUndoManager.EndTransaction();
+            }
+            finally
+            {
+                TxApplication.ActiveUndoManager.EndTransaction();
+            }
             this.Close();
         }
         #endregion

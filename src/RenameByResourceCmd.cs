@@ -78,11 +78,15 @@ namespace SolroTor
             TxObjectList selectedResources = selection.GetFilteredItems(filter);
 
 			TxApplication.ActiveUndoManager.StartTransaction();
-
-            renamer.RenameResourcesSignals(ref selectedResources);
-            renamer.RenameResourcesSensors(ref selectedResources);
-
-			TxApplication.ActiveUndoManager.EndTransaction();
+            try
+            {
+                renamer.RenameResourcesSignals(ref selectedResources);
+                renamer.RenameResourcesSensors(ref selectedResources);
+            }
+            finally
+            {
+                TxApplication.ActiveUndoManager.EndTransaction();
+            }
 		}
 
 		/// <see cref="TxButtonCommand.CommandEnabler"/>

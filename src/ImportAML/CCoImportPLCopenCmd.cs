@@ -29,19 +29,23 @@ namespace SolroTor.ImportAML
         public override void Execute(object cmdParams)
         {
             TxApplication.ActiveUndoManager.StartTransaction();
+            try
+            {
+                // Logging ON
+                SolroTor.ImportAML.CApImportAMLLogger.CommandLogger dbl = new SolroTor.ImportAML.CApImportAMLLogger.CommandLogger(Name);
+                dbl.Open(System.Environment.UserName);
+                dbl.LogCommandStart();
 
-            // Logging ON
-            SolroTor.ImportAML.CApImportAMLLogger.CommandLogger dbl = new SolroTor.ImportAML.CApImportAMLLogger.CommandLogger(Name);
-            dbl.Open(System.Environment.UserName);
-            dbl.LogCommandStart();
-
-            ImportAML.CApImportAMLManager importAMLManager = new ImportAML.CApImportAMLManager(dbl);
-            importAMLManager.ImportPLCopenXML();
-            // Logging OFF
-            dbl.LogCommandEnd();
-            dbl.Close();
-
-            TxApplication.ActiveUndoManager.EndTransaction();
+                ImportAML.CApImportAMLManager importAMLManager = new ImportAML.CApImportAMLManager(dbl);
+                importAMLManager.ImportPLCopenXML();
+                // Logging OFF
+                dbl.LogCommandEnd();
+                dbl.Close();
+            }
+            finally
+            {
+                TxApplication.ActiveUndoManager.EndTransaction();
+            }
         }
 
 

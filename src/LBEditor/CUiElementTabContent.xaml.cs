@@ -753,7 +753,8 @@ namespace SolroTor.LBEditor
             // All creations and attachments share one undo transaction, so a single undo reverts
             // the whole batch.
             TxApplication.ActiveUndoManager.StartTransaction();
-
+            try
+            {
             foreach (CApLBEditorLBElement element in SelectedElements)
             {
                 // Example: resource "R1" and element "Start" give the signal name "R1_Start".
@@ -821,8 +822,11 @@ namespace SolroTor.LBEditor
                     }
                 }
             }
-
-            TxApplication.ActiveUndoManager.EndTransaction();
+            }
+            finally
+            {
+                TxApplication.ActiveUndoManager.EndTransaction();
+            }
         }
 
         private void UpdateCreateSignalButtonEnabledState()

@@ -446,25 +446,29 @@ namespace SolroTor.LBEditor
             //Don't raise notifications for every new element that uses the Append method
             EngineeringInternalExtension.TxPerformanceModeEx performanceMode = new EngineeringInternalExtension.TxPerformanceModeEx(EngineeringInternalExtension.TxPerformanceModeType.BatchChanges);
             EngineeringInternalExtension.TxApplicationEx.PerformanceModeManager().BeginMode(performanceMode);
-
-            CApLBEditorLBEditor viewModel = DataContext as CApLBEditorLBEditor;
-            if (viewModel != null)
+            try
             {
-                viewModel.Element.UpdateModel();
-                viewModel.NotifyPropertyChangedIsUnlocked();
-            }
+                CApLBEditorLBEditor viewModel = DataContext as CApLBEditorLBEditor;
+                if (viewModel != null)
+                {
+                    viewModel.Element.UpdateModel();
+                    viewModel.NotifyPropertyChangedIsUnlocked();
+                }
 
-            if (viewModel.Element.IsInModeling)
+                if (viewModel.Element.IsInModeling)
+                {
+                    ITxComponent lastComponent = TxApplication.ActiveDocument.CurrentModelingWorkingSpace;
+                    //Change the working space to refresh the lb external view
+                    EngineeringInternalExtension.TxDocumentEx.SetCurrentModelingWorkingSpace(m_lb.Resource as ITxComponent);
+                    EngineeringInternalExtension.TxDocumentEx.SetCurrentModelingWorkingSpace(lastComponent);
+                }
+            }
+            finally
             {
-                ITxComponent lastComponent = TxApplication.ActiveDocument.CurrentModelingWorkingSpace;
-                //Change the working space to refresh the lb external view
-                EngineeringInternalExtension.TxDocumentEx.SetCurrentModelingWorkingSpace(m_lb.Resource as ITxComponent);
-                EngineeringInternalExtension.TxDocumentEx.SetCurrentModelingWorkingSpace(lastComponent);
+                EngineeringInternalExtension.TxApplicationEx.PerformanceModeManager().EndMode(performanceMode);
+
+                TxApplication.ActiveUndoManager.EndTransaction();
             }
-
-            EngineeringInternalExtension.TxApplicationEx.PerformanceModeManager().EndMode(performanceMode);
-
-            TxApplication.ActiveUndoManager.EndTransaction();
         }
 
         private void Cancel_Button_Click(object sender, RoutedEventArgs e)

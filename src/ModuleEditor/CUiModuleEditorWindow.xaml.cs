@@ -446,7 +446,8 @@ namespace SolroTor.ModuleEditor
         {
             TxPerformanceModeEx txPerformanceModeEx = new TxPerformanceModeEx(TxPerformanceModeType.TX_ALL_NO_RESPONSE);
             TxApplicationEx.PerformanceModeManager().BeginMode(txPerformanceModeEx);
-            
+            try
+            {
             int? selectedItemIndex = SelectedItemIndex;
             ITxExpression expression = TxPlcExpressionEx.GetExpressionFromPersistentString(expressionText);
             if (addNewEntry)
@@ -483,7 +484,11 @@ namespace SolroTor.ModuleEditor
             _dataGrid.Focus();
             UpdateToolBarButtons();
             UpdateWidthOfResultSignalColumn();
-            TxApplicationEx.PerformanceModeManager().EndMode(txPerformanceModeEx);
+            }
+            finally
+            {
+                TxApplicationEx.PerformanceModeManager().EndMode(txPerformanceModeEx);
+            }
         }
 
         private void _buttonToolbarDeleteEntry_MouseDown(object sender, MouseButtonEventArgs e)
