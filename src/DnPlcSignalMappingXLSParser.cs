@@ -141,8 +141,7 @@ namespace SolroTor
             // Iterate over sheet to find the first valid row (second row in most physical cases) .
             int row = 1 + HEADERS_ROW_TO_IGNORE;
 
-            object rawValues = sheet.UsedRange.get_Value(Type.Missing);
-            object[,] values = rawValues as object[,];
+            object[,] values = sheet.UsedRange.get_Value(Type.Missing) as object[,];
             Hashtable headerIdToColumnIndexMap;
 
             // Validate is it's one of our files.
