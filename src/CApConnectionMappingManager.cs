@@ -69,7 +69,7 @@ namespace SolroTor
                 List<CApExcelReader.MappingError> mappingErrors;
                 CApExcelReader.GetConnectionMapping(out m_connectionMapping, out mappingErrors);
                 // We need to write the error and warnings to the log
-                WriteWognDataTolog(mappingErrors);
+                WriteWarningDataToLog(mappingErrors);
             }
             catch (Exception ex)
             {
@@ -966,7 +966,7 @@ namespace SolroTor
         /// </summary>
         /// <param name="errors">A list with the errors</param>
         /// <returns></returns>
-        private void WriteWognDataTolog(List<CApExcelReader.MappingError> errors)
+        private void WriteWarningDataToLog(List<CApExcelReader.MappingError> errors)
         {
             String resourceStr;
             String pinStr;

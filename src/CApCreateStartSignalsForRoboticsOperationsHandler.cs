@@ -20,12 +20,12 @@ namespace SolroTor
 
             foreach (ITxObject operationObj in allOperations)
             {
-                ITxRoboticOrderedCompoundOperation weldOperation = operationObj as ITxRoboticOrderedCompoundOperation;
-                if (weldOperation != null &&
-                    weldOperation.Robot != null &&
-                    weldOperation.Robot.Id == robot.Id)
+                ITxRoboticOrderedCompoundOperation roboticOperation = operationObj as ITxRoboticOrderedCompoundOperation;
+                if (roboticOperation != null &&
+                    roboticOperation.Robot != null &&
+                    roboticOperation.Robot.Id == robot.Id)
                 {
-                    operations.Add(weldOperation);
+                    operations.Add(roboticOperation);
                 }
             }
 

@@ -207,11 +207,11 @@ namespace SolroTor
 
                int nConsecutiveEmptyColumns = 0;
                 // Checks if there are more columns in the excel sheet than the requested + once empty row
-                for (int thisRow = 1; thisRow < maxColumns && idToColumnIndexMap.Count < numberOfColumns && retValue; thisRow++)
+                for (int thisColumn = 1; thisColumn < maxColumns && idToColumnIndexMap.Count < numberOfColumns && retValue; thisColumn++)
                 {
 
                     //Gets the values from the cells in order to compare the values with the configuration xml file 
-                    object objValue = sheet.Cells[1, thisRow].Value2;
+                    object objValue = sheet.Cells[1, thisColumn].Value2;
 
                     if (objValue != null && objValue.ToString().Length > 0)
                     {
@@ -287,7 +287,7 @@ namespace SolroTor
                                     nRelevantColumnCount++;
                                 }
 
-                                idToColumnIndexMap.Add(nField, thisRow);
+                                idToColumnIndexMap.Add(nField, thisColumn);
                             }
                             else
                             {
@@ -374,8 +374,8 @@ namespace SolroTor
                 //check the case that address is supplied (but is not mandet vatory
                 if (valid && objAddress != null)
                 {
-                    bool hasComma;
-                    valid = CApConnectionMappingManager.IsValidSignalAddress(objAddress.ToString(), out hasComma);
+                    bool isNoAddress;
+                    valid = CApConnectionMappingManager.IsValidSignalAddress(objAddress.ToString(), out isNoAddress);
                 }
 
                 if (!valid)

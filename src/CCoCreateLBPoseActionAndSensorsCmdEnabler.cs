@@ -23,10 +23,10 @@ namespace SolroTor
             bool isConveyorDevice = item.ObjectIsConceptualConveyor();
             bool isSkid = item.ObjectIsConceptualSkid();
             bool isSensor = item.ObjectIsSensor();
-            bool isEmitCable = item is ITxCable;
+            bool isCable = item is ITxCable;
             /// four. Check that object is not logic resource instance and has logic behaviors
             ITxPlcLogicResource Obj = item as ITxPlcLogicResource;
-            if ((!isResourceInstance || !isComponentDocument) ||  isConveyorDevice || isSkid || isSensor || isEmitCable || (Obj != null && Obj.LogicBehavior != null))
+            if ((!isResourceInstance || !isComponentDocument) ||  isConveyorDevice || isSkid || isSensor || isCable || (Obj != null && Obj.LogicBehavior != null))
             {
                 isEnable = false;
             }

@@ -35,8 +35,8 @@ namespace SolroTor
 
         private string GetPortTablePath(string componentPath)
         {
-            string gmplcPath = componentPath + "PortTable.xml";
-            return gmplcPath;
+            string portTablePath = componentPath + "PortTable.xml";
+            return portTablePath;
         }
 
 

@@ -31,7 +31,7 @@ namespace SolroTor
         // This definitions are also used to write the headers to the xls.
         private const string HC_COLUMN_NAME_MECHANICAL_NAME         = "Signal Name";
         private const string HC_COLUMN_NAME_ELECTRICAL_NAME         = "Electrical-name";
-        private const string HC_COLUMN_NAME_ELECTRICAL_NAME_NEW     = "Electrical Name"; // JIRA: PRO-39016
+        private const string HC_COLUMN_NAME_ELECTRICAL_NAME_NEW     = "Electrical Name";
         private const string HC_COLUMN_NAME_TYPE                    = "type";
         private const string HC_COLUMN_NAME_ADDRESS                 = "address";
         private const string HC_COLUMN_NAME_COMMENT                 = "comment";
@@ -452,7 +452,7 @@ namespace SolroTor
                             colId = MECHANICAL_NAME_COLUMN;
                         }
                         else if (header.Equals(HC_COLUMN_NAME_ELECTRICAL_NAME, StringComparison.InvariantCultureIgnoreCase) ||
-                            header.Equals( HC_COLUMN_NAME_ELECTRICAL_NAME_NEW, StringComparison.InvariantCultureIgnoreCase)) // JIRA: PRO_39016.
+                            header.Equals( HC_COLUMN_NAME_ELECTRICAL_NAME_NEW, StringComparison.InvariantCultureIgnoreCase))
                         {
                             colId = ELECTRICAL_NAME_COLUMN;
                         }

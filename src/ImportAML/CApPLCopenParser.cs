@@ -54,29 +54,29 @@ namespace SolroTor.ImportAML
 
                 foreach (XmlNode fbXmlNode in funcBlocks)
                 {
-                    CApLBData lbandData = new CApLBData();
+                    CApLBData lbData = new CApLBData();
                     string name = fbXmlNode.Attributes["name"].Value;
-                    lbandData.Name = name;
-                    lbandData.Entries = new List<CApLBDataEntry>();
+                    lbData.Name = name;
+                    lbData.Entries = new List<CApLBDataEntry>();
                     XmlNodeList varNodeList = fbXmlNode.SelectNodes("descendant::fb:inputVars/fb:variable", this.nsmgr);
                     foreach (XmlNode varNode in varNodeList)
                     {
                         CApLBDataVariable dataVar = new CApLBDataEntry();
                         PopulateDataVariable(varNode, ref dataVar);
-                        lbandData.Entries.Add(dataVar as CApLBDataEntry);
+                        lbData.Entries.Add(dataVar as CApLBDataEntry);
                     }
 
-                    lbandData.Exits = new List<CApLBDataExit>();
+                    lbData.Exits = new List<CApLBDataExit>();
                     varNodeList = fbXmlNode.SelectNodes("descendant::fb:outputVars/fb:variable", this.nsmgr);
                     foreach (XmlNode varNode in varNodeList)
                     {
                         CApLBDataVariable dataVar = new CApLBDataExit();
                         PopulateDataVariable(varNode, ref dataVar);
-                        lbandData.Exits.Add(dataVar as CApLBDataExit);
+                        lbData.Exits.Add(dataVar as CApLBDataExit);
                     }
 
-                    lbandData.Parameters = new List<CApLBDataParameter>();
-                    lbandData.Constants = new List<CApLBDataConstant>();
+                    lbData.Parameters = new List<CApLBDataParameter>();
+                    lbData.Constants = new List<CApLBDataConstant>();
                     varNodeList = fbXmlNode.SelectNodes("descendant::fb:localVars/fb:variable", this.nsmgr);
                     foreach (XmlNode varNode in varNodeList)
                     {
@@ -93,13 +93,13 @@ namespace SolroTor.ImportAML
                             {
                                 (dataVar as CApLBDataConstant).InitialValue = null;
                             }
-                            lbandData.Constants.Add(dataVar as CApLBDataConstant);
+                            lbData.Constants.Add(dataVar as CApLBDataConstant);
                         }
                         else
                         {
                             CApLBDataVariable dataVar = new CApLBDataParameter();
                             PopulateDataVariable(varNode, ref dataVar);
-                            lbandData.Parameters.Add(dataVar as CApLBDataParameter);
+                            lbData.Parameters.Add(dataVar as CApLBDataParameter);
                         }
                     }
                     // BODY
@@ -133,10 +133,10 @@ namespace SolroTor.ImportAML
                             }
                         }
                     }
-                    lbandData.Body = body;
+                    lbData.Body = body;
 
 
-                    lbList.Add(lbandData);
+                    lbList.Add(lbData);
 
                 }
             }

@@ -32,15 +32,15 @@ namespace SolroTor.ImportAML
             try
             {
                 // Logging ON
-                SolroTor.ImportAML.CApImportAMLLogger.CommandLogger dbl = new SolroTor.ImportAML.CApImportAMLLogger.CommandLogger(Name);
-                dbl.Open(System.Environment.UserName);
-                dbl.LogCommandStart();
+                SolroTor.ImportAML.CApImportAMLLogger.CommandLogger logger = new SolroTor.ImportAML.CApImportAMLLogger.CommandLogger(Name);
+                logger.Open(System.Environment.UserName);
+                logger.LogCommandStart();
 
-                ImportAML.CApImportAMLManager importAMLManager = new ImportAML.CApImportAMLManager(dbl);
+                ImportAML.CApImportAMLManager importAMLManager = new ImportAML.CApImportAMLManager(logger);
                 importAMLManager.ImportPLCopenXML();
                 // Logging OFF
-                dbl.LogCommandEnd();
-                dbl.Close();
+                logger.LogCommandEnd();
+                logger.Close();
             }
             finally
             {

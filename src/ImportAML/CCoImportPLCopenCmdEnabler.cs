@@ -27,8 +27,8 @@ namespace SolroTor.ImportAML
 			get
 			{
                 bool status = false;
-                bool plcNotEnabbled = TxApplication.ActiveDocument.PlatformGlobalServicesProvider.IsDataLoaded() && !TxApplication.ActiveDocument.SimulationPlayer.IsSimulationRunning();
-                if (plcNotEnabbled && SolroTor.PLCAspectEnabler.ActivePLCAspect())
+                bool plcEnabled = TxApplication.ActiveDocument.PlatformGlobalServicesProvider.IsDataLoaded() && !TxApplication.ActiveDocument.SimulationPlayer.IsSimulationRunning();
+                if (plcEnabled && SolroTor.PLCAspectEnabler.ActivePLCAspect())
                 {
                     if (Tecnomatix.Engineering.PrivateImplementationDetails.TxTcUtilities.IsTcAnyPlatform)
                     {
