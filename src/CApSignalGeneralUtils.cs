@@ -22,7 +22,7 @@ namespace SolroTor
 
         static CApSignalGeneralUtils()
         {
-            bool isTC = (bool)Tecnomatix.Engineering.PrivateImplementationDetails.TxTcUtilities.IsTcAnyPlatform;
+            bool isTC = Tecnomatix.Engineering.PrivateImplementationDetails.TxTcUtilities.IsTcAnyPlatform;
             
             m_externalConnectionAvailability = !isTC;
             m_plcResourceAvailability = isTC;

@@ -206,8 +206,8 @@ namespace SolroTor
 			writer.WriteLine(rm.GetString("SIGNAL_MAPPING_LOG_HEADER_A"));
 			writer.WriteLine("\t" + string.Format(rm.GetString("SIGNAL_MAPPING_LOG_HEADER_STORED_AT"), logFilePath));
 			writer.WriteLine("\t" + rm.GetString("SIGNAL_MAPPING_LOG_HEADER_B") + " " +
-				System.DateTime.Now.ToShortDateString().ToString()  + " " +
-				System.DateTime.Now.ToLongTimeString().ToString());
+				System.DateTime.Now.ToShortDateString()  + " " +
+				System.DateTime.Now.ToLongTimeString());
 
 			writer.WriteLine("==============================================================================");
 		}

@@ -99,7 +99,7 @@ namespace SolroTor
                 
                 // Parse all the workshhets
                 Excel.Sheets sheets = workbook.Worksheets;
-                int numSheets = (int)sheets.Count;
+                int numSheets = sheets.Count;
                 
                 // NOTE: Indexes are 1 based!!!
                 for (int sheetIndex = 1; sheetIndex <= numSheets; sheetIndex++)

@@ -164,8 +164,8 @@ namespace SolroTor.ImportExportModules
                     if (executeWithUi) 
                     {
                         string statusBarMesssage = success ? SolroTorResources.IMPORT_MODULE_SUCCESS : SolroTorResources.IMPORT_MODULE_FAIL;                        
-                        MessageBoxIcon messageBoxIcon = (MessageBoxIcon)(success ? MessageBoxIcon.Information : MessageBoxIcon.Error);
-                        MessageBoxButtons messageBoxButtons = (MessageBoxButtons)(success ? MessageBoxButtons.YesNo : MessageBoxButtons.OK);
+                        MessageBoxIcon messageBoxIcon = success ? MessageBoxIcon.Information : MessageBoxIcon.Error;
+                        MessageBoxButtons messageBoxButtons = success ? MessageBoxButtons.YesNo : MessageBoxButtons.OK;
 
                         // Show message to user - success + ShowReport / error
                         var showReport = TxMessageBox.Show(string.Format(statusBarMesssage, filepath),
