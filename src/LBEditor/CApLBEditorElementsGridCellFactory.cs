@@ -231,7 +231,7 @@ namespace SolroTor.LBEditor
             {
                 System.Windows.Controls.Image image = new System.Windows.Controls.Image();
                 image.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/LBEditor/Icons/invalid_header.ico"));
-                bdr.Child = (System.Windows.UIElement)image;
+                bdr.Child = image;
                 ToolTipService.SetToolTip(bdr.Child, CApLBEditorServices.GetResourceManager().GetString("STATUS"));
                 return;
 
@@ -240,7 +240,7 @@ namespace SolroTor.LBEditor
             {
                 System.Windows.Controls.Image image = new System.Windows.Controls.Image();
                 image.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/LBEditor/Icons/favorites_header.png"));
-                bdr.Child = (System.Windows.UIElement)image;
+                bdr.Child = image;
                 ToolTipService.SetToolTip(bdr.Child, CApLBEditorServices.GetResourceManager().GetString("HIGHLIGHT"));
                 return;
             }

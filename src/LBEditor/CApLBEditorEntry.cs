@@ -266,8 +266,8 @@ namespace SolroTor.LBEditor
                     CApConnectedSignalsValidator signalsValidator = new CApConnectedSignalsValidator(this);
                     foreach (TxPlcSignalBase newSignal in newSignals)
                     {
-                        string unmapped;
-                        if (signalsValidator.IsValidObject(newSignal, out unmapped))
+                        string message;
+                        if (signalsValidator.IsValidObject(newSignal, out message))
                         {
                             modelEntry.ConnectSignal(newSignal);
                         }

@@ -1332,7 +1332,7 @@ namespace SolroTor.LBEditor
                         CApLBEditorJointDistanceSensorParameter distanceSensor = paramIter as CApLBEditorJointDistanceSensorParameter;
                         TxPlcLogicBehaviorJointDistanceSensorData sensorData = new TxPlcLogicBehaviorJointDistanceSensorData();
                         sensorData.Joint = distanceSensor.Joint;
-                        (paramData as TxPlcLogicBehaviorJointDistanceSensorParameterCreationData).SensorData = sensorData;
+                        paramData.SensorData = sensorData;
                         paramIter.ModelElement = ModelElement.CreateParameter(paramData);
                     }
                     else if (paramIter is CApLBEditorPositionSensorParameter)
@@ -1346,7 +1346,7 @@ namespace SolroTor.LBEditor
                             posData.Objects = position.ObjectsList;
                         }
                         posData.Tolerance = position.Tolerance;
-                        (paramData as TxPlcLogicBehaviorPositionSensorParameterCreationData).SensorData = posData;
+                        paramData.SensorData = posData;
                         paramIter.ModelElement = ModelElement.CreateParameter(paramData);
                     }
                     else if (paramIter is CApLBEditorJointValueSensorParameter)
@@ -1363,7 +1363,7 @@ namespace SolroTor.LBEditor
                         {
                             sensorData.Pose = value.Pose;
                         }
-                        (paramData as TxPlcLogicBehaviorAtPoseSensorParameterCreationData).SensorData = sensorData;
+                        paramData.SensorData = sensorData;
                         paramIter.ModelElement = ModelElement.CreateParameter(paramData);
                     }
 

@@ -188,7 +188,7 @@ namespace SolroTor.LBEditor
             }
         }
 
-        public virtual void UpdateAllExpressions(string newText, string oldText)
+        public virtual void UpdateAllExpressions(string oldText, string newText)
         {
         }
 

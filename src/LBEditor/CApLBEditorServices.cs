@@ -297,8 +297,7 @@ namespace SolroTor.LBEditor
 
         internal static Boolean IsLineSimulationMode()
         {
-            bool result = TxApplication.ActiveDocument.PlatformGlobalServicesProvider.IsDataLoaded() && EngineeringInternalExtension.TxEngineeringDataInternal.GlobalGetPartsMode() == EngineeringInternalExtension.TxTbmModeEnum.Line_Simulation;
-            return result;
+            return TxApplication.ActiveDocument.PlatformGlobalServicesProvider.IsDataLoaded() && EngineeringInternalExtension.TxEngineeringDataInternal.GlobalGetPartsMode() == EngineeringInternalExtension.TxTbmModeEnum.Line_Simulation;
         }
 
         internal static Boolean AreTextOrExpressionsIdentical(TxPlcExpression expr1, TxPlcExpression expr2)
@@ -327,8 +326,7 @@ namespace SolroTor.LBEditor
 
         internal static Boolean ContainsNeedUpdateCriteria(NeedUpdateCriteriaTypes criteria)
         {
-            Boolean bRetVal = (CApLBEditorServices.NeedUpdateCriteria & criteria) == criteria;
-            return bRetVal;
+            return (CApLBEditorServices.NeedUpdateCriteria & criteria) == criteria;
         }
 
         internal static string Replace(string input, string oldText, string newText)

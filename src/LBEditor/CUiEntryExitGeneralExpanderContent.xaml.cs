@@ -174,7 +174,7 @@ namespace SolroTor.LBEditor
             UpdateConnectedSignalsGrid();
         }
 
-        // CR45727: Updating LB element signals on every changes
+        // Updating LB element signals on every changes
         private void RegisterToObjectGridEvents()
         {
             m_signalsGrid.ObjectInserted += new TxObjGridCtrl_ObjectInsertedEventHandler(m_signalsGrid_ObjectInserted);

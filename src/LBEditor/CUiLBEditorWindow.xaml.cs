@@ -71,7 +71,7 @@ namespace SolroTor.LBEditor
  
         private void TxWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            CApLBEditorLB lb = (DataContext as CApLBEditorLBEditor).Element as CApLBEditorLB;
+            CApLBEditorLB lb = (DataContext as CApLBEditorLBEditor).Element;
             if (lb.IsDevice)
                 m_button_errorParams.Visibility = Visibility.Visible;
             if (lb.IsSubEquipment)

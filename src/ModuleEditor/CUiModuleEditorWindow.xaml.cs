@@ -366,8 +366,8 @@ namespace SolroTor.ModuleEditor
             Boolean isEditedModule = false;
             if (IsSingleSelection && SelectedEntry is CUiPlcModuleExpressionEntry)
             {
-                var vv = _editedParamsToEntriesMap.Values.FirstOrDefault(x => x.UniqueId == SelectedEntry.UniqueId);
-                isEditedModule = vv != null;
+                var editedEntry = _editedParamsToEntriesMap.Values.FirstOrDefault(x => x.UniqueId == SelectedEntry.UniqueId);
+                isEditedModule = editedEntry != null;
             }
 
             _buttonToolbarEditEntry.IsEnabled = IsSingleSelection && SelectedEntry is CUiPlcModuleExpressionEntry && !isEditedModule && !moduleDeleted;
@@ -953,9 +953,8 @@ namespace SolroTor.ModuleEditor
 
         private Boolean IsLineSimulationMode()
         {
-            Boolean isLineSimulationDoc = (TxApplication.ActiveDocument.PlatformGlobalServicesProvider.IsDataLoaded() &&
+            return (TxApplication.ActiveDocument.PlatformGlobalServicesProvider.IsDataLoaded() &&
                         (TxEngineeringDataInternal.GlobalGetPartsMode() == TxTbmModeEnum.TX_SIM));
-            return isLineSimulationDoc;
         }
 
         #endregion

@@ -286,13 +286,13 @@ namespace SolroTor.PlcExpression
 
             int currentParamIndex = 0;
             params_list.Add(new List<ITxExpressionElement>());
-            int quoteParsingDepth = 0;
+            int bracketParsingDepth = 0;
 
             // Extract expression parameters list
             while (iter.MoveNext())
             {
                 ITxExpressionElement element = iter.Current;
-                if (element is TxExpressionFunctionParameterDelimiter && quoteParsingDepth == 1)
+                if (element is TxExpressionFunctionParameterDelimiter && bracketParsingDepth == 1)
                 {
                     currentParamIndex++;
                     if (currentParamIndex == func.NumOfParameters)
@@ -309,17 +309,17 @@ namespace SolroTor.PlcExpression
                     ITxExpressionOperator operatorElement = element as ITxExpressionOperator;
                     if (operatorElement.Index == (int)TxPlcExpressionOperator.OpenSpecial)
                     {
-                        quoteParsingDepth++;
-                        if (quoteParsingDepth != 1) // don't add open function inside the param list
+                        bracketParsingDepth++;
+                        if (bracketParsingDepth != 1) // don't add open function inside the param list
                         {
                             params_list[currentParamIndex].Add(element);
                         }
                     }
                     else if (operatorElement.Index == (int)TxPlcExpressionOperator.CloseSpecial)
                     {
-                        quoteParsingDepth--;
+                        bracketParsingDepth--;
 
-                        if (quoteParsingDepth == 0)
+                        if (bracketParsingDepth == 0)
                         {// Close function delimiter
                             break;
                         }
@@ -339,7 +339,7 @@ namespace SolroTor.PlcExpression
                 }
             }
 
-            if (quoteParsingDepth != 0)
+            if (bracketParsingDepth != 0)
             {
                 // inbalanced 
                 return false;

@@ -197,12 +197,12 @@ namespace SolroTor.SignalMonitoring
         /// <summary>
         /// This method filters out the expression if it already exists in the expression data model.
         /// </summary>
-        /// <param name="expressionList">The expression which should be filtered.</param>
+        /// <param name="expressionData">The expression which should be filtered.</param>
         /// <returns>A list with the filtered out expressions.</returns>
-        public List<CApPlcExpressionData> FilterExistingExpressions(CApPlcExpressionData expressionList)
+        public List<CApPlcExpressionData> FilterExistingExpressions(CApPlcExpressionData expressionData)
         {
             List<CApPlcExpressionData> localDataModel = new List<CApPlcExpressionData>();
-            localDataModel.Add(expressionList);
+            localDataModel.Add(expressionData);
             return FilterExistingExpressions(localDataModel);
         }
 

@@ -342,25 +342,25 @@ namespace SolroTor.SignalMonitoring
             }
             else
             {
-                Border boolOperandBorder = new Border();
+                Border operandBorder = new Border();
                 TextBlock operandText = new TextBlock();
 
-                boolOperandBorder.VerticalAlignment = VerticalAlignment.Center;
-                boolOperandBorder.BorderThickness = new Thickness(1);
-                boolOperandBorder.BorderBrush = Brushes.Black;
-                boolOperandBorder.Margin = new Thickness(1);
-                boolOperandBorder.Background = Brushes.White;
+                operandBorder.VerticalAlignment = VerticalAlignment.Center;
+                operandBorder.BorderThickness = new Thickness(1);
+                operandBorder.BorderBrush = Brushes.Black;
+                operandBorder.Margin = new Thickness(1);
+                operandBorder.Background = Brushes.White;
 
                 operandText.Margin = new Thickness(3, 0, 3, 0);
                 operandText.VerticalAlignment = VerticalAlignment.Center;
 
-                boolOperandBorder.Child = operandText;
+                operandBorder.Child = operandText;
 
                 operandText.Text = elementName;
 
-                _expressionElements.Add(boolOperandBorder);
+                _expressionElements.Add(operandBorder);
 
-                AddElementMouseEvents(boolOperandBorder);
+                AddElementMouseEvents(operandBorder);
             }
         }
 

@@ -16,7 +16,7 @@ namespace SolroTor.SignalMonitoring
 {
     #region class CApUILBElementExpressionProperties
 
-    public class CApUILBElementExpressionProperties : CondimentUIExpressionProperties
+    public class CApUILBElementExpressionProperties : UIExpressionPropertiesDecorator
     {
         #region Members
 
@@ -48,7 +48,7 @@ namespace SolroTor.SignalMonitoring
         }
 
         /// <summary>
-        /// Through a CondimentUIExpressionProperties reference this runs; through a
+        /// Through a UIExpressionPropertiesDecorator reference this runs; through a
         /// UIExpressionProperties reference the base Update runs and refreshes this instance
         /// instead.
         /// </summary>
@@ -265,14 +265,14 @@ namespace SolroTor.SignalMonitoring
     }
     #endregion
 
-    #region class CondimentUIExpressionProperties
+    #region class UIExpressionPropertiesDecorator
 
     /// <summary>
     /// The base Update is not virtual, so this abstract Update hides it rather than overriding it.
     /// </summary>
-    public abstract class CondimentUIExpressionProperties : UIExpressionProperties
+    public abstract class UIExpressionPropertiesDecorator : UIExpressionProperties
     {
-        public CondimentUIExpressionProperties(TxPlcExpression expression) : base(expression)
+        public UIExpressionPropertiesDecorator(TxPlcExpression expression) : base(expression)
         {
         }
 
