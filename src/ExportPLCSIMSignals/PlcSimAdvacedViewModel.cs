@@ -96,10 +96,10 @@ namespace SolroTor.ExportPLCSIMSignals
 
         public void ExportS7Singals()
         {
-            CApExportPlcSimSignalsApp exportDialog = new CApExportPlcSimSignalsApp();
+            CApExportPlcSimSignalsApp exportApp = new CApExportPlcSimSignalsApp();
             // Initialize runs before ExportSignals on the same export object.
-            exportDialog.Initialize();
-            exportDialog.ExportSignals(_currentConnection);
+            exportApp.Initialize();
+            exportApp.ExportSignals(_currentConnection);
         }
         #endregion
 

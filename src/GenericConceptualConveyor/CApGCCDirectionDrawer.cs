@@ -13,7 +13,7 @@ namespace SolroTor.GenericConceptualConveyor
         private Tecnomatix.Engineering.ITx1Dimensional _curve;
         private Tecnomatix.Engineering.TxColor _arrowColor;
         private const int STEP_SENSITIVITY_FACTOR = 800;
-        private System.Collections.Generic.List<Tecnomatix.Engineering.TxVector> _approxPointspoints;
+        private System.Collections.Generic.List<Tecnomatix.Engineering.TxVector> _approxPoints;
 
         #endregion
 
@@ -48,11 +48,11 @@ namespace SolroTor.GenericConceptualConveyor
             if (curve != null)
             {
                 _curve = curve;
-                _approxPointspoints = GetAproximationPoints(curve, startPoint, endPoint, direction);
+                _approxPoints = GetAproximationPoints(curve, startPoint, endPoint, direction);
                 bool needToAddPoints = reverseDirection ^ invertSegment;
-                for (int i = 0; i < _approxPointspoints.Count - 1; i++)
+                for (int i = 0; i < _approxPoints.Count - 1; i++)
                 {
-                    AddLineElement(_approxPointspoints[i], _approxPointspoints[i + 1]);
+                    AddLineElement(_approxPoints[i], _approxPoints[i + 1]);
                 }
                 double maxParam = GetMaxTParam(curve);
 
@@ -109,10 +109,10 @@ namespace SolroTor.GenericConceptualConveyor
         {
             bool pointOnCurve = false;
             Tecnomatix.Engineering.TxParameterizedPoint currentParameterizedPoint = curve.GetPointProjection(currentPoint);
-            for (int i = 0; i < _approxPointspoints.Count - 1; i++)
+            for (int i = 0; i < _approxPoints.Count - 1; i++)
             {
-                Tecnomatix.Engineering.TxParameterizedPoint startAproxPoint = curve.GetPointProjection(_approxPointspoints[i]);
-                Tecnomatix.Engineering.TxParameterizedPoint endAproxPoint = curve.GetPointProjection(_approxPointspoints[i + 1]);
+                Tecnomatix.Engineering.TxParameterizedPoint startAproxPoint = curve.GetPointProjection(_approxPoints[i]);
+                Tecnomatix.Engineering.TxParameterizedPoint endAproxPoint = curve.GetPointProjection(_approxPoints[i + 1]);
                 if ((reverseDirection && !invertSegment) || (invertSegment && !reverseDirection))
                 {
                     Tecnomatix.Engineering.TxParameterizedPoint temp = startAproxPoint;

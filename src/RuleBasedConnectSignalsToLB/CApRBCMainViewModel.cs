@@ -1557,17 +1557,17 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
 			{
 				// The signals row's share of the combined rendered height is stored only when the
 				// internals row has a non-zero height. For example, 240 and 160 give 0.6.
-				double signalsRowWidth = signalsRow.ActualHeight;
-				double internalsRowWidth = internalsRow.ActualHeight;
+				double signalsRowHeight = signalsRow.ActualHeight;
+				double internalsRowHeight = internalsRow.ActualHeight;
 
-				if ( internalsRowWidth > 0 )
+				if ( internalsRowHeight > 0 )
 				{
-					double totalWidth = signalsRowWidth + internalsRowWidth;
+					double totalHeight = signalsRowHeight + internalsRowHeight;
 
-					if ( totalWidth > 0 )
+					if ( totalHeight > 0 )
 					{
-						double lbsColumnRatio = ( ( signalsRowWidth / totalWidth ));
-						PersistentSettings.SignalsViewRatio = lbsColumnRatio;
+						double signalsViewRatio = ( ( signalsRowHeight / totalHeight ));
+						PersistentSettings.SignalsViewRatio = signalsViewRatio;
 					}
 				}
 			}

@@ -119,10 +119,10 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
 
     private void GridViewColumnHeader_SetMinWidth_SizeChanged(object sender, SizeChangedEventArgs e)
     {
-      if (e.NewSize.Width <= 40)
+      if (e.NewSize.Width <= CApRBCUtils.ColumnHeaderMinWidth)
       {
         e.Handled = true;
-        (sender as GridViewColumnHeader).Column.Width = 40;
+        (sender as GridViewColumnHeader).Column.Width = CApRBCUtils.ColumnHeaderMinWidth;
       }
     }
 

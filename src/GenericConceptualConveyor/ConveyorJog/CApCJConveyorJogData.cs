@@ -344,8 +344,7 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
 			}
 
 			string message = string.Format(msgBoxAsk, positionName);
-			DialogResult choice = TxMessageBox.ShowModal(message, Name, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-			return choice;
+			return TxMessageBox.ShowModal(message, Name, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 		}
 
 		private void _conveyor_NameChanged(object sender, TxObject_NameChangedEventArgs args)
@@ -406,7 +405,7 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
 			//This code is called, on conversion of to/from Combine and Spread conveyor.
 			//It can create a problem if the until then longest curve was removed, and last is shorted then the conveyor.
 			//Because simulation will reset which will trigger refresh of conveyor.
-			//See case 598923. Starting from version 12, converting conveyor to and from
+			//Starting from version 12, converting conveyor to and from
 			//Combine and Spread conveyor, it will reset the simulation
 
 			//AUTO LIMIT PROBLEM

@@ -213,7 +213,7 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
             if (grid != null)
             {
                 Visibility desiredVisibility;
-                GridUnitType type = (GridUnitType)row.Height.GridUnitType;
+                GridUnitType type = row.Height.GridUnitType;
                 double value = row.Height.Value;
                 
                 if (bCollapse)

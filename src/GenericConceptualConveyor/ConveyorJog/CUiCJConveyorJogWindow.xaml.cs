@@ -159,8 +159,8 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
 
                     if ((hitTestInfo.Row == index) && (hitTestInfo.Column == 0))
                     {
-                        bool serverError;
-                        this._viewModel.ConveyorJogData.ConditionalJumpToPosition(positionData, out serverError);
+                        bool trimOccured;
+                        this._viewModel.ConveyorJogData.ConditionalJumpToPosition(positionData, out trimOccured);
                     }
                 }
             }

@@ -104,13 +104,13 @@ namespace SolroTor.GenericConceptualConveyor.ConveyorJog
         {
             object value;
             TxWindowSettings.RestoreWindowValue(this, CONVEYOR_JOG_SETTINGS_STEP_SIZE, out value);
-            object obj2;
-            TxWindowSettings.RestoreWindowValue(this, CONVEYOR_JOG_SETTINGS_SLIDER_SENSITIVITY, out obj2);
-            sliderSensitivityValue = 0x1F;
-            stepSizeValue = 1d;
-            if (obj2 != null)
+            object sensitivity;
+            TxWindowSettings.RestoreWindowValue(this, CONVEYOR_JOG_SETTINGS_SLIDER_SENSITIVITY, out sensitivity);
+            sliderSensitivityValue = SLIDER_SENSITIVITY_MIN;
+            stepSizeValue = STEP_SIZE_MM;
+            if (sensitivity != null)
             {
-                double num = Convert.ToDouble(obj2);
+                double num = Convert.ToDouble(sensitivity);
                 sliderSensitivityValue = Convert.ToInt32(num);
             }
             if (value != null)
