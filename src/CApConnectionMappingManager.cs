@@ -669,16 +669,16 @@ namespace SolroTor
             {
                 ITxPlcSignal signal;
                 String errorDesc;
-                TxPlcSignalBase newSignal = (TxPlcSignalBase)m_nameToInputSignal[externalElement.SignalName];
+                TxPlcSignalBase newInputSignal = (TxPlcSignalBase)m_nameToInputSignal[externalElement.SignalName];
                 TxPlcSignalBase newOutputSignal = (TxPlcSignalBase)m_nameToOutputSignal[externalElement.SignalName];
                 TxPlcSignalBase targetNewSignal = null;
                 bool foundDifferentType = false;
 
                 if (externalElement.SignalType == SignalType.INPUT)
                 {
-                    if (newSignal != null)
+                    if (newInputSignal != null)
                     {
-                        targetNewSignal = newSignal;
+                        targetNewSignal = newInputSignal;
                     }
                     else if (newOutputSignal != null)
                     {
@@ -691,16 +691,16 @@ namespace SolroTor
                     {
                         targetNewSignal = newOutputSignal;
                     }
-                    else if (newSignal != null)
+                    else if (newInputSignal != null)
                     {
                         foundDifferentType = true;
                     }
                 }
                 else //SignalType.UNDEFINED
                 {
-                    if (newSignal != null)
+                    if (newInputSignal != null)
                     {
-                        targetNewSignal = newSignal;
+                        targetNewSignal = newInputSignal;
                     }
                     else
                     {

@@ -219,8 +219,8 @@ namespace SolroTor.ImportAML
         private bool ValidateExpression(string expressionString)
         {
             string[] keywordsNotSupported = new[] { "IF", "ELSE", "MOD", "ELSIF", "THEN", "CASE", "END_IF", "OF", "END_CASE", "FOR", "RETURN", "END_FOR", "WHILE", "END_WHILE", "REPEAT", "DO", "UNTIL", "END_REPEAT", "EXIT" };
-            string[] retVal = expressionString.Trim().ToUpper().Split(new[] { ":=", " ", ";", "\n", "(", ")" }, StringSplitOptions.RemoveEmptyEntries);
-            if (retVal.Intersect(keywordsNotSupported).Count() > 0)
+            string[] tokens = expressionString.Trim().ToUpper().Split(new[] { ":=", " ", ";", "\n", "(", ")" }, StringSplitOptions.RemoveEmptyEntries);
+            if (tokens.Intersect(keywordsNotSupported).Count() > 0)
             {
                 return false;
             }

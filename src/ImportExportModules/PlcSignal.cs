@@ -43,8 +43,7 @@ namespace SolroTor.ImportExportModules
         {
             if (other == null) { return false; }
 
-            bool Flag = (this.Name == other.Name) && (this.Type == other.Type) && (this.HardwareType == other.HardwareType) && (this.Memory == other.Memory);
-            return Flag;
+            return (this.Name == other.Name) && (this.Type == other.Type) && (this.HardwareType == other.HardwareType) && (this.Memory == other.Memory);
         }
 
         public PlcSignal(ITxPlcSignal signal)
@@ -54,13 +53,13 @@ namespace SolroTor.ImportExportModules
             HardwareType = SignalTypeToString(signal);
             // Upper-cased, so Equals compares the memory area in one casing.
             Memory = signal.Memory.ToString().ToUpper();
-            int start;
-            int length;
-            signal.Address.GetAddress(out length, out start);
+            int bitAddress;
+            int wordAddress;
+            signal.Address.GetAddress(out wordAddress, out bitAddress);
             // If either value is -1, Address stays empty; otherwise it is the first out value, a
             // dot, then the second, e.g. 3 and 5 give "3.5".
-            if (length != -1 && start != -1)
-                Address = length.ToString() + "." + start.ToString();
+            if (wordAddress != -1 && bitAddress != -1)
+                Address = wordAddress.ToString() + "." + bitAddress.ToString();
             else
                 Address = "";
             Comment = signal.Comment;
