@@ -8,6 +8,13 @@ namespace SolroTor
 {
     public class CApRenameObject
     {
+        /// <summary>The extensions that follow the resource's name in the names of its signals and sensors.</summary>
+        private static readonly string[] m_signalNameExtensions =
+        {
+            "_at_", "_to_", "_start_", "_end_", "_emergencyStop", "_errorProgramNumber", "_mirrorProgramNumber",
+            "_programEnded", "_programNumber", "_robotReady", "_startProgram", "_programPause", "_ConvStart", "_ConvPos"
+        };
+
         public CApRenameObject()
         {
         }
@@ -66,20 +73,13 @@ namespace SolroTor
 
         private void RenameObjectByObject(ref ITxObject renamedObj, ref ITxObject obj, string propertyName)
         {
-            int endOfSignal = renamedObj.Name.IndexOf("_at_");
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_to_"));
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_start_"));
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_end_"));
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_emergencyStop"));
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_errorProgramNumber"));
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_mirrorProgramNumber"));
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_programEnded"));
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_programNumber"));
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_robotReady"));
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_startProgram"));
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_programPause"));
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_ConvStart"));
-            endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf("_ConvPos"));
+            // The cut is at the extension found last, so an extension inside the old resource name
+            // is passed over.
+            int endOfSignal = -1;
+            foreach (string extension in m_signalNameExtensions)
+            {
+                endOfSignal = Math.Max(endOfSignal, renamedObj.Name.IndexOf(extension));
+            }
             // Extract old lb name sub string till the appropirate signal name extension and
             // Concatenate it after the new resource name 
             if (endOfSignal >= 0)
