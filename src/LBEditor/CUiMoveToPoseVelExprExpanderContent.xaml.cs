@@ -76,10 +76,11 @@ namespace SolroTor.LBEditor
                         }
                     }
                 }
-                m_expressionEditor.TextBox.PreviewDragOver += TextBox_PreviewDragOver;
-                m_expressionEditor.TextBox.PreviewDrop += TextBox_PreviewDrop;
                 m_isLoaded = true;
             }
+            // The unloaded handler takes these off, so each load puts them back.
+            m_expressionEditor.TextBox.PreviewDragOver += TextBox_PreviewDragOver;
+            m_expressionEditor.TextBox.PreviewDrop += TextBox_PreviewDrop;
         }
 
         private void m_expressionEditor_SourceUpdated(object sender, DataTransferEventArgs e)

@@ -71,6 +71,9 @@ namespace SolroTor.Tests
             Assert.Equal("Shut1", done.Name);
             editor.UpdateModel();
             Assert.Equal("Shut", logic.Exits[0].Expression.ToString());
+
+            done.Name = " Ready ";
+            Assert.Equal("Ready", done.Name);
         }
 
         [Fact]
