@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -21,53 +22,44 @@ namespace SolroTor.RuleBasedConnectSignalsToLB
             base(list)
         {
             this.CollectionChanged += new NotifyCollectionChangedEventHandler(this.ExtendedObservableCollection_CollectionChanged);
-            foreach (INotifyPropertyChanged changed in this)
-            {
-                changed.PropertyChanged += new PropertyChangedEventHandler(this.CollectionItem_PropertyChanged);
-            }
+            this.SubscribeForPropertyChanged(this);
         }
 
         public ExtendedObservableCollection(IEnumerable<T> collection) :
             base(collection)
         {
             this.CollectionChanged += new NotifyCollectionChangedEventHandler(this.ExtendedObservableCollection_CollectionChanged);
-            foreach (INotifyPropertyChanged changed in this)
-            {
-                changed.PropertyChanged += new PropertyChangedEventHandler(this.CollectionItem_PropertyChanged);
-            }
+            this.SubscribeForPropertyChanged(this);
         }
 
         protected override void ClearItems()
         {
-            foreach (INotifyPropertyChanged changed in this)
-            {
-                changed.PropertyChanged -= new PropertyChangedEventHandler(this.CollectionItem_PropertyChanged);
-            }
+            this.UnSubscribeFromPropertyChanged(this);
             base.ClearItems();
         }
 
         private void ExtendedObservableCollection_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            this.UnSubscribeFromPropertyChanged(e);
-            this.SubscribeForPropertyChanged(e);
+            this.UnSubscribeFromPropertyChanged(e.OldItems);
+            this.SubscribeForPropertyChanged(e.NewItems);
         }
 
-        private void SubscribeForPropertyChanged(NotifyCollectionChangedEventArgs e)
+        private void SubscribeForPropertyChanged(IList items)
         {
-            if (e.NewItems != null)
+            if (items != null)
             {
-                foreach (INotifyPropertyChanged changed in e.NewItems)
+                foreach (INotifyPropertyChanged changed in items)
                 {
                     changed.PropertyChanged += new PropertyChangedEventHandler(this.CollectionItem_PropertyChanged);
                 }
             }
         }
 
-        private void UnSubscribeFromPropertyChanged(NotifyCollectionChangedEventArgs e)
+        private void UnSubscribeFromPropertyChanged(IList items)
         {
-            if (e.OldItems != null)
+            if (items != null)
             {
-                foreach (INotifyPropertyChanged changed in e.OldItems)
+                foreach (INotifyPropertyChanged changed in items)
                 {
                     changed.PropertyChanged -= new PropertyChangedEventHandler(this.CollectionItem_PropertyChanged);
                 }
